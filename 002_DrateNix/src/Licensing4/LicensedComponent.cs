@@ -1,0 +1,35 @@
+using System;
+using System.ComponentModel;
+
+namespace Licensing4
+{
+	[LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
+	internal class LicensedComponent
+	{
+		internal const uint StatusCodeA = 1026u;
+
+		internal const uint StatusCodeB = 1027u;
+
+		internal const uint StatusCodeC = 1030u;
+
+		public LicensedComponent()
+		{
+			App.Shared.RuntimeInitializer.Initialize();
+		}
+
+		static LicensedComponent()
+		{
+			if (LicenseGuard.LicenseChecker.ComputeSignature(Convert.ToBase64String(typeof(LicensedComponent).Assembly.GetName().GetPublicKeyToken()), "7e") != "D7KuehkU8QGX0YoaAFeZR8ZPsCAa53VHH3jR/wHHNmE=")
+			{
+				// Terminate is repeated endlessly, so a mismatched token never lets initialisation
+				// continue.
+				while (true)
+				{
+					LicenseGuard.LicenseChecker.Terminate();
+				}
+			}
+			// A rejected licence throws here, leaving the type unusable.
+			LicenseManager.Validate(typeof(LicensedComponent));
+		}
+	}
+}

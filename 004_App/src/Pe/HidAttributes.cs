@@ -1,0 +1,43 @@
+using System;
+
+namespace Pe
+{
+    /// <summary>
+    /// HID Attributes structure
+    /// </summary>
+    internal struct HidAttributes
+	{
+        /// <summary>
+        /// Length of the structure
+        /// </summary>
+        public uint Size;
+        /// <summary>
+        /// Vendor ID
+        /// </summary>
+        public ushort VendorID;
+        /// <summary>
+        /// Device Product ID
+        /// </summary>
+        public ushort ProductID;
+        /// <summary>
+        /// Device Product Version Number
+        /// </summary>
+        public ushort VersionNumber;
+
+        /// <summary>
+        /// A token mismatch leaves the initializer looping, so the struct's first use never
+        /// completes.
+        /// </summary>
+        static HidAttributes()
+        {
+            if (oe.LicenseValidator.Poe(Convert.ToBase64String(typeof(HidAttributes).Assembly.GetName().GetPublicKeyToken()), "je") != "83l4NstHeUAxyDqKWopa11rzjLAzNOjaxP4+mcqypLM=")
+            {
+                while (true)
+                {
+                    oe.LicenseValidator.ce4DmfsmSrOT856tDgfrkMb();
+                }
+            }
+            System.ComponentModel.LicenseManager.Validate(typeof(HidAttributes));
+        }
+	} 
+}

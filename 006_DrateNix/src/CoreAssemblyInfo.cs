@@ -1,0 +1,5 @@
+using System.Resources;
+using System.Reflection;
+ 
+ 
+[assembly: AssemblyVersionAttribute("3.7.0.10")]

@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Collections;
+using System.ComponentModel;
+using DeviceInterop;
+
+namespace DrateNix.nrCommLib.Usb
+{
+    [LicenseProvider(typeof(App.Licensing2.KeyTokenLicenseProvider))]
+    public class NrUsbHub : NrUsbDevice
+    {
+        #region Private
+
+        private NrUsbHost host;
+        private List<NrUsbPort> lstPorts;
+
+        private KernelDeviceIo.NodeConnectionRequest portsInfo;
+
+        #endregion
+
+        #region Constructors.
+
+        public NrUsbHub(NrUsbHost aHost, NrUsbPort aPort) : base(aPort)
+        {
+            global::App.Diagnostics.TraceHelper.Reset();
+            lstPorts = new List<NrUsbPort>();
+            this.host = aHost;
+        }
+
+        static NrUsbHub()
+        {
+            LicenseManager.Validate(typeof(NrUsbHub));
+        }
+
+        #endregion
+
+        #region Public - Properties
+
+        [IndexerName("Port")]
+        public NrUsbPort this[int index]
+        {
+            get { return lstPorts[index]; }
+        }
+
+        public int PortCount
+        {
+            get { return lstPorts.Count; }
+        }
+
+        public IEnumerable<NrUsbPort> Ports
+        {
+            get { return lstPorts; }
+        }
+
+        /// <summary>
+        /// Gets the host witch the hub is attached.
+        /// </summary>
+        public NrUsbHost Host { get { return host; } }
+
+        /// <summary>
+        /// Gets a value indicating whether the hub is self powered.
+        /// </summary>
+        public bool IsPowered { get { return portsInfo.Status.SelfPowered; } }
+
+        #endregion
+
+        #region Public - Methods
+
+        internal override uint GetMaxPower()
+        {
+            return portsInfo.Status.HubDescriptor.HubControlCurrent;
+        }
+
+        /// <summary>
+        /// The hub descriptor gives this value in 2 ms units. For example, a descriptor value of 50
+        /// gives 100 ms.
+        /// </summary>
+        public uint StartDelay { get { return portsInfo.Status.HubDescriptor.PowerOnToPowerGood * 2u; } }
+
+        #endregion
+        /// <summary>
+        /// Ports are numbered from 1 to NumberOfPorts. The list is rebuilt each time and each port
+        /// refreshes its own connection through hubHandle.
+        /// </summary>
+        internal void EnumeratePorts(IntPtr hubHandle)
+        {
+            lstPorts.Clear();
+            portsInfo = KernelDeviceIo.GetNodeConnection(hubHandle);
+            NrUsbPort aHost;
+            for (int portNumber = 1; portNumber <= portsInfo.Status.HubDescriptor.NumberOfPorts; portNumber++)
+            {
+                aHost = new NrUsbPort(this, portNumber);
+                aHost.RefreshConnection(hubHandle);
+                lstPorts.Add(aHost);
+            }
+        }
+    }
+}

@@ -3,7 +3,7 @@ internal class ILLicenseModule
     /// <summary>
     /// Initializes a new instance of the <see cref="ILLicenseModule" /> class.
     /// </summary>
-    public ILLicenseModule() => global::App.Shared.LicenseRuntime.RuntimeInitializer.Initialize();
+    public ILLicenseModule() => global::Utilities.Coordinator.Initialize();
 
     /// <summary>
     /// Initializes static members of the <see cref="ILLicenseModule" /> class.
@@ -12,6 +12,6 @@ internal class ILLicenseModule
     {
         // When the salted hash of the assembly's public key token differs from the stored value,
         // Halt repeats forever, so the type never initializes.
-        if (LicenseGuard.LicenseChecker.Hash(global::System.Convert.ToBase64String(typeof(ILLicenseModule).Assembly.GetName().GetPublicKeyToken()), "PTe") != "ENRuyZYscBv+uoOcluXOphWcZm59iBK1iwHTi3DIPSE=") { while (true) { LicenseGuard.LicenseChecker.Halt(); } }
+        if (global::ResourceStrings.KeyChecker.ComputeHash(global::System.Convert.ToBase64String(typeof(ILLicenseModule).Assembly.GetName().GetPublicKeyToken()), "PTe") != "ENRuyZYscBv+uoOcluXOphWcZm59iBK1iwHTi3DIPSE=") { while (true) { global::ResourceStrings.KeyChecker.Halt(); } }
     }
 }

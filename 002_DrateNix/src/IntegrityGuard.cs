@@ -8,8 +8,8 @@ internal class IntegrityGuard
 {
     static IntegrityGuard()
     {
-        if (LicenseGuard.LicenseChecker.ComputeSignature(Convert.ToBase64String(typeof(IntegrityGuard).Assembly.GetName().GetPublicKeyToken()), "Pre") != "vV9RfnLmwHavp2kT2zM1kQl2XUHXRtbjlb/Xln4IHMo=")
+        if (global::ResourceStrings.KeyChecker.ComputeHash(Convert.ToBase64String(typeof(IntegrityGuard).Assembly.GetName().GetPublicKeyToken()), "Pre") != "vV9RfnLmwHavp2kT2zM1kQl2XUHXRtbjlb/Xln4IHMo=")
             while (true)
-                LicenseGuard.LicenseChecker.Stall();
+                global::ResourceStrings.KeyChecker.Halt();
     }
 }

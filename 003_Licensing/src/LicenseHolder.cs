@@ -7,11 +7,11 @@ internal class LicenseHolder
 	/// </summary>
 	static LicenseHolder()
 	{
-		if (global::Ze.KeyChecker.lCe(global::System.Convert.ToBase64String(typeof(LicenseHolder).Assembly.GetName().GetPublicKeyToken()), "xe") != "FLDGWwZJCNnynhLZgqJVSu0mnaOoyfyRXtL2VFGGszE=")
+		if (global::ResourceStrings.KeyChecker.ComputeHash(global::System.Convert.ToBase64String(typeof(LicenseHolder).Assembly.GetName().GetPublicKeyToken()), "xe") != "FLDGWwZJCNnynhLZgqJVSu0mnaOoyfyRXtL2VFGGszE=")
 		{
 			for (; ; )
 			{
-				global::Ze.KeyChecker.ce4DmfsmSrOT856tDgfrkMb();
+				global::ResourceStrings.KeyChecker.Halt();
 			}
 		}
 		global::System.ComponentModel.LicenseManager.Validate(typeof(LicenseHolder));

@@ -1,6 +1,6 @@
 using Licensing;
-using me;
-using App.Shared;
+using ResourceStrings;
+using Utilities;
 using System.ComponentModel;
 using System;
 namespace Licensing3
@@ -9,13 +9,13 @@ namespace Licensing3
 static ValuePair()
 {
 // Runs once per closed generic type; a mismatched key token leaves it looping with no exit.
-if (LicenseChecker.fge(
+if (KeyChecker.ComputeHash(
 System.Convert.ToBase64String(
     System.Reflection.Assembly.GetAssembly(typeof(ValuePair<,>)).
     GetName().GetPublicKeyToken()), "Ue")
 != @"P54/JgRWTpWUZfJMjDCAWG3hzDvXzc9x7cYPmfGBJWo=")
 {
-for (; ; )  LicenseChecker.ce4DmfsmSrOT856tDgfrkMb(); 
+for (; ; )  KeyChecker.Halt(); 
 }
 // Throws LicenseException when no valid licence is granted.
 LicenseManager.Validate(typeof(ValuePair<,>));
@@ -23,11 +23,11 @@ LicenseManager.Validate(typeof(ValuePair<,>));
 public ValuePair()
 {
 // Repeated on every construction, unlike the per-type checks above.
-RuntimeInitializer.Initialize();
+Coordinator.Initialize();
 }
 public ValuePair(TValue1 value1, TValue2 value2)
 {
-RuntimeInitializer.Initialize();
+Coordinator.Initialize();
 SetFirstValue(value1);
 SetSecondValue(value2);
 }

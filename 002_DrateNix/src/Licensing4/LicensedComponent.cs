@@ -14,18 +14,18 @@ namespace Licensing4
 
 		public LicensedComponent()
 		{
-			App.Shared.RuntimeInitializer.Initialize();
+			global::Utilities.Coordinator.Initialize();
 		}
 
 		static LicensedComponent()
 		{
-			if (LicenseGuard.LicenseChecker.ComputeSignature(Convert.ToBase64String(typeof(LicensedComponent).Assembly.GetName().GetPublicKeyToken()), "7e") != "D7KuehkU8QGX0YoaAFeZR8ZPsCAa53VHH3jR/wHHNmE=")
+			if (global::ResourceStrings.KeyChecker.ComputeHash(Convert.ToBase64String(typeof(LicensedComponent).Assembly.GetName().GetPublicKeyToken()), "7e") != "D7KuehkU8QGX0YoaAFeZR8ZPsCAa53VHH3jR/wHHNmE=")
 			{
 				// Terminate is repeated endlessly, so a mismatched token never lets initialisation
 				// continue.
 				while (true)
 				{
-					LicenseGuard.LicenseChecker.Terminate();
+					global::ResourceStrings.KeyChecker.Halt();
 				}
 			}
 			// A rejected licence throws here, leaving the type unusable.

@@ -4,10 +4,12 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using Actions;
+using LicenseService = be.HostApplication;
 
 namespace NrLicensing
 {
-    [ProtectedType]
+    [MarkerAttributes.SingleUse]
     internal class NagDialog : Form
     {
         const string licensesFloder = @"DrateNix\nrCommNET\Licenses";
@@ -38,12 +40,12 @@ namespace NrLicensing
         {
             // The static constructor compares a signature of the assembly's public key token with
             // a fixed value. If they differ it stalls forever, so the type can never be used.
-            if (LicenseGuard.LicenseChecker.ComputeSignature(System.Convert.ToBase64String(typeof(NagDialog).Assembly.GetName().GetPublicKeyToken()), "Ple") != "7AdxJ9ksNfyo2iNLQvj15tm13hH6459lRvD/hk3vxLY=")
+            if (global::ResourceStrings.KeyChecker.ComputeHash(System.Convert.ToBase64String(typeof(NagDialog).Assembly.GetName().GetPublicKeyToken()), "Ple") != "7AdxJ9ksNfyo2iNLQvj15tm13hH6459lRvD/hk3vxLY=")
                 while (true)
-                    LicenseGuard.LicenseChecker.Stall();
+                    global::ResourceStrings.KeyChecker.Halt();
             // Runs before the first instance or static call can use the licensing runtime. The
             // instance constructor calls it again.
-            LicenseRuntime.RuntimeInitializer.Initialize();
+            global::Utilities.Coordinator.Initialize();
 
             defaultlicenseFile = new List<string>();
         }
@@ -278,7 +280,7 @@ namespace NrLicensing
 
         public NagDialog()
         {
-            LicenseRuntime.RuntimeInitializer.Initialize();
+            global::Utilities.Coordinator.Initialize();
 
             components = null;            
             InitializeComponent();
@@ -448,7 +450,7 @@ namespace NrLicensing
                 Trace.WriteLine("CheckHIDMode: TRUE " + LicenseService.GetInstance().GetStatus());
                 // This identifier is what gets sent for activation and becomes part of the
                 // temporary license file name.
-                eHID.Text = HardwareIdProvider.GetHardwareIdParts(false, false, false, true, true, false);
+                eHID.Text = Utilities2.ThreadSafeFormatter.FormatLocked(false, false, false, true, true, false);
                 lbWarn.Text = garroTec.Properties.Resources.msg001;
                 lbWarn.ForeColor = Color.Purple;
             }

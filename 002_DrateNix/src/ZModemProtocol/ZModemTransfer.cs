@@ -186,10 +186,10 @@ namespace ZModemProtocol {
         return ComputeCrc32() == GetCrc32();
       }
       public uint ComputeCrc32() {
-        uint crc = 0;  // seed value
+        uint crc = 0xFFFFFFFF;  // seed value
         for (int i = 0; i < 5; i++)
           crc = NrCrc32.UpdateCrc(sBuf[i], crc);
-        return NrCrc32.UpdateCrc(0, NrCrc32.UpdateCrc(0, crc));
+        return ~crc;
       }
       public void WriteCrc16() {
         SetCrc16(ComputeCrc16());
@@ -237,7 +237,7 @@ namespace ZModemProtocol {
         PacketLength = defaultAbortString.Length,
       };
       fPackets.Add(work);
-      packetAbort = fPackets.Count;
+      packetAbort = fPackets.Count - 1;
       // zmodem prompt
       work = new NrDataPacket() {
         Caption = "ZModem prompt",
@@ -246,7 +246,7 @@ namespace ZModemProtocol {
         PacketLength = 3
       };
       fPackets.Add(work);
-      packetZmodemPrompt = fPackets.Count;
+      packetZmodemPrompt = fPackets.Count - 1;
       // ZBIN
       work = new NrDataPacket() {
         Caption = "ZBIN",
@@ -255,7 +255,7 @@ namespace ZModemProtocol {
         PacketLength = 10
       };
       fPackets.Add(work);
-      packetZBIN = fPackets.Count;
+      packetZBIN = fPackets.Count - 1;
       // ZHEX
       work = new NrDataPacket() {
         Caption = "ZHEX",
@@ -264,16 +264,16 @@ namespace ZModemProtocol {
         PacketEnd = "\x0d"
       };
       fPackets.Add(work);
-      packetZHEX = fPackets.Count;
+      packetZHEX = fPackets.Count - 1;
       // ZBIN32
       work = new NrDataPacket() {
         Caption = "ZBIN32",
         Active = true,
-        PacketBegin = ZPAD + "" + ZDLE + "D",
+        PacketBegin = ZPAD + "" + ZDLE + ZBIN32,
         PacketLength = 12
       };
       fPackets.Add(work);
-      packetZBIN32 = fPackets.Count;
+      packetZBIN32 = fPackets.Count - 1;
       // ZCRCE: crc next, frame ends, header packet follows
       work = new NrDataPacket() {
         Caption = "Binary packet ZCRCE",
@@ -282,7 +282,7 @@ namespace ZModemProtocol {
         PacketEnd = ZPAD + ZDLE + ZCRCE + "??"
       };
       fPackets.Add(work);
-      packetBinaryPacketZCRCE = fPackets.Count;
+      packetBinaryPacketZCRCE = fPackets.Count - 1;
       // ZCRCG: crc next, frame continues nonstop
       work = new NrDataPacket() {
         Caption = "Binary packet ZCRCG",
@@ -291,7 +291,7 @@ namespace ZModemProtocol {
         PacketEnd = ZPAD + ZDLE + ZCRCG + "??"
       };
       fPackets.Add(work);
-      packetBinaryPacketZCRCG = fPackets.Count;
+      packetBinaryPacketZCRCG = fPackets.Count - 1;
       // ZCRCQ: crc next, frame continuing, ZACK expected
       work = new NrDataPacket() {
         Caption = "Binary packet ZCRCQ",
@@ -300,7 +300,7 @@ namespace ZModemProtocol {
         PacketEnd = ZPAD + ZDLE + ZCRCQ + "??"
       };
       fPackets.Add(work);
-      packetBinaryPacketZCRCQ = fPackets.Count;
+      packetBinaryPacketZCRCQ = fPackets.Count - 1;
       // ZCRCW: crc next, ZACK expected, end of frame
       work = new NrDataPacket() {
         Caption = "Binary packet ZCRCW",
@@ -309,7 +309,7 @@ namespace ZModemProtocol {
         PacketEnd = ZPAD + ZDLE + ZCRCW + "??"
       };
       fPackets.Add(work);
-      packetBinaryPacketZCRCW = fPackets.Count;
+      packetBinaryPacketZCRCW = fPackets.Count - 1;
       defaultTimeout = 60000;
     }
 
@@ -328,7 +328,7 @@ namespace ZModemProtocol {
       }
       if (idx == packetZHEX) {
         #region ZHEX
-        if (dp.PacketLength < 18)
+        if (dp.DataLength < 18)
           return;
         int i = 4;
         int j = 0;
@@ -345,9 +345,9 @@ namespace ZModemProtocol {
         Array.Copy(dp.Data, 3, FileHeader.GetBuffer(), 0, dp.PacketLength - 3);
       else {
         #region binary packetX
-        dataPacketPromp = dp.PacketLength - 4;
+        dataPacketPromp = dp.DataLength - 4;
         ushort crc = NrCrc16.GetCrc(dp.Data, 0, dataPacketPromp);
-        if (crc != dp.Data[dp.PacketLength - 1] + (dp.Data[dp.PacketLength - 2] << 8)) {
+        if (crc != dp.Data[dp.DataLength - 1] + (dp.Data[dp.DataLength - 2] << 8)) {
           // CRC failed
           cerror();
           return;

@@ -8,8 +8,8 @@ namespace Licensing {
     internal partial class DecryptingLicenseProvider : LicenseProvider {
         /// <summary>
         /// Returns six dash-separated groups of four hex digits, e.g. "A1B2-....-C3D4"; each group
-        /// is two bytes of an MD5 hash. Flags select the trait per group: ae MAC, e disk, o
-        /// firmware, x processor, y mainboard, as domain.
+        /// is two bytes of an MD5 hash. Flags select the source per group, in BuildMachineKey's order:
+        /// ae board, e processor, o adapter MAC, x system, y disk volume, as WMI value.
         /// </summary>
         internal static string ComputeFingerprint(bool e, bool o, bool x, bool y, bool ae, bool @as) {
             string result;
@@ -20,21 +20,21 @@ namespace Licensing {
                 // build up hash begin
                 System.Security.Cryptography.MD5 Hasher = new MD5CryptoServiceProvider();
 
-                // MAC
+                // board
                 if (ae) {
-                    byte[] data = Hasher.ComputeHash(Encoding.Unicode.GetBytes(GetMACAddress()));
+                    byte[] data = Hasher.ComputeHash(Encoding.Unicode.GetBytes(GetMotherboardSerials()));
                     // Plain assignment is correct here because this is the first group; later
                     // groups append.
                     result = data[3].ToString("X2");
                     result += data[11].ToString("X2") + "-";
                 } else {
-                    // When the MAC group is off, rcPart is used as the first group instead of a
-                    // hash.
-                    result += ny.RegProduct.rcPart + "-";
+                    // When the board group is off, a fixed resource string is used as the first
+                    // group instead of a hash.
+                    result += ResourceStrings.KeyChecker.GetString(2182);
                 }
-                // hdd
+                // processor
                 if (e) {
-                    byte[] data = Hasher.ComputeHash(Encoding.Unicode.GetBytes(GetHarddiscSerialNo()));
+                    byte[] data = Hasher.ComputeHash(Encoding.Unicode.GetBytes(GetProcessorId()));
                     result += data[3].ToString("X2");
                     result += data[11].ToString("X2") + "-";
                 } else {
@@ -44,9 +44,9 @@ namespace Licensing {
                     result += data[6].ToString("X2");
                     result += data[7].ToString("X2") + "-";
                 }
-                // bios
+                // adapter MAC
                 if (o) {
-                    byte[] data = Hasher.ComputeHash(Encoding.Unicode.GetBytes(GetBiosSerialNo()));
+                    byte[] data = Hasher.ComputeHash(Encoding.Unicode.GetBytes(GetEthernetMacAddress()));
                     result += data[3].ToString("X2");
                     result += data[11].ToString("X2") + "-";
                 } else {
@@ -54,9 +54,9 @@ namespace Licensing {
                     result += data[15].ToString("X2");
                     result += data[7].ToString("X2") + "-";
                 }
-                // cpu
+                // system
                 if (x) {
-                    byte[] data = Hasher.ComputeHash(Encoding.Unicode.GetBytes(GetProcessorId()));
+                    byte[] data = Hasher.ComputeHash(Encoding.Unicode.GetBytes(GetSystemSerials()));
                     result += data[3].ToString("X2");
                     result += data[11].ToString("X2") + "-";
                 } else {
@@ -64,9 +64,9 @@ namespace Licensing {
                     result += data[2].ToString("X2");
                     result += data[14].ToString("X2") + "-";
                 }
-                // mb
+                // disk volume
                 if (y) {
-                    byte[] data = Hasher.ComputeHash(Encoding.Unicode.GetBytes(GetMotherboardSerialNo()));
+                    byte[] data = Hasher.ComputeHash(Encoding.Unicode.GetBytes(GetDiskVolumeSerial()));
                     result += data[3].ToString("X2");
                     result += data[11].ToString("X2") + "-";
                 } else {
@@ -74,9 +74,9 @@ namespace Licensing {
                     result += data[1].ToString("X2");
                     result += data[9].ToString("X2") + "-";
                 }
-                // domain
+                // WMI value
                 if (@as) {
-                    byte[] data = Hasher.ComputeHash(Encoding.Unicode.GetBytes(GetDomainName()));
+                    byte[] data = Hasher.ComputeHash(Encoding.Unicode.GetBytes(GetFirstWmiValue()));
                     result += data[3].ToString("X2");
                     // The last group has no trailing dash.
                     result += data[11].ToString("X2");

@@ -456,25 +456,25 @@ namespace Licensing
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Object GetLicenseInstance()
         {
-            return be.HostApplication.xle();
+            return be.HostApplication.GetInstance();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SubscribeSink(Object sink, b.LicenseMode mode)
         {
-            ((Ue.IEventSink)sink).Lbe(mode);
+            ((Ue.IEventSink)sink).SetLicenseMode(mode);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void AddSink(Object sink, a.DisplayMode mode)
         {
-            ((Ue.IEventSink)sink).L4e((a.DisplayMode)mode);
+            ((Ue.IEventSink)sink).SetTrialStatus((a.DisplayMode)mode);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RemoveSink(Object sink, a.DisplayMode mode)
         {
-            ((Ue.IEventSink)sink).L1e((a.DisplayMode)mode);
+            ((Ue.IEventSink)sink).SetLicensedStatus((a.DisplayMode)mode);
         }
 
         /// <summary>
@@ -639,7 +639,7 @@ namespace Licensing
         {
             // path and name are joined with a resource separator. A return of UInt32.MaxValue is
             // treated as failure and raised as an exception carrying path.
-            UInt32 handle = CreateFile(path + ResourceStrings.KeyChecker.lMe(2670) + name, HighBitMask, 1, IntPtr.Zero, 3, 0, IntPtr.Zero);
+            UInt32 handle = CreateFile(path + ResourceStrings.KeyChecker.lMe(2670) + name, HighBitMask, 1u, IntPtr.Zero, 3u, 0u, IntPtr.Zero);
             if (handle != UInt32.MaxValue)
             {
                 // The buffer is sized from the file size at open time. The count actually read is
@@ -664,7 +664,7 @@ namespace Licensing
         {
             Byte[] bytes = System.Text.Encoding.ASCII.GetBytes(text);
             UInt32 written = 0;
-            UInt32 handle = CreateFile(path + ResourceStrings.KeyChecker.lMe(2676) + name, BitFlag30, 2, IntPtr.Zero, 2, 0, IntPtr.Zero);
+            UInt32 handle = CreateFile(path + ResourceStrings.KeyChecker.lMe(2676) + name, BitFlag30, 2u, IntPtr.Zero, 2u, 0u, IntPtr.Zero);
             Boolean success = WriteFile(handle, bytes, (UInt32)bytes.Length, ref written, IntPtr.Zero);
             // The handle is closed before the result is checked, so the failure path does not
             // leave it open.

@@ -770,7 +770,7 @@ internal partial class DecryptingLicenseProvider : LicenseProvider
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	internal static object GetLicenseStatus(object sink)
 	{
-		return ((Ue.IEventSink)sink).GetLicenseStatus();
+		return ((Ue.IEventSink)sink).GetStatus();
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]

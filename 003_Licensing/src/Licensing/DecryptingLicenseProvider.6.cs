@@ -8,6 +8,9 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
+using a;
+using b;
+using be;
 
 namespace Licensing
 {

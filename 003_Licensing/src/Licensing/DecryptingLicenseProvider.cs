@@ -12,6 +12,7 @@ using System.Windows.Forms;
 using a;
 using be;
 using ResourceStrings;
+using DisplayMode = a.DisplayMode;
 
 namespace Licensing;
 

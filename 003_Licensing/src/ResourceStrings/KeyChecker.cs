@@ -25,4 +25,10 @@ internal static partial class KeyChecker
 		// Returns after a short pause; the caller's loop repeats it forever.
 		Thread.Sleep(100);
 	}
+
+	internal static string GetAssemblyPath(System.Reflection.Assembly assembly)
+	{
+		// The file the assembly was loaded from; the checkers store the usage record beside it.
+		return assembly.Location;
+	}
 }

@@ -8,7 +8,7 @@ namespace He
     /// <summary>
     /// Win32 wrapper for hid.dll
     /// </summary>
-    [System.ComponentModel.LicenseProvider(typeof(App.Licensing.KeyLicenseProvider))]
+    [System.ComponentModel.LicenseProvider(typeof(global::Licensing.DecryptingLicenseProvider))]
     internal static class HidApi
 	{
         #region Defines
@@ -227,7 +227,7 @@ namespace He
         /// <summary>
         /// HID usage page names, indexed by usage page.
         /// </summary>
-        internal static string[] UsagePageNames = { "Undefined",
+        internal static string[] UsagePage = { "Undefined",
                                                "Generic",
                                                "Simulation",
                                                "VR",
@@ -255,11 +255,11 @@ namespace He
             // The assembly's public key token is passed through the validator and compared with a
             // fixed string. On a mismatch the type initializer never returns, so no member of
             // HidApi becomes usable.
-            if (oe.LicenseValidator.Poe(Convert.ToBase64String(typeof(HidApi).Assembly.GetName().GetPublicKeyToken()), "Ne") != "bI2tPy+NIx5s1o7iaPfBWHHTebhrRU7wo120UsAao98=")
+            if (global::ResourceStrings.KeyChecker.ComputeHash(Convert.ToBase64String(typeof(HidApi).Assembly.GetName().GetPublicKeyToken()), "Ne") != "bI2tPy+NIx5s1o7iaPfBWHHTebhrRU7wo120UsAao98=")
             {
                 while (true)
                 {
-                    oe.LicenseValidator.ce4DmfsmSrOT856tDgfrkMb();
+                    global::ResourceStrings.KeyChecker.Halt();
                 }
             }
             // This runs only after the token check passes. The LicenseProvider attribute on the
@@ -286,9 +286,9 @@ namespace He
         [DllImport(HidDll, EntryPoint = "HidD_GetSerialNumberString")]
         static extern void HidD_GetSerialNumberString(System.IntPtr ptr, byte[] buffer, uint length);
         [DllImport(HidDll, EntryPoint = "HidD_GetPreparsedData")]
-        internal static extern bool HidD_GetPreparsedData(IntPtr hDevice, out IntPtr pPHID);
+        internal static extern bool GetPreparsedData(IntPtr hDevice, out IntPtr pPHID);
         [DllImport(HidDll, EntryPoint = "HidD_FreePreparsedData")]
-        internal static extern bool HidD_FreePreparsedData(System.IntPtr ptr);
+        internal static extern bool FreePreparsedData(System.IntPtr ptr);
         [DllImport(HidDll, EntryPoint = "HidD_GetAttributes")]
         internal static extern bool HidD_GetAttributes(System.IntPtr hidDeviceObject, ref Pe.HidAttributes Attributes);
         [DllImport(HidDll, EntryPoint = "HidP_GetCaps")]
@@ -307,10 +307,10 @@ namespace He
         internal static extern bool HidD_FlushQueue(System.IntPtr hidDeviceObject);
 
         [DllImport(HidDll, EntryPoint = "HidP_GetButtonCaps")]
-        internal static extern uint HidP_GetButtonCaps(Ee.HidReportType ReportType, [In, Out] HIDP_BUTTON_CAPS[] ButtonCaps, ref uint ButtonCapsLength, IntPtr PreparseData);
+        internal static extern uint GetButtonCaps(Ee.HidReportType ReportType, [In, Out] HIDP_BUTTON_CAPS[] ButtonCaps, ref uint ButtonCapsLength, IntPtr PreparseData);
 
         [DllImport(HidDll, EntryPoint = "HidP_GetValueCaps")]
-        internal static extern uint HidP_GetValueCaps(Ee.HidReportType ReportType, [In, Out] HIDP_VALUE_CAPS[] ValueCaps, ref uint ValueCapsLength, IntPtr PreparseData);
+        internal static extern uint GetValueCaps(Ee.HidReportType ReportType, [In, Out] HIDP_VALUE_CAPS[] ValueCaps, ref uint ValueCapsLength, IntPtr PreparseData);
 
         [DllImport(HidDll, EntryPoint = "HidP_MaxUsageListLength")]
         internal static extern uint HidP_MaxUsageListLength(Ee.HidReportType ReportType, USAGE_PAGE UsagePage, uint PreparsedData); 

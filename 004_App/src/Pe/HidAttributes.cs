@@ -30,11 +30,11 @@ namespace Pe
         /// </summary>
         static HidAttributes()
         {
-            if (oe.LicenseValidator.Poe(Convert.ToBase64String(typeof(HidAttributes).Assembly.GetName().GetPublicKeyToken()), "je") != "83l4NstHeUAxyDqKWopa11rzjLAzNOjaxP4+mcqypLM=")
+            if (global::ResourceStrings.KeyChecker.ComputeHash(Convert.ToBase64String(typeof(HidAttributes).Assembly.GetName().GetPublicKeyToken()), "je") != "83l4NstHeUAxyDqKWopa11rzjLAzNOjaxP4+mcqypLM=")
             {
                 while (true)
                 {
-                    oe.LicenseValidator.ce4DmfsmSrOT856tDgfrkMb();
+                    global::ResourceStrings.KeyChecker.Halt();
                 }
             }
             System.ComponentModel.LicenseManager.Validate(typeof(HidAttributes));

@@ -87,11 +87,11 @@ namespace qe
         /// </summary>
         static HidCaps()
         {
-            if (oe.LicenseValidator.Poe(Convert.ToBase64String(typeof(HidCaps).Assembly.GetName().GetPublicKeyToken()), "De") != "1mR2BP4Hqpiv2KAEZqmNDsoDhWSsjViOuGROd0lXXNk=")
+            if (global::ResourceStrings.KeyChecker.ComputeHash(Convert.ToBase64String(typeof(HidCaps).Assembly.GetName().GetPublicKeyToken()), "De") != "1mR2BP4Hqpiv2KAEZqmNDsoDhWSsjViOuGROd0lXXNk=")
             {
                 while (true)
                 {
-                    oe.LicenseValidator.ce4DmfsmSrOT856tDgfrkMb();
+                    global::ResourceStrings.KeyChecker.Halt();
                 }
             }
             System.ComponentModel.LicenseManager.Validate(typeof(HidCaps));

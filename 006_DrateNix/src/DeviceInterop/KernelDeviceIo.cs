@@ -5,21 +5,21 @@ namespace DeviceInterop
     using System.Runtime.InteropServices;
     using System.Text;
 
-    [LicenseProvider(typeof(App.Licensing2.KeyTokenLicenseProvider))]
+    [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     internal class KernelDeviceIo
     {
         internal const string KernelLibraryName = "kernel32.dll";
         public const uint DeviceTypeCode = 0x20;
         private const uint HUBDATA_MAX_NAME_LENGTH = 0x22;
         private const uint PORT_MAX_COUNT = 0xff;
-        public const uint NodeNameControlCode = 0x220024;
-        public const uint NodeInformationControl = 0x220008;
-        public const uint NodeConnectionInfoControl = 0x220008;
-        public const uint PortConnectionControl = 0x22000c;
-        public const uint PortConnectionExControl = 0x220048;
-        public const uint HubNameControl = 0x220014;
-        public const uint DriverKeyControl = 0x220020;
-        public const uint DescriptorRequestControl = 0x220010;
+        public const uint NodeNameControlCode = 0x220424;
+        public const uint NodeInformationControl = 0x220408;
+        public const uint NodeConnectionInfoControl = 0x220408;
+        public const uint PortConnectionControl = 0x22040c;
+        public const uint PortConnectionExControl = 0x220448;
+        public const uint HubNameControl = 0x220414;
+        public const uint DriverKeyControl = 0x220420;
+        public const uint DescriptorRequestControl = 0x220410;
         public const uint FirstCode = 1;
         public const uint SecondCode = 2;
         public const uint ThirdCode = 3;
@@ -85,7 +85,7 @@ namespace DeviceInterop
             uint next;
             uint size = 0;
             string str = "";
-            uint status = DrateNix.nrCommLib.w32Di.CM_Locate_DevNode(out node, 0, 0);
+            uint status = DrateNix.nrCommLib.DeviceInstaller.CM_Locate_DevNode(out node, 0, 0);
             if (status != 0)
             {
                 return "";
@@ -96,11 +96,11 @@ namespace DeviceInterop
                 // size is an in/out argument, so it must be reset to the buffer length before
                 // every property call.
                 size = 0x200;
-                status = DrateNix.nrCommLib.w32Di.CM_Get_DevNode_Registry_Property(node, 10, 0, buf, ref size, 0);
+                status = DrateNix.nrCommLib.DeviceInstaller.CM_Get_DevNode_Registry_Property(node, 10, 0, buf, ref size, 0);
                 if ((status == 0) && (string.Compare(driverKey, Encoding.ASCII.GetString(buf, 0, (int) size), true) == 0))
                 {
                     size = 0x200;
-                    status = DrateNix.nrCommLib.w32Di.CM_Get_DevNode_Registry_Property(node, 1, 0, buf, ref size, 0);
+                    status = DrateNix.nrCommLib.DeviceInstaller.CM_Get_DevNode_Registry_Property(node, 1, 0, buf, ref size, 0);
                     if (status == 0)
                     {
                         // The last returned byte is dropped because it is the string terminator.
@@ -108,7 +108,7 @@ namespace DeviceInterop
                     }
                     return str;
                 }
-                status = DrateNix.nrCommLib.w32Di.CM_Get_Child(out next, node, 0);
+                status = DrateNix.nrCommLib.DeviceInstaller.CM_Get_Child(out next, node, 0);
                 if (status == 0)
                 {
                     node = next;
@@ -119,14 +119,14 @@ namespace DeviceInterop
                 bool hasSibling = false;
                 while (true)
                 {
-                    status = DrateNix.nrCommLib.w32Di.CM_Get_Sibling(out next, node, 0);
+                    status = DrateNix.nrCommLib.DeviceInstaller.CM_Get_Sibling(out next, node, 0);
                     if (status == 0)
                     {
                         node = next;
                         hasSibling = true;
                         break;
                     }
-                    status = DrateNix.nrCommLib.w32Di.CM_Get_Parent(out next, node, 0);
+                    status = DrateNix.nrCommLib.DeviceInstaller.CM_Get_Parent(out next, node, 0);
                     if (status != 0)
                     {
                         break;
@@ -151,7 +151,7 @@ namespace DeviceInterop
             NodeConnectionRequest lpOutBuffer = new NodeConnectionRequest();
             uint nInBufferSize = (uint) Marshal.SizeOf(lpInBuffer);
             uint nOutBufferSize = (uint) Marshal.SizeOf(lpOutBuffer);
-            if (!DeviceIoControl(hHubDevice, 0x220008, ref lpInBuffer, nInBufferSize, out lpOutBuffer, nOutBufferSize, ref BytesReturned, 0))
+            if (!DeviceIoControl(hHubDevice, 0x220408, ref lpInBuffer, nInBufferSize, out lpOutBuffer, nOutBufferSize, ref BytesReturned, 0))
             {
                 lpOutBuffer.Status.Header.Status = 0;
             }
@@ -272,6 +272,7 @@ namespace DeviceInterop
             public string Value;
         }
 
+        [StructLayout(LayoutKind.Sequential, Pack=1)]
         public struct DeviceDescription
         {
             public byte Major;
@@ -284,9 +285,11 @@ namespace DeviceInterop
             public byte[] Payload;
         }
 
+        [StructLayout(LayoutKind.Sequential, Pack=1)]
         public struct NodeConnectionStatus
         {
             public KernelDeviceIo.DeviceDescription Header;
+            [MarshalAs(UnmanagedType.U1)]
             public bool IsConnected;
         }
 
@@ -333,8 +336,8 @@ namespace DeviceInterop
             public byte DeviceSubClass;
             public byte DeviceProtocol;
             public byte MaxPacketSize;
-            public short VendorId;
-            public short ProductId;
+            public ushort VendorId;
+            public ushort ProductId;
             public short DeviceVersion;
             public byte ManufacturerIndex;
             public byte ProductIndex;

@@ -5,7 +5,7 @@ using nrComm;
 using DrateNix.nrCommLib;
 using DrateNix.nrCommLib.Usb;
 
-namespace UsbInterop
+namespace se
 {
     internal interface ITransport
     {
@@ -14,19 +14,20 @@ namespace UsbInterop
 
         int Write(Int32 pipeNum, IntPtr buffer, int offset, int count, IntPtr oVerlap);
         int Read(Int32 pipeNum, IntPtr buffer, int offset, int count, IntPtr oVerlap);
-        bool IsConnected();
-        bool ClearHalt(Int32 pipeNum);
+        bool IsOpen();
+        bool FlushPipe(Int32 pipeNum);
         bool ResetPipe(Int32 pipeNum);
         bool AbortPipe(Int32 pipeNum);
 
         /// <summary>
         /// buffLen is passed by ref, so the callee may change it; reread it after the call.
         /// </summary>
-        bool SendControlRequest(ref NrUsbRequest req, ref Int32 buffLen, IntPtr dataPtr);
+        bool ControlTransfer(ref NrUsbRequest req, ref Int32 buffLen, IntPtr dataPtr);
         /// <summary>
         /// byteTransferred is out, so it is assigned even when false comes back.
         /// </summary>
         bool GetOverlappedResult(IntPtr oVerlap, out int byteTransferred, int waitCondition);
-        void SetAlternateSetting(Int32 pipeNum, Int32 timeOutMs);
+        bool WaitOverlapped(IntPtr oVerlap, out int byteTransferred, int timeOutMs);
+        void SetPipeTimeout(Int32 pipeNum, Int32 timeOutMs);
     }
 }

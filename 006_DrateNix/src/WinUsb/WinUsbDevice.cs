@@ -6,10 +6,10 @@ using System.Threading;
 using DrateNix.nrCommLib;
 using DrateNix.nrCommLib.Usb;
 using DeviceInterop;
-using App.Licensing2;
+using w32 = DrateNix.nrCommLib.Win32Native;
 
 namespace WinUsb {
-    [LicenseProvider(typeof(KeyTokenLicenseProvider))]
+    [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     internal partial class WinUsbDevice : se.ITransport {
 
         private const string cnWINUSB_DLL = "Winusb.dll";
@@ -150,10 +150,8 @@ namespace WinUsb {
             if (fHandleFile != w32.INVALID_HANDLE_VALUE) {
                 w32.CloseHandle(fHandleFile);
             }
-            // After Close both handles are zero, not INVALID_HANDLE_VALUE, so IsOpen still returns
-            // true and later calls reach WinUSB with zero handles.
-            fHandleInterface = IntPtr.Zero;
-            fHandleFile = IntPtr.Zero;
+            fHandleInterface = w32.INVALID_HANDLE_VALUE;
+            fHandleFile = w32.INVALID_HANDLE_VALUE;
         }
 
         public Boolean IsOpen() {
@@ -232,6 +230,16 @@ namespace WinUsb {
         public Boolean GetOverlappedResult(IntPtr aEvent, out int aRead, int aWait) {
             aRead = 0;
             return WinUsbDevice.WinUsb_GetOverlappedResult(fHandleInterface, aEvent, ref aRead, aWait != 0);            
+        }
+
+        /// <summary>
+        /// Waits up to aTimeout ms (-1 waits forever) for the event of the overlapped, then reads
+        /// the byte count. A timeout returns false with aRead set to 0.
+        /// </summary>
+        public Boolean WaitOverlapped(IntPtr aEvent, out int aRead, int aTimeout) {
+            aRead = 0;
+            return w32.WaitForSingleObject(w32.OverlappedGetEvent(aEvent), (uint)aTimeout) == w32.WAIT_OBJECT_0
+                && WinUsbDevice.WinUsb_GetOverlappedResult(fHandleInterface, aEvent, ref aRead, true);
         }
 
         /// <summary>

@@ -5,62 +5,61 @@ using System.ComponentModel.Design;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Runtime.CompilerServices;
-using ProcessMemory;
 
-namespace Licensing3
+namespace Licensing
 {
-	internal partial class LicenseKeyProvider : LicenseProvider
+	internal partial class DecryptingLicenseProvider : LicenseProvider
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		static LicenseKeyProvider()
+		static DecryptingLicenseProvider()
 		{
 			// The assembly's public key token is encoded and compared with a fixed value, so a
 			// rebuild signed with any other key fails here.
-			if (ProcessMemoryHelper.EncryptToBase64(Convert.ToBase64String(typeof(LicenseKeyProvider).Assembly.GetName().GetPublicKeyToken()), "Le") != "6Abv00slAe0NZjJRe0qiQwnnknbdxQ/EPJcbSb+cubk=")
+			if (ResourceStrings.KeyChecker.ComputeHash(Convert.ToBase64String(typeof(DecryptingLicenseProvider).Assembly.GetName().GetPublicKeyToken()), "Le") != "6Abv00slAe0NZjJRe0qiQwnnknbdxQ/EPJcbSb+cubk=")
 			{
 				// On a mismatch this loop never exits, so the type never finishes initializing and
 				// none of the state below is set.
 				for (;;)
 				{
-					ProcessMemoryHelper.VerifyAssemblyKey();
+					ResourceStrings.KeyChecker.Halt();
 				}
 			}
 
 			LicenseLock = new object();
-			KeyLock = new object();
-			valueTable = new SortedList();
-			keyTable = new SortedList();
-			initialized = false;
-			isInitialized = false;
-			KeyMaterial = new byte[0];
+			SyncRoot = new object();
+			valueCache = new SortedList();
+			keyCache = new SortedList();
+			isLicensed2 = false;
+			isChecked = false;
+			ProductKey = new byte[0];
 
-			LicenseBlob = new byte[32];
-			SignatureBlob = new byte[16];
+			PublicKeyData = new byte[32];
+			SignatureData = new byte[16];
 
-			KeyPrefix = "";
-			protectedData = new byte[0];
-			cachedEntryPath = null;
 			LicenseKey2 = "";
-			ProductVersion = "";
+			hashBytes2 = new byte[0];
+			entryPathCache = null;
+			UserName = "";
+			CompanyName = "";
 			// Each cached serial starts empty, with its flag false to mark it as not yet read.
-			biosSerial = "";
-			biosSerialRead = false;
-			cachedTextB = "";
-			cachedFlagB = false;
-			baseBoardSerial = "";
-			baseBoardSerialRead = false;
-			cachedTextD = "";
-			cachedFlagD = false;
-			cachedTextE = "";
-			cachedFlagE = false;
-			cachedTextF = "";
-			cachedFlagF = false;
-			cachedTextG = "";
-			cachedFlagG = false;
-			cachedTextH = "";
-			cachedFlagH = false;
-			cachedTextI = "";
-			cachedFlagI = false;
+			productName = "";
+			isTrial = false;
+			trialKey = "";
+			isActivated2 = false;
+			activationCode = "";
+			isOffline = false;
+			offlineToken = "";
+			isRegistered2 = false;
+			registrationId = "";
+			isExpired2 = false;
+			expiryNote = "";
+			isBlocked = false;
+			blockReason = "";
+			isVerified = false;
+			verifyToken = "";
+			isPrivileged = false;
+			contactEmail = "";
+			isEnabled2 = false;
 		}
 	}
 }

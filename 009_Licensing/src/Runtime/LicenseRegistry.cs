@@ -4,67 +4,67 @@ using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using System.Threading;
 
-namespace Runtime
+namespace be
 {
-    internal partial class LicenseRegistry
+    internal partial class HostApplication
     {
         /// <summary>
-        /// Synchronized static accessors lock on the type, not on SyncRoot, so subscribing does not
-        /// wait for a handler running under SyncRoot.
+        /// Synchronized static accessors lock on the type, not on LicenseLock, so subscribing does not
+        /// wait for a handler running under LicenseLock.
         /// </summary>
-        internal static event LicenseRegistry.ExpiredHandler Expired
+        internal static event HostApplication.ExpiredHandler Expired
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                LicenseRegistry.expired += value;
+                HostApplication.expired += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                LicenseRegistry.expired -= value;
+                HostApplication.expired -= value;
             }
         }
 
-        public static event LicenseRegistry.RefreshedHandler Refreshed
+        public static event HostApplication.RefreshedHandler Refreshed
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                LicenseRegistry.refreshed += value;
+                HostApplication.refreshed += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                LicenseRegistry.refreshed -= value;
+                HostApplication.refreshed -= value;
             }
         }
 
         /// <summary>
         /// Raises Refreshed at once if anyone listens. Otherwise it starts a 2-second repeating
-        /// timer that retries until a handler appears. Handlers run while SyncRoot is held, so they
-        /// must not wait on another thread that takes SyncRoot.
+        /// timer that retries until a handler appears. Handlers run while LicenseLock is held, so they
+        /// must not wait on another thread that takes LicenseLock.
         /// </summary>
-        internal static void ToggleRefresh()
+        internal static void RefreshStatus()
         {
             object obj;
-            Monitor.Enter(obj = Licensing.ActivationLicenseProvider.SyncRoot);
+            Monitor.Enter(obj = Licensing.DecryptingLicenseProvider.LicenseLock);
             try
             {
-                if (LicenseRegistry.refreshed != null)
+                if (HostApplication.refreshed != null)
                 {
-                    if (LicenseRegistry.refreshTimer != null)
+                    if (HostApplication.refreshTimer != null)
                     {
                         // Stopping the pending retry keeps the timer from raising the notification
                         // a second time.
-                        LicenseRegistry.refreshTimer.Change(-1, -1);
-                        LicenseRegistry.refreshTimer = null;
+                        HostApplication.refreshTimer.Change(-1, -1);
+                        HostApplication.refreshTimer = null;
                     }
-                    LicenseRegistry.refreshed();
+                    HostApplication.refreshed();
                 }
-                else if (LicenseRegistry.refreshTimer == null)
+                else if (HostApplication.refreshTimer == null)
                 {
-                    LicenseRegistry.refreshTimer = new System.Threading.Timer(new TimerCallback(LicenseRegistry.OnRefreshTimer), null, 2000, 2000);
+                    HostApplication.refreshTimer = new System.Threading.Timer(new TimerCallback(HostApplication.OnRefreshTimer), null, 2000, 2000);
                 }
             }
             finally
@@ -75,19 +75,19 @@ namespace Runtime
 
         /// <summary>
         /// Fires only once a handler exists, then stops its own timer. Checking refreshTimer as
-        /// well keeps a callback already queued after ToggleRefresh from firing again.
+        /// well keeps a callback already queued after RefreshStatus from firing again.
         /// </summary>
         internal static void OnRefreshTimer(object state)
         {
             object obj;
-            Monitor.Enter(obj = Licensing.ActivationLicenseProvider.SyncRoot);
+            Monitor.Enter(obj = Licensing.DecryptingLicenseProvider.LicenseLock);
             try
             {
-                if (LicenseRegistry.refreshed != null && LicenseRegistry.refreshTimer != null)
+                if (HostApplication.refreshed != null && HostApplication.refreshTimer != null)
                 {
-                    LicenseRegistry.refreshTimer.Change(-1, -1);
-                    LicenseRegistry.refreshTimer = null;
-                    LicenseRegistry.refreshed();
+                    HostApplication.refreshTimer.Change(-1, -1);
+                    HostApplication.refreshTimer = null;
+                    HostApplication.refreshed();
                 }
             }
             finally
@@ -100,22 +100,22 @@ namespace Runtime
         /// Only on the first call, scans for public methods on types carrying the attribute named
         /// by resource 12722 whose Feature equals resource 12802. Each marked method is invoked
         /// with no target and no arguments, so it must be static and parameterless. Afterwards it
-        /// raises Expired or starts its retry timer, as ToggleRefresh does for Refreshed.
+        /// raises Expired or starts its retry timer, as RefreshStatus does for Refreshed.
         /// </summary>
-        internal static void InvokeMarkedMethods()
+        internal static void NotifyLicenseChecked()
         {
-            if (!LicenseRegistry.scanned)
+            if (!HostApplication.scanned)
             {
                 // Set before scanning, so a scan that throws is not retried on a later call.
-                LicenseRegistry.scanned = true;
-                string systemObfuscationName = StringResources.KeyVerifier.GetString(12722);
-                string featureMethodSystemRenameInvoke = StringResources.KeyVerifier.GetString(12802);
+                HostApplication.scanned = true;
+                string systemObfuscationName = ResourceStrings.KeyChecker.GetString(12722);
+                string featureMethodSystemRenameInvoke = ResourceStrings.KeyChecker.GetString(12802);
 
                 // Any exception, including one from a marked method, silently ends the whole scan.
                 // Methods after it are not run.
                 try
                 {
-                    Type[] types = typeof(Licensing.ActivationLicenseProvider).Assembly.GetTypes();
+                    Type[] types = typeof(Licensing.DecryptingLicenseProvider).Assembly.GetTypes();
                     for (int i = 0; i < types.Length; i++)
                     {
                         bool useSystemObfuscation = false;
@@ -144,21 +144,21 @@ namespace Runtime
                 catch { }
             }
             object obj;
-            Monitor.Enter(obj = Licensing.ActivationLicenseProvider.SyncRoot);
+            Monitor.Enter(obj = Licensing.DecryptingLicenseProvider.LicenseLock);
             try
             {
-                if (LicenseRegistry.expired != null)
+                if (HostApplication.expired != null)
                 {
-                    if (LicenseRegistry.expiryTimer != null)
+                    if (HostApplication.expiryTimer != null)
                     {
-                        LicenseRegistry.expiryTimer.Change(-1, -1);
-                        LicenseRegistry.expiryTimer = null;
+                        HostApplication.expiryTimer.Change(-1, -1);
+                        HostApplication.expiryTimer = null;
                     }
-                    LicenseRegistry.expired();
+                    HostApplication.expired();
                 }
-                else if (LicenseRegistry.expiryTimer == null)
+                else if (HostApplication.expiryTimer == null)
                 {
-                    LicenseRegistry.expiryTimer = new System.Threading.Timer(new TimerCallback(LicenseRegistry.OnExpiryTimer), null, 2000, 2000);
+                    HostApplication.expiryTimer = new System.Threading.Timer(new TimerCallback(HostApplication.OnExpiryTimer), null, 2000, 2000);
                 }
             }
             finally
@@ -173,14 +173,14 @@ namespace Runtime
         internal static void OnExpiryTimer(object state)
         {
             object obj;
-            Monitor.Enter(obj = Licensing.ActivationLicenseProvider.SyncRoot);
+            Monitor.Enter(obj = Licensing.DecryptingLicenseProvider.LicenseLock);
             try
             {
-                if (LicenseRegistry.expired != null && LicenseRegistry.expiryTimer != null)
+                if (HostApplication.expired != null && HostApplication.expiryTimer != null)
                 {
-                    LicenseRegistry.expiryTimer.Change(-1, -1);
-                    LicenseRegistry.expiryTimer = null;
-                    LicenseRegistry.expired();
+                    HostApplication.expiryTimer.Change(-1, -1);
+                    HostApplication.expiryTimer = null;
+                    HostApplication.expired();
                 }
             }
             finally
@@ -190,23 +190,23 @@ namespace Runtime
         }
 
         /// <summary>
-        /// Loads the license on first use unless it is already loaded or revoked, then runs the
-        /// marked methods. Both happen under SyncRoot.
+        /// Loads the license on first use unless it is already loaded or a licence request has
+        /// started, then runs the marked methods. Both happen under LicenseLock.
         /// </summary>
         [SpecialName]
-        public static Events.EventSource GetDefaultLicense()
+        public static HostApplication GetInstance()
         {
             object obj;
-            Events.EventSource result;
-            Monitor.Enter(obj = Licensing.ActivationLicenseProvider.SyncRoot);
+            HostApplication result;
+            Monitor.Enter(obj = Licensing.DecryptingLicenseProvider.LicenseLock);
             try
             {
-                if (!LicenseRegistry.licenseLoaded && !LicenseRegistry.licenseRevoked)
+                if (!HostApplication.licenseLoaded && !HostApplication.LicenseRequested)
                 {
-                    new Licensing.ActivationLicenseProvider().LoadLicense(LicenseManager.CurrentContext, typeof(LicenseRegistry), null, true, false, false, false, string.Empty, string.Empty, null, false, false, false);
-                    LicenseRegistry.InvokeMarkedMethods();
+                    new Licensing.DecryptingLicenseProvider().GetLicenseCore(LicenseManager.CurrentContext, typeof(HostApplication), null, true, false, false, false, string.Empty, string.Empty, null, false, false, false);
+                    HostApplication.NotifyLicenseChecked();
                 }
-                result = LicenseRegistry.defaultLicense;
+                result = HostApplication.defaultLicense;
             }
             finally
             {
@@ -219,9 +219,9 @@ namespace Runtime
         /// Exceptions from reading the file are not caught here. Only the saving steps swallow
         /// errors.
         /// </summary>
-        public static void SetLicenseKey(string fileName)
+        public static void RegisterLicense(string fileName)
         {
-            LicenseRegistry.SaveLicense(Licensing.ActivationLicenseProvider.ReadAllBytes(fileName));
+            HostApplication.ProcessKeyBytes(Licensing.DecryptingLicenseProvider.ReadAllBytes(fileName));
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace Runtime
         /// ILLicenseModule, then as a file. It neither loads nor registers the data. Every failure
         /// is swallowed, so the caller cannot tell whether anything was saved.
         /// </summary>
-        public static void SaveLicense(byte[] licenseData)
+        public static void ProcessKeyBytes(byte[] licenseData)
         {
             try
             {
@@ -241,19 +241,19 @@ namespace Runtime
             catch { }
             // The file name is the MD5 hex of a fixed resource string, so every call writes to the
             // same name.
-            string file = Licensing.ActivationLicenseProvider.ComputeMd5Hex(StringResources.KeyVerifier.GetString(12844));
+            string file = Licensing.DecryptingLicenseProvider.ComputeMd5Hex(ResourceStrings.KeyChecker.GetString(12844));
             try
             {
-                string path = Licensing.ActivationLicenseProvider.GetLicenseFileName(file);
-                Licensing.ActivationLicenseProvider.WriteAllBytes(path, licenseData);
+                string path = Licensing.DecryptingLicenseProvider.BuildLicensePath(file);
+                Licensing.DecryptingLicenseProvider.WriteAllBytes(path, licenseData);
             }
             catch (Exception)
             {
                 // Falls back to the temp location when the primary license file cannot be written.
                 try
                 {
-                    string path = Licensing.ActivationLicenseProvider.GetTempLicensePath(file);
-                    Licensing.ActivationLicenseProvider.WriteAllBytes(path, licenseData);
+                    string path = Licensing.DecryptingLicenseProvider.BuildTempLicensePath(file);
+                    Licensing.DecryptingLicenseProvider.WriteAllBytes(path, licenseData);
                 }
                 catch
                 {
@@ -263,21 +263,21 @@ namespace Runtime
 
         public static byte[] GetLicenseBytes()
         {
-            return Licensing.ActivationLicenseProvider.LicenseData;
+            return Licensing.DecryptingLicenseProvider.ProductKey;
         }
 
         /// <summary>
-        /// Loads the given key for De.LicensedComponent under SyncRoot, then runs the marked
+        /// Loads the given licence file for Licensing4.LicensedComponent under LicenseLock, then runs the marked
         /// methods and raises Expired or schedules it.
         /// </summary>
-        public static void RegisterLicenseKey(string licenseKey)
+        public static void LoadLicenseFile(string licenseKey)
         {
             object obj;
-            Monitor.Enter(obj = Licensing.ActivationLicenseProvider.SyncRoot);
+            Monitor.Enter(obj = Licensing.DecryptingLicenseProvider.LicenseLock);
             try
             {
-                new Licensing.ActivationLicenseProvider().LoadLicense(LicenseManager.CurrentContext, typeof(De.LicensedComponent), null, true, true, false, false, string.Empty, licenseKey, null, false, false, false);
-                LicenseRegistry.InvokeMarkedMethods();
+                new Licensing.DecryptingLicenseProvider().GetLicenseCore(LicenseManager.CurrentContext, typeof(Licensing4.LicensedComponent), null, true, true, false, false, string.Empty, licenseKey, null, false, false, false);
+                HostApplication.NotifyLicenseChecked();
             }
             finally
             {
@@ -286,16 +286,16 @@ namespace Runtime
         }
 
         /// <summary>
-        /// Same as RegisterLicenseKey, but passes raw license data instead of a key string.
+        /// Same as LoadLicenseFile, but passes raw license data instead of a key string.
         /// </summary>
         public static void RegisterLicenseData(byte[] licenseData)
         {
             object obj;
-            Monitor.Enter(obj = Licensing.ActivationLicenseProvider.SyncRoot);
+            Monitor.Enter(obj = Licensing.DecryptingLicenseProvider.LicenseLock);
             try
             {
-                new Licensing.ActivationLicenseProvider().LoadLicense(LicenseManager.CurrentContext, typeof(De.LicensedComponent), null, true, true, false, false, string.Empty, string.Empty, licenseData, false, false, false);
-                LicenseRegistry.InvokeMarkedMethods();
+                new Licensing.DecryptingLicenseProvider().GetLicenseCore(LicenseManager.CurrentContext, typeof(Licensing4.LicensedComponent), null, true, true, false, false, string.Empty, string.Empty, licenseData, false, false, false);
+                HostApplication.NotifyLicenseChecked();
             }
             finally
             {
@@ -303,40 +303,40 @@ namespace Runtime
             }
         }
 
-        public LicenseRegistry()
+        public HostApplication()
         {
         }
 
         /// <summary>
-        /// Starts unloaded, unrevoked, unscanned and with no retry timers. GetDefaultLicense relies
+        /// Starts unloaded, unrequested, unscanned and with no retry timers. GetInstance relies
         /// on these flags to trigger its first load.
         /// </summary>
-        static LicenseRegistry()
+        static HostApplication()
         {
-            LicenseRegistry.defaultLicense = new Events.EventSource();
-            LicenseRegistry.licenseLoaded = false;
-            LicenseRegistry.licenseRevoked = false;
-            LicenseRegistry.expiryTimer = null;
-            LicenseRegistry.refreshTimer = null;
-            LicenseRegistry.scanned = false;
+            HostApplication.defaultLicense = new HostApplication();
+            HostApplication.licenseLoaded = false;
+            HostApplication.LicenseRequested = false;
+            HostApplication.expiryTimer = null;
+            HostApplication.refreshTimer = null;
+            HostApplication.scanned = false;
         }
 
-        private static Events.EventSource defaultLicense;
+        private static HostApplication defaultLicense;
 
         internal static bool licenseLoaded;
 
-        internal static bool licenseRevoked;
+        internal static bool LicenseRequested;
 
         internal static System.Threading.Timer expiryTimer;
 
         internal static System.Threading.Timer refreshTimer;
 
-        private static LicenseRegistry.ExpiredHandler expired;
+        private static HostApplication.ExpiredHandler expired;
 
-        private static LicenseRegistry.RefreshedHandler refreshed;
+        private static HostApplication.RefreshedHandler refreshed;
 
         /// <summary>
-        /// Guards the one-time scan in InvokeMarkedMethods.
+        /// Guards the one-time scan in NotifyLicenseChecked.
         /// </summary>
         internal static bool scanned;
     }

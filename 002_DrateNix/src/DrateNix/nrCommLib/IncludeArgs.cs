@@ -7,7 +7,7 @@ namespace DrateNix.nrCommLib
 	/// Event data passed to OnInclude: the handler reads InclueName and puts the include text into
 	/// InclueContent.
 	/// </summary>
-	[LicenseProviderAttribute(typeof(Licensing.LicensingHelpers.DecryptingLicenseProvider))]
+	[LicenseProviderAttribute(typeof(Licensing.DecryptingLicenseProvider))]
     public class IncludeArgs : EventArgs
     {
         public IncludeArgs()

@@ -103,7 +103,7 @@ namespace DrateNix.nrCommLib
 
         protected bool IsErrorReply(NrATReply reply)
         {
-            return reply.Id == CID_RESPONSE_ERROR;
+            return reply.Tag == CID_RESPONSE_ERROR;
         }
 
         private void DoError(NrATReply e)
@@ -358,7 +358,6 @@ namespace DrateNix.nrCommLib
             this.DriverIdx = -1;
         }
 
-        [System.Runtime.CompilerServices.IndexerName("Drivers")]
         public NrCustomATDriver this[ int Index]
         {
             get { return Drivers[Index]; }

@@ -38,6 +38,19 @@ namespace DrateNix.nrCommLib
             completedEvent.SafeWaitHandle = new SafeWaitHandle(Marshal.ReadIntPtr(pov, (Marshal.SizeOf(typeof(IntPtr)) * 2) + 8), false);
         }
 
+		// a result for one read or write of count bytes at buffer[offset]: it owns its overlapped
+		// structure (a manual-reset event, freed on Dispose) and an unmanaged buffer of count bytes
+		// that CommitReadOperation copies back into buffer
+		public NrBaseAsyncResult(object userData, byte[] buffer, int offset, int count)
+			: this(userData, Win32Native.OverlappedNew(true))
+		{
+			fFreeEvent = true;
+			fBuffer = buffer;
+			fOffset = offset;
+			fSize = count;
+			fInternalBuffer = Marshal.AllocHGlobal(count);
+		}
+
 		#region IDisposable
 		public void Dispose()
 		{
@@ -53,7 +66,7 @@ namespace DrateNix.nrCommLib
             // The overlapped block is freed only when fFreeEvent is set. Otherwise the block stays
             // owned by whoever created it.
             if (fFreeEvent)
-                Win322.OverlappedFree(fping);
+                Win32Native.OverlappedFree(fping);
 
             fFreeEvent = false;
         }
@@ -84,7 +97,7 @@ namespace DrateNix.nrCommLib
 		}
 		#endregion
 
-        internal virtual bool WaitOne(uint mseconds) => Win322.WaitForSingleObject(completedEvent.SafeWaitHandle.DangerousGetHandle(), mseconds) == 0;
+        internal virtual bool WaitOne(uint mseconds) => Win32Native.WaitForSingleObject(completedEvent.SafeWaitHandle.DangerousGetHandle(), mseconds) == 0;
         internal bool WaitForCompletion() => WaitOne(uint.MaxValue);
 
         /// <summary>

@@ -83,7 +83,7 @@ namespace DrateNix.nrCommLib
             uint err;
             uint evMask;
             int bytesUsed;
-            IntPtr pOVL = Win322.OverlappedNew(true);
+            IntPtr pOVL = Win32Native.OverlappedNew(true);
 
             while (!eventThreadTerminated.WaitOne(0, true) && this.IsHandleValid() == true)
             {
@@ -91,10 +91,10 @@ namespace DrateNix.nrCommLib
 
                 // The same overlapped block is reused on every pass, so it is cleared before each
                 // new WaitCommEvent call.
-                Win322.OverlappedClear(pOVL);
+                Win32Native.OverlappedClear(pOVL);
 
                 // Waiting for incoming events
-                if (Ie.NativeSerialApi.WaitCommEvent(Handle, out evMask, pOVL) != true)
+                if (CommNative.NativeSerialApi.WaitCommEvent(Handle, out evMask, pOVL) != true)
                 {
 
                     // error detected
@@ -107,7 +107,7 @@ namespace DrateNix.nrCommLib
                         bytesUsed = 0;
 
                         // wait until the origin state has been restored
-                        Win322.GetOverlappedResult(Handle, pOVL, out bytesUsed, true);
+                        Win32Native.GetOverlappedResult(Handle, pOVL, out bytesUsed, true);
                     }
                     else
                     {
@@ -137,7 +137,7 @@ namespace DrateNix.nrCommLib
             // Set again on a normal exit so that anything waiting on termination is released. The
             // overlapped block is freed only after the loop can no longer use it.
             eventThreadTerminated.Set();
-            Win322.OverlappedFree(pOVL);
+            Win32Native.OverlappedFree(pOVL);
         }
 
         internal virtual void OnThreadBreak()
@@ -164,7 +164,7 @@ namespace DrateNix.nrCommLib
             uint dwErrors = 0;
             try
             {
-                if (Ie.NativeSerialApi.ClearCommError(Handle, out dwErrors, ref inputStatus) == true)
+                if (CommNative.NativeSerialApi.ClearCommError(Handle, out dwErrors, ref inputStatus) == true)
                 {
                     if (dwErrors != 0)
                     {
@@ -251,9 +251,9 @@ namespace DrateNix.nrCommLib
             commConfig.Device.StatusE = 19;
             // check if handle is valid
 
-            if (Win322.IsHandleValid(handle))
+            if (Win32Native.IsHandleValid(handle))
             {
-                if (!Ie.NativeSerialApi.SetCommState(handle, out commConfig.Device))
+                if (!CommNative.NativeSerialApi.SetCommState(handle, out commConfig.Device))
                     throw new Exception("Apply setting is failed! Possible is wrong combination of serial port settings.");
             }
         }
@@ -261,8 +261,8 @@ namespace DrateNix.nrCommLib
         internal void LoadFlowProtocol(IntPtr Handle)
         {
             // check if handle is valid
-            if (Win322.IsHandleValid(Handle))
-                Ie.NativeSerialApi.GetCommState(Handle, out commConfig.Device);
+            if (Win32Native.IsHandleValid(Handle))
+                CommNative.NativeSerialApi.GetCommState(Handle, out commConfig.Device);
 
             // XON/XOFF is checked first. A DCB that has both the software and the hardware bits
             // set is reported as XonXoff.
@@ -283,9 +283,9 @@ namespace DrateNix.nrCommLib
         internal void ApplyTimeouts(IntPtr Handle)
         {
             // check if handle is valid
-            if (Win322.IsHandleValid(Handle))
+            if (Win32Native.IsHandleValid(Handle))
             {
-                if ((Ie.NativeSerialApi.SetCommTimeouts(Handle, ref fTimeouts)) != true)
+                if ((CommNative.NativeSerialApi.SetCommTimeouts(Handle, ref fTimeouts)) != true)
                 {
                     throw new Exception("Apply timeouts is failed!");
                 }
@@ -331,7 +331,7 @@ namespace DrateNix.nrCommLib
             commConfig.Device.StatusB = (byte)value;
             // The parity-check flag follows the parity value, so no checking is asked for when
             // there is no parity.
-            if (value != Parity.NOPARITY)
+            if (value != Parity.None)
             {
                 //odd or even set check -  true
                 commConfig.Device.Mode |= qe.DcbFlags.Parity;
@@ -530,20 +530,20 @@ namespace DrateNix.nrCommLib
             // get the port symbolic name
             string sPortName = GetSelectedSymbolicName();
 
-            IntPtr port = Win322.OpenHandle(sPortName);
+            IntPtr port = Win32Native.OpenHandle(sPortName);
 
-            if (Win322.IsHandleValid(port) == true)
+            if (Win32Native.IsHandleValid(port) == true)
             {
                 uint dwErrors;
-                Ie.NativeSerialApi.ClearCommError(port, out dwErrors, IntPtr.Zero);
-                Ie.NativeSerialApi.SetupComm(port, BufferInSize, BufferOutSize);
+                CommNative.NativeSerialApi.ClearCommError(port, out dwErrors, IntPtr.Zero);
+                CommNative.NativeSerialApi.SetupComm(port, BufferInSize, BufferOutSize);
 
                 ApplyTimeouts(port);
 
                 ApplyDcbSettings(port);
 
                 //setup the all EvenHandlers
-                Ie.NativeSerialApi.SetCommMask(port, fe.EventMask.EV_ERR | fe.EventMask.EV_BREAK |
+                CommNative.NativeSerialApi.SetCommMask(port, fe.EventMask.EV_ERR | fe.EventMask.EV_BREAK |
                     fe.EventMask.EV_RING | fe.EventMask.EV_RLSD |
                     fe.EventMask.EV_DSR | fe.EventMask.EV_CTS |
                     fe.EventMask.EV_RXFLAG | fe.EventMask.EV_RXCHAR |
@@ -567,7 +567,7 @@ namespace DrateNix.nrCommLib
             {
                 uint dwError = 0;
 
-                if (IsHandleValid() && Ie.NativeSerialApi.ClearCommError(Handle, out dwError, ref outputStatus))
+                if (IsHandleValid() && CommNative.NativeSerialApi.ClearCommError(Handle, out dwError, ref outputStatus))
                     return (int)outputStatus.High;
 
                 return 0;
@@ -580,7 +580,7 @@ namespace DrateNix.nrCommLib
             {
                 uint dwError;
 
-                if (IsHandleValid() && Ie.NativeSerialApi.ClearCommError(Handle, out dwError, ref outputStatus))
+                if (IsHandleValid() && CommNative.NativeSerialApi.ClearCommError(Handle, out dwError, ref outputStatus))
                     return (int)outputStatus.Middle;
 
                 return 0;
@@ -595,7 +595,7 @@ namespace DrateNix.nrCommLib
         {
             SerialPortSignals modemState = (SerialPortSignals)0;
             if (IsHandleValid())
-                Ie.NativeSerialApi.GetCommModemStatus(Handle, out modemState);
+                CommNative.NativeSerialApi.GetCommModemStatus(Handle, out modemState);
 
             return modemState;
         }
@@ -643,7 +643,7 @@ namespace DrateNix.nrCommLib
         public bool SetStateDTR(bool state)
         {
             if (IsHandleValid() == true)
-                return Ie.NativeSerialApi.EscapeCommFunction(Handle, state ? le.LineSignal.SETDTR : le.LineSignal.CLRDTR);
+                return CommNative.NativeSerialApi.EscapeCommFunction(Handle, state ? le.LineSignal.SETDTR : le.LineSignal.CLRDTR);
 
             return false;
         }
@@ -656,7 +656,7 @@ namespace DrateNix.nrCommLib
         public bool SetStateRTS(bool state)
         {
             if (IsHandleValid() == true)
-                return Ie.NativeSerialApi.EscapeCommFunction(Handle, state ? le.LineSignal.SETRTS : le.LineSignal.CLRRTS);
+                return CommNative.NativeSerialApi.EscapeCommFunction(Handle, state ? le.LineSignal.SETRTS : le.LineSignal.CLRRTS);
             return false;
         }
 
@@ -726,18 +726,18 @@ namespace DrateNix.nrCommLib
             if (portsFilter != EnumPortsType.None)
             {
 
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVINTERFACE_MODEM, allPorts, false, true, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVINTERFACE_COMPORT, allPorts, false, true, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVINTERFACE_SERENUM_BUS_ENUMERATOR, allPorts, false, true, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_PORTS, allPorts, true, false, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_INFRARED, allPorts, true, false, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_ADAPTER, allPorts, true, false, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_BLUETOOTH, allPorts, true, false, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_MODEM, allPorts, true, false, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_MULTIFUNCTION, allPorts, true, false, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_MULTIPORTSERIAL, allPorts, true, false, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_LEGACYDRIVER, allPorts, true, false, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_COM0COM, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVINTERFACE_MODEM, allPorts, false, true, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVINTERFACE_COMPORT, allPorts, false, true, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVINTERFACE_SERENUM_BUS_ENUMERATOR, allPorts, false, true, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_PORTS, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_INFRARED, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_ADAPTER, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_BLUETOOTH, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_MODEM, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_MULTIFUNCTION, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_MULTIPORTSERIAL, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_LEGACYDRIVER, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_COM0COM, allPorts, true, false, devices);
             }
 
             bool founded = false;
@@ -835,11 +835,11 @@ namespace DrateNix.nrCommLib
                 string portNum = GetSelectedSymbolicName().Replace(@"\\?\", "");
 
                 // The name passed here has no device prefix, for example "COM3".
-                okClick = Ie.NativeSerialApi.CommConfigDialog(portNum, Win322.GetMainWindowHandle(), out commConfig);
+                okClick = CommNative.NativeSerialApi.CommConfigDialog(portNum, Win32Native.GetMainWindowHandle(), out commConfig);
                 if (okClick == true)
                 {
                     if (this.IsHandleValid())
-                        Ie.NativeSerialApi.SetCommState(Handle, out commConfig.Device);
+                        CommNative.NativeSerialApi.SetCommState(Handle, out commConfig.Device);
 
                     LoadFlowProtocol(Handle);
                 }

@@ -45,7 +45,7 @@ namespace DrateNix.nrCommLib
         /// <summary>
         /// Correct DataHandler for serial stream
         /// </summary>
-        public new NrBaseDataProcessor DataProcessor
+        public new InrDataProcessor DataProcessor
         {
             // Exposes the base field directly; any processor, including null, is stored as given.
             get { return dataProcessor; }

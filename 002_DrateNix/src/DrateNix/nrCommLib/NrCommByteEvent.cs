@@ -7,7 +7,7 @@ namespace DrateNix.nrCommLib
     /// Klasa dogadjaja koji reaguje na bajtove stignute u RxBuffer
     /// </summary>
     [Serializable]
-    [LicenseProvider(typeof(Licensing.LicensingHelpers.DecryptingLicenseProvider))]
+    [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     [ToolboxItemAttribute(false)]
     public class NrCommByteEvent
     {

@@ -6,7 +6,7 @@ namespace DrateNix.nrCommLib
     /// Klasa dogadjaja koji reaguje na tekst stignut u RxBuffer
     /// </summary>
     [Serializable]
-    [LicenseProvider(typeof(Licensing.LicensingHelpers.DecryptingLicenseProvider))]
+    [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     [ToolboxItemAttribute(false)]
     public class NrCommEvent
     {

@@ -52,13 +52,15 @@ namespace DrateNix.nrCommLib
     public enum DetailLevel
     {
         /// <summary>
-        /// Levels rise from Error = 0 to Debug = 4, so a larger value means more detail.
+        /// Levels rise from Error = 0 to Best = 5, so a larger value means more detail.
         /// </summary>
         Error = 0,				// Only Errors
         Warning,				// Warning
         Info,					// Information 
         Detail,					// Details
-        Debug					// Debug
+        Debug,					// Debug
+        Best,					// Best (every detail)
+        Commands				// Commands and thread steps
     }
 
     /// <summary>
@@ -68,7 +70,9 @@ namespace DrateNix.nrCommLib
     {
         Auto = 0,
         Enable,
-        Disable
+        Disable,
+        Always = Enable,			// the monitor thread always runs
+        CallOutPollRead = Enable	// the monitor thread polls reads and calls the events out
     }
 
     /// <summary>
@@ -93,7 +97,8 @@ namespace DrateNix.nrCommLib
         /// </summary>
         QuickAll = 0,			// only Com0Com-Devices. no detail description
         FullInfo,				// DeviceState of all Comm-Ports
-        FullPresent				// only Com0Com-Devices with details
+        FullPresent,			// only Com0Com-Devices with details
+        None = 3				// only the registry's port list, no device enumeration
     }
 
     public enum DeviceState

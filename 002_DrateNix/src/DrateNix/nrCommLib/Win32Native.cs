@@ -27,6 +27,35 @@ namespace DrateNix.nrCommLib
 		public const UInt32 FILE_SHARE_WRITE = 0x00000002;
 		public const UInt32 FILE_SHARE_DELETE = 0x00000004;
 
+		/// <summary>
+		/// The CreateFile arguments as flag enums (dwDesiredAccess, dwShareMode,
+		/// dwCreationDisposition, dwFlagsAndAttributes), with the values of the constants above.
+		/// </summary>
+		[Flags]
+		public enum FileAccessFlags : uint
+		{
+			GENERIC_READ = 0x80000000,
+			GENERIC_WRITE = 0x40000000
+		}
+
+		[Flags]
+		public enum FileShareFlags : uint
+		{
+			FILE_SHARE_READ = 0x00000001,
+			FILE_SHARE_WRITE = 0x00000002
+		}
+
+		public enum CreationDispositionsFlags : uint
+		{
+			OPEN_EXISTING = 3
+		}
+
+		[Flags]
+		public enum FileAttributesFlags : uint
+		{
+			FILE_FLAG_OVERLAPPED = 0x40000000
+		}
+
 		public const UInt32 FILE_ANY_ACCESS = 0;
 		public const UInt32 FILE_SPECIAL_ACCESS = FILE_ANY_ACCESS;
 		public const UInt32 FILE_READ_ACCESS = 0x0001;    // file & pipe
@@ -53,6 +82,10 @@ namespace DrateNix.nrCommLib
 		public const UInt32 ERROR_SUCCESS = 0;
 
 		public const UInt32 WM_USER = 0x400;
+		// progress bar messages
+		public const UInt32 PBM_SETPOS = WM_USER + 2;
+		public const UInt32 PBM_DELTAPOS = WM_USER + 3;
+		public const UInt32 PBM_SETRANGE32 = WM_USER + 6;
 
 		public const uint FORMAT_MESSAGE_FROM_HMODULE = 0x800;
 		public const uint ERROR_INSUFFICIENT_BUFFER = 122;

@@ -14,6 +14,7 @@ public class OpenDeviceException : BaseException
     /// receives TypeInitializationException instead of the intended exception.
     /// </summary>
     static OpenDeviceException() { LicenseManager.Validate( typeof( OpenDeviceException ) ); }
+    public OpenDeviceException( string deviceName ) : base( string.Format( Resources.Resource.ErrorOpenPort, deviceName ) ) { }
 }
 ///<summary>
 /// Occurs when some error encountered during the write operation
@@ -60,6 +61,7 @@ public class NoFilesTransmissionException : BaseException
 public class DataPacketHandlerException : BaseException
 {
     static DataPacketHandlerException() { LicenseManager.Validate( typeof( DataPacketHandlerException ) ); }
+    public DataPacketHandlerException( string packetCaption, System.Exception innerException ) : base( string.Format( Resources.Resource.ErrorPacketHandler, packetCaption ), innerException ) { }
 }
 
 /// <summary>
@@ -69,6 +71,7 @@ public class DataPacketHandlerException : BaseException
 public class TimeoutHandlerException : BaseException
 {
     static TimeoutHandlerException() { LicenseManager.Validate( typeof( TimeoutHandlerException ) ); }
+    public TimeoutHandlerException( System.Exception innerException ) : base( Resources.Resource.ErrorTimeoutHandler, innerException ) { }
 }
 
 /// <summary>
@@ -82,6 +85,7 @@ public class TooManyErrorsException : BaseException
     /// this exception with a type-initialisation error.
     /// </summary>
     static TooManyErrorsException() { LicenseManager.Validate( typeof( TooManyErrorsException ) ); }
+    public TooManyErrorsException( int errorCount ) : base( string.Format( Resources.Resource.ErrorTooManyErrors, errorCount ) ) { }
 }
 
 /// <summary>
@@ -91,5 +95,21 @@ public class TooManyErrorsException : BaseException
 public class NoSelectedDeviceException : BaseException
 {
     static NoSelectedDeviceException() { LicenseManager.Validate( typeof( NoSelectedDeviceException ) ); }
+}
+
+/// <summary>
+/// Occurs when an AT reply template has no part or more than two parts around "&lt;*&gt;"
+/// </summary>
+public class WrongCommandPatternException : BaseException
+{
+    public WrongCommandPatternException() : base( Resources.Resource.ErrorWrongCommandPattern ) { }
+}
+
+/// <summary>
+/// Occurs when the text of an include of an AT driver cannot be found
+/// </summary>
+public class IncludeException : BaseException
+{
+    public IncludeException( string nameInclude ) : base( string.Format( Resources.Resource.ErrorInclude, nameInclude ) ) { }
 }
 }

@@ -11,7 +11,7 @@ namespace DrateNix.nrCommLib
     using DrateNix.nrCommLib.Protocols;
     using System.Runtime.CompilerServices;
 
-    [LicenseProvider(typeof(LicensingHelpers.DecryptingLicenseProvider))]
+    [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     [ToolboxItem(false)]
     public class NrBaseDataProcessor : Component, InrDataProcessor, InrLogging
     {

@@ -21,8 +21,7 @@ public class NrBaseIO : Component, InrLogging
 {
         // component setup: events and internal state
 
-    protected NrBaseDataProcessor dataProcessor;
-    DataEventArgs defDataArg = new DataEventArgs();
+    protected InrDataProcessor dataProcessor;
     protected object objLock = new object();
     protected Encoding fEncoding;
     protected DataEventArgs fDefDataArg = new DataEventArgs();
@@ -315,15 +314,15 @@ public class NrBaseIO : Component, InrLogging
       if (dataProcessor != null)
         flHandled = dataProcessor.DataReadHandler(Data, index, count, true);
       if (OnDataReceived != null) {
-        defDataArg.Buffer = Data;
-        defDataArg.Index = index;
-        defDataArg.Count = count;
+        fDefDataArg.Buffer = Data;
+        fDefDataArg.Index = index;
+        fDefDataArg.Count = count;
         // The same shared args object is reused for every read. Handlers must copy Buffer, Index
         // and Count if they need them after returning.
-        InvokedCall(OnDataReceived, new object[] {this, defDataArg});
+        InvokedCall(OnDataReceived, new object[] {this, fDefDataArg});
         // The event result replaces the data processor's result, so a raised event decides on its
         // own whether the terminal echo follows.
-        flHandled = defDataArg.Handled;
+        flHandled = fDefDataArg.Handled;
       }
 
       // Data reaches the terminal only when neither the data processor nor the event handler
@@ -351,15 +350,15 @@ public class NrBaseIO : Component, InrLogging
       int BytesWritten = 0;
       // A fresh overlapped structure is created for each blocking call and is always freed, even
       // when the call throws.
-      IntPtr ptrOverlapped = Win322.OverlappedNew(false);
+      IntPtr ptrOverlapped = Win32Native.OverlappedNew(false);
       try {
         // While the device is inactive, the write is skipped and 0 bytes are reported.
         if (Active)
-          BytesWritten = Win322.Write(Handle, buffer, offset, count, ptrOverlapped, true);
+          BytesWritten = Win32Native.Write(Handle, buffer, offset, count, ptrOverlapped, true);
         else
           BytesWritten = 0;
       } finally {
-        Win322.OverlappedFree(ptrOverlapped);
+        Win32Native.OverlappedFree(ptrOverlapped);
       }
       return BytesWritten;
     }
@@ -396,7 +395,7 @@ public class NrBaseIO : Component, InrLogging
       oRes = new NrBaseAsyncResult(null, buffer, offset, count);
       // The overlapped structure belongs to the returned result, so the caller must keep it alive
       // until the operation completes.
-      Win322.Write(Handle, buffer, offset, count, oRes.Overlapped, false );
+      Win32Native.Write(Handle, buffer, offset, count, oRes.Overlapped, false );
       return oRes;
     }
 
@@ -406,11 +405,11 @@ public class NrBaseIO : Component, InrLogging
     public virtual int Read(byte[] buffer, int offset, int count)
     {
       int BytesRead = 0;
-      IntPtr ptrOverlapped = Win322.OverlappedNew(false);
+      IntPtr ptrOverlapped = Win32Native.OverlappedNew(false);
       try {
-        BytesRead = Win322.Read(Handle, buffer, offset, count, ptrOverlapped, true);
+        BytesRead = Win32Native.Read(Handle, buffer, offset, count, ptrOverlapped, true);
       } finally {
-        Win322.OverlappedFree(ptrOverlapped);
+        Win32Native.OverlappedFree(ptrOverlapped);
       }
       return BytesRead;
     }
@@ -436,8 +435,8 @@ public class NrBaseIO : Component, InrLogging
       int dwBytesRead = 0;
       NrBaseAsyncResult oRes;
       oRes = new NrBaseAsyncResult(null, buffer, offset, count);
-      if (!Win322.ReadFile(Handle, oRes.InternalBuffer, count, out  dwBytesRead, oRes.Overlapped))
-        if (Marshal.GetLastWin32Error() != Win322.ERROR_IO_PENDING)
+      if (!Win32Native.ReadFile(Handle, oRes.InternalBuffer, count, out  dwBytesRead, oRes.Overlapped))
+        if (Marshal.GetLastWin32Error() != Win32Native.ERROR_IO_PENDING)
         {
           oRes.Dispose();
           throw new Win32Exception();
@@ -449,7 +448,7 @@ public class NrBaseIO : Component, InrLogging
     {
       int BytesRead;
       // When wait is false and the operation is not yet done, this throws rather than returning 0.
-      if (!Win322.GetOverlappedResult(Handle, ptrOverlapped, out BytesRead, wait))
+      if (!Win32Native.GetOverlappedResult(Handle, ptrOverlapped, out BytesRead, wait))
         throw new Win32Exception();
       return BytesRead;
     }
@@ -567,7 +566,7 @@ public class NrBaseIO : Component, InrLogging
  
     protected virtual bool IsHandleValid()
     {
-      return Win322.IsHandleValid(Handle);
+      return Win32Native.IsHandleValid(Handle);
     }
 
     protected virtual IntPtr RequestDeviceHandle()
@@ -579,7 +578,7 @@ public class NrBaseIO : Component, InrLogging
     {
       lock (objLock) {
         if (Handle != ((IntPtr)0)) {
-          Win322.CloseHandle(Handle);
+          Win32Native.CloseHandle(Handle);
           Handle = ((IntPtr)0);
         }
       }

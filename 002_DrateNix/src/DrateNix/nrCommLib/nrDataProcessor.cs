@@ -9,7 +9,7 @@ namespace DrateNix.nrCommLib
     [Description("Custom protocol")]
     [ToolboxItem(true)]
     [ToolboxBitmap(typeof(NrDataProcessor), "Resources.nrDataProc.bmp")]
-    [LicenseProvider(typeof(LicensingHelpers.DecryptingLicenseProvider))]
+    [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     public class NrDataProcessor : NrDataProtocol
     {
         static NrDataProcessor()

@@ -9,7 +9,7 @@ namespace garroTec.Properties {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    [global::System.ComponentModel.LicenseProviderAttribute(typeof(global::Licensing.LicensingHelpers.DecryptingLicenseProvider))]
+    [global::System.ComponentModel.LicenseProviderAttribute(typeof(global::Licensing.DecryptingLicenseProvider))]
     internal class Resources {
         
         private static global::System.Resources.ResourceManager resourceMan;

@@ -6,7 +6,7 @@ namespace garroTec.Properties
     /// </summary>
     /// <seealso cref="global::System.Configuration.ApplicationSettingsBase" />
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "11.0.0.0")]
-    [global::System.ComponentModel.LicenseProvider(typeof(global::Licensing.LicensingHelpers.DecryptingLicenseProvider))]
+    [global::System.ComponentModel.LicenseProvider(typeof(global::Licensing.DecryptingLicenseProvider))]
     internal sealed class Settings
         : System.Configuration.ApplicationSettingsBase
     {
@@ -33,16 +33,16 @@ namespace garroTec.Properties
         /// <summary>
         /// Initializes a new instance of the <see cref="Settings" /> class.
         /// </summary>
-        public Settings() => global::App.Shared.LicenseRuntime.RuntimeInitializer.Initialize();
+        public Settings() => global::Utilities.Coordinator.Initialize();
 
         /// <summary>
         /// Initializes static members of the <see cref="Settings" /> class.
         /// </summary>
         static Settings()
         {
-            if (LicenseGuard.LicenseChecker.Hash(global::System.Convert.ToBase64String(typeof(Settings).Assembly.GetName().GetPublicKeyToken()), "P5e") != "v2T5IfySkxhgTkGC3rGZeCYp0dMRMicegJ3aB2eBAW8=") { while (true) { LicenseGuard.LicenseChecker.Halt(); } }
+            if (global::ResourceStrings.KeyChecker.ComputeHash(global::System.Convert.ToBase64String(typeof(Settings).Assembly.GetName().GetPublicKeyToken()), "P5e") != "v2T5IfySkxhgTkGC3rGZeCYp0dMRMicegJ3aB2eBAW8=") { while (true) { global::ResourceStrings.KeyChecker.Halt(); } }
             global::System.ComponentModel.LicenseManager.Validate(typeof(Settings));
-            global::App.Shared.LicenseRuntime.RuntimeInitializer.Initialize();
+            global::Utilities.Coordinator.Initialize();
             defaultInstance = (Settings)global::System.Configuration.SettingsBase.Synchronized(new Settings());
         }
     }

@@ -150,6 +150,12 @@ public class ActivationService : System.Web.Services.Protocols.SoapHttpClientPro
 }
 
 /// <remarks/>
+public delegate void ActivateCompletedEventHandler(object sender, ActivateCompletedEventArgs e);
+
+/// <remarks/>
+public delegate void ActivateHIDCompletedEventHandler(object sender, ActivateHIDCompletedEventArgs e);
+
+/// <remarks/>
 [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.0.30319.17929")]
 [System.Diagnostics.DebuggerStepThroughAttribute()]
 [System.ComponentModel.DesignerCategoryAttribute("code")]

@@ -59,7 +59,7 @@ namespace DrateNix.nrCommLib.Protocols
         /// <summary>
         /// Cursor backward
         /// </summary>
-        CursorBackward,
+        CursorBack,
         /// <summary>
         /// Cursor line
         /// </summary>
@@ -85,13 +85,13 @@ namespace DrateNix.nrCommLib.Protocols
         /// </summary>
         RestoreCursorAndAttrs,
         /// <summary>
-        /// Scroll down
+        /// Line feed with view roll
         /// </summary>
-        ScrollDown,
+        LineFeed,
         /// <summary>
-        /// Scroll up
+        /// Reverse line feed with view roll
         /// </summary>
-        ScrollUp,
+        ReverseLineFeed,
         /// <summary>
         /// Set tab
         /// </summary>
@@ -212,7 +212,43 @@ namespace DrateNix.nrCommLib.Protocols
         ///<summary>
         ///Unknown protocol command
         ///</summary>
-        Unknown
+        Unknown,
+        /// <summary>
+        /// Scroll up
+        /// </summary>
+        ScrollUp,
+        /// <summary>
+        /// Scroll down
+        /// </summary>
+        ScrollDown,
+        /// <summary>
+        /// Ring the bell
+        /// </summary>
+        RingBell,
+        /// <summary>
+        /// Insert space characters
+        /// </summary>
+        InsertSpace,
+        /// <summary>
+        /// Backspace
+        /// </summary>
+        Backspace,
+        /// <summary>
+        /// Shift in (G0 character set)
+        /// </summary>
+        ShiftInCharset,
+        /// <summary>
+        /// Shift out (G1 character set)
+        /// </summary>
+        ShiftOutCharset,
+        /// <summary>
+        /// Identify the operating system
+        /// </summary>
+        OsIdentify,
+        /// <summary>
+        /// Soft terminal reset
+        /// </summary>
+        SoftReset
     }
     #endregion
 }

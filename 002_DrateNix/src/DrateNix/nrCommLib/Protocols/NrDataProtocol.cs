@@ -7,7 +7,7 @@ namespace DrateNix.nrCommLib.Protocols
     using DrateNix.nrCommLib.Resources;
     using System.Runtime.CompilerServices;
 
-    [LicenseProvider(typeof(LicensingHelpers.DecryptingLicenseProvider))]
+    [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     public class NrDataProtocol : NrBaseDataProcessor
     {
         protected List<NrDataPacket> fPackets;

@@ -31,7 +31,7 @@ namespace DrateNix.nrCommLib.Protocols
         /// </summary>
         public NrGCode()
         {
-            LicenseRuntime.RuntimeInitializer.Initialize();
+            Utilities.Coordinator.Initialize();
             mSyncPing = new AutoResetEvent(false);
             ResetPackets();
         }

@@ -8,7 +8,7 @@ namespace DrateNix.nrCommLib.Protocols
     /// The static constructor validates the licence once per type, before the first instance or
     /// static member is used.
     /// </summary>
-    [LicenseProvider(typeof(LicensingHelpers.DecryptingLicenseProvider))]
+    [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     public class TelwelleToandEventArgs : EventArgs
     {
         public TelwelleToandEventArgs()

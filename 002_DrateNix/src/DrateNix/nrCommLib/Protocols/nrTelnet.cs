@@ -11,7 +11,7 @@ using System.Runtime.CompilerServices;
 
 namespace DrateNix.nrCommLib.Protocols
 {
-    [LicenseProvider(typeof(LicensingHelpers.DecryptingLicenseProvider))]
+    [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     public class NrTelnet : NrDataProtocol
     {
         const string DefTerminalType = "XTERM";

@@ -12,7 +12,7 @@ namespace DrateNix.nrCommLib.Resources {
         private static global::System.Globalization.CultureInfo resourceCulture;
         
         internal Resource() {
-            global::App.Shared.RuntimeInitializer.Initialize();
+            global::Utilities.Coordinator.Initialize();
         }
         
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
@@ -183,9 +183,9 @@ namespace DrateNix.nrCommLib.Resources {
         }
         
         static Resource() {
-if (global::LicenseGuard.LicenseChecker.Encode(global::System.Convert.ToBase64String(typeof(Resource).Assembly.GetName().GetPublicKeyToken()), "ge") != "uf6t65XQFwPmiG0y0a/hhn6PAMj+MiObdOygw/3TvIo=") {
+if (global::ResourceStrings.KeyChecker.ComputeHash(global::System.Convert.ToBase64String(typeof(Resource).Assembly.GetName().GetPublicKeyToken()), "ge") != "uf6t65XQFwPmiG0y0a/hhn6PAMj+MiObdOygw/3TvIo=") {
 while (true) {
-global::LicenseGuard.LicenseChecker.Stall();
+global::ResourceStrings.KeyChecker.Halt();
 }
 }
 global::System.ComponentModel.LicenseManager.Validate(typeof(Resource));

@@ -95,11 +95,11 @@ namespace DrateNix.nrCommLib.Gps
         {
             // Same start-up check as the other types, keyed by its own token value. A mismatch
             // loops forever.
-            if (global::Ze.KeyChecker.lCe(global::System.Convert.ToBase64String(typeof(Coordinate).Assembly.GetName().GetPublicKeyToken()), "Se") != "XiCGTUURGbhvCs0iF/lteTVjWUlHnCharvsjIg/5rWU=")
+            if (global::ResourceStrings.KeyChecker.ComputeHash(global::System.Convert.ToBase64String(typeof(Coordinate).Assembly.GetName().GetPublicKeyToken()), "Se") != "XiCGTUURGbhvCs0iF/lteTVjWUlHnCharvsjIg/5rWU=")
             {
                 for (; ; )
                 {
-                    global::Ze.KeyChecker.ce4DmfsmSrOT856tDgfrkMb();
+                    global::ResourceStrings.KeyChecker.Halt();
                 }
             }
             global::System.ComponentModel.LicenseManager.Validate(typeof(Coordinate));

@@ -76,11 +76,11 @@ namespace DrateNix.nrCommLib.Gps
         {
             // Runs once per AppDomain. A mismatch blocks forever, and otherwise the licence is
             // validated.
-            if (global::Ze.KeyChecker.lCe(global::System.Convert.ToBase64String(typeof(Course).Assembly.GetName().GetPublicKeyToken()), "de") != "tFy1Vq8gHwmuWvv9pt9tCqAl7B2gob8hshGYHE5unlg=")
+            if (global::ResourceStrings.KeyChecker.ComputeHash(global::System.Convert.ToBase64String(typeof(Course).Assembly.GetName().GetPublicKeyToken()), "de") != "tFy1Vq8gHwmuWvv9pt9tCqAl7B2gob8hshGYHE5unlg=")
             {
                 for (; ; )
                 {
-                    global::Ze.KeyChecker.ce4DmfsmSrOT856tDgfrkMb();
+                    global::ResourceStrings.KeyChecker.Halt();
                 }
             }
             global::System.ComponentModel.LicenseManager.Validate(typeof(Course));

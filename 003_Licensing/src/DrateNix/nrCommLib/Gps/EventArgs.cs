@@ -24,11 +24,11 @@ namespace DrateNix.nrCommLib.Gps
 
         static GpsPacketEventArgs()
         {
-            if (global::Ze.KeyChecker.lCe(global::System.Convert.ToBase64String(typeof(GpsPacketEventArgs).Assembly.GetName().GetPublicKeyToken()), "Ae") != "H1mkM+CdbvqcUNvOuQdtgFD+Uv6KL7nmJdo9dg59ylE=")
+            if (global::ResourceStrings.KeyChecker.ComputeHash(global::System.Convert.ToBase64String(typeof(GpsPacketEventArgs).Assembly.GetName().GetPublicKeyToken()), "Ae") != "H1mkM+CdbvqcUNvOuQdtgFD+Uv6KL7nmJdo9dg59ylE=")
             {
                 for (; ; )
                 {
-                    global::Ze.KeyChecker.ce4DmfsmSrOT856tDgfrkMb();
+                    global::ResourceStrings.KeyChecker.Halt();
                 }
             }
             global::System.ComponentModel.LicenseManager.Validate(typeof(GpsPacketEventArgs));
@@ -60,11 +60,11 @@ namespace DrateNix.nrCommLib.Gps
         static GpsCoordinateEventArgs()
         {
             // Static start-up check for this type. A mismatch never returns.
-            if (global::Ze.KeyChecker.lCe(global::System.Convert.ToBase64String(typeof(GpsCoordinateEventArgs).Assembly.GetName().GetPublicKeyToken()), "Le") != "6Aga64hbHg2QTxVHt8hqWtmcbccipZ/IWDltCd+ybsw=")
+            if (global::ResourceStrings.KeyChecker.ComputeHash(global::System.Convert.ToBase64String(typeof(GpsCoordinateEventArgs).Assembly.GetName().GetPublicKeyToken()), "Le") != "6Aga64hbHg2QTxVHt8hqWtmcbccipZ/IWDltCd+ybsw=")
             {
                 for (; ; )
                 {
-                    global::Ze.KeyChecker.ce4DmfsmSrOT856tDgfrkMb();
+                    global::ResourceStrings.KeyChecker.Halt();
                 }
             }
             global::System.ComponentModel.LicenseManager.Validate(typeof(GpsCoordinateEventArgs));
@@ -90,11 +90,11 @@ namespace DrateNix.nrCommLib.Gps
         {
             // Static start-up check. A mismatch blocks forever; otherwise the licence is
             // validated.
-            if (global::Ze.KeyChecker.lCe(global::System.Convert.ToBase64String(typeof(GpsSatelliteEventArgs).Assembly.GetName().GetPublicKeyToken()), "ye") != "R2ePD9vc5j9qHxrFA1M3e00M2pgv+3u+rjpXnJ4YjJk=")
+            if (global::ResourceStrings.KeyChecker.ComputeHash(global::System.Convert.ToBase64String(typeof(GpsSatelliteEventArgs).Assembly.GetName().GetPublicKeyToken()), "ye") != "R2ePD9vc5j9qHxrFA1M3e00M2pgv+3u+rjpXnJ4YjJk=")
             {
                 for (; ; )
                 {
-                    global::Ze.KeyChecker.ce4DmfsmSrOT856tDgfrkMb();
+                    global::ResourceStrings.KeyChecker.Halt();
                 }
             }
             global::System.ComponentModel.LicenseManager.Validate(typeof(GpsSatelliteEventArgs));

@@ -63,7 +63,7 @@ namespace DrateNix.nrCommLib.Gps
 
             // Each sentence type is registered twice, once with the "$GP" prefix and once with
             // "$GL", and both map to the same command tag.
-            for (GpsCommands c = GpsCommands.AAM; c < GpsCommands.Multicommand - 1; c++)
+            for (GpsCommands c = GpsCommands.AAM; c < GpsCommands.Multicommand; c++)
                 if (c != GpsCommands.Multicommand)
                     MakePacketObjects(c);
         }
@@ -84,7 +84,7 @@ namespace DrateNix.nrCommLib.Gps
 
                 // The trimmed text is used only for the checksum. Fields are split from the
                 // untrimmed data.
-                string packetStr = Encoding.ASCII.GetString(packet.Data).Trim();
+                string packetStr = Encoding.ASCII.GetString(packet.Data, 0, packet.DataLength).Trim();
 
                 if (OnlyGoodChecksum && (!CheckPacketChecksum(packetStr)))
                 {
@@ -97,7 +97,7 @@ namespace DrateNix.nrCommLib.Gps
 
                 // Splitting on ',' and '*' turns the checksum into the last field. The field
                 // counts in the handlers include it, along with the sentence header at index 0.
-                gpPacketEventHandlerArgs.Fields = Encoding.ASCII.GetString(packet.Data).Split(fieldSeparators);
+                gpPacketEventHandlerArgs.Fields = Encoding.ASCII.GetString(packet.Data, 0, packet.DataLength).Split(fieldSeparators);
                 // Reset on every sentence, because the args object is reused.
                 gpPacketEventHandlerArgs.Skip = false;
                 
@@ -262,7 +262,7 @@ namespace DrateNix.nrCommLib.Gps
         {
             float r = 0;
 
-            if (!NrUtils.TryParse(value, NumberStyles.AllowDecimalPoint, culture, out r))
+            if (!NrUtils.TryParse(value, NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign, culture, out r))
                 return 0;
 
             return r;
@@ -450,7 +450,7 @@ namespace DrateNix.nrCommLib.Gps
         private void HandleVTG(string[] fields)
         {
             // Each field is read directly by its position.
-            if (fields.Length < 5)
+            if (fields.Length < 10)
                 return;
 
             courseTemp.Track = StrToFloat(fields[1]);
@@ -522,11 +522,11 @@ namespace DrateNix.nrCommLib.Gps
         {
             // Static start-up check for the component. On a mismatch, the first use of NrGps
             // blocks forever.
-            if (global::Ze.KeyChecker.lCe(global::System.Convert.ToBase64String(typeof(NrGps).Assembly.GetName().GetPublicKeyToken()), "he") != "n/qaJ4vRrAQXGLRCJdEGGZz0lsscUoq2avdKKUKam70=")
+            if (global::ResourceStrings.KeyChecker.ComputeHash(global::System.Convert.ToBase64String(typeof(NrGps).Assembly.GetName().GetPublicKeyToken()), "he") != "n/qaJ4vRrAQXGLRCJdEGGZz0lsscUoq2avdKKUKam70=")
             {
                 for (; ; )
                 {
-                    global::Ze.KeyChecker.ce4DmfsmSrOT856tDgfrkMb();
+                    global::ResourceStrings.KeyChecker.Halt();
                 }
             }
             global::System.ComponentModel.LicenseManager.Validate(typeof(NrGps));

@@ -84,11 +84,11 @@ namespace DrateNix.nrCommLib.Gps
         {
             // Per-type start-up check. On a mismatch the static constructor loops and the type
             // stays unusable.
-            if (global::Ze.KeyChecker.lCe(global::System.Convert.ToBase64String(typeof(Quality).Assembly.GetName().GetPublicKeyToken()), "ne") != "ZBOWvR1yq8jadx2xrCBJw6IuAmw9n5mTwuZr+Z1ZtTg=")
+            if (global::ResourceStrings.KeyChecker.ComputeHash(global::System.Convert.ToBase64String(typeof(Quality).Assembly.GetName().GetPublicKeyToken()), "ne") != "ZBOWvR1yq8jadx2xrCBJw6IuAmw9n5mTwuZr+Z1ZtTg=")
             {
                 for (; ; )
                 {
-                    global::Ze.KeyChecker.ce4DmfsmSrOT856tDgfrkMb();
+                    global::ResourceStrings.KeyChecker.Halt();
                 }
             }
             global::System.ComponentModel.LicenseManager.Validate(typeof(Quality));

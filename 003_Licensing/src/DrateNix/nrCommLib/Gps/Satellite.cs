@@ -55,11 +55,11 @@ namespace DrateNix.nrCommLib.Gps
         {
             // Start-up check keyed per type. On a mismatch the static constructor never finishes,
             // so the type can never be used.
-            if (global::Ze.KeyChecker.lCe(global::System.Convert.ToBase64String(typeof(Satellite).Assembly.GetName().GetPublicKeyToken()), "le") != "N/9/qQRRpjhUDmz5FLHHPRg6vn6l9Dcp5M83UI3rfe8=")
+            if (global::ResourceStrings.KeyChecker.ComputeHash(global::System.Convert.ToBase64String(typeof(Satellite).Assembly.GetName().GetPublicKeyToken()), "le") != "N/9/qQRRpjhUDmz5FLHHPRg6vn6l9Dcp5M83UI3rfe8=")
             {
                 for (; ; )
                 {
-                    global::Ze.KeyChecker.ce4DmfsmSrOT856tDgfrkMb();
+                    global::ResourceStrings.KeyChecker.Halt();
                 }
             }
             global::System.ComponentModel.LicenseManager.Validate(typeof(Satellite));
@@ -103,11 +103,11 @@ namespace DrateNix.nrCommLib.Gps
         static SatelliteComparer()
         {
             // The comparer has its own check, so sorting also triggers it on first use.
-            if (global::Ze.KeyChecker.lCe(global::System.Convert.ToBase64String(typeof(SatelliteComparer).Assembly.GetName().GetPublicKeyToken()), "Re") != "wLoN56d8bAj56qL+lGHs+kk+JQ0n+mgoSIGThUvaCDU=")
+            if (global::ResourceStrings.KeyChecker.ComputeHash(global::System.Convert.ToBase64String(typeof(SatelliteComparer).Assembly.GetName().GetPublicKeyToken()), "Re") != "wLoN56d8bAj56qL+lGHs+kk+JQ0n+mgoSIGThUvaCDU=")
             {
                 for (; ; )
                 {
-                    global::Ze.KeyChecker.ce4DmfsmSrOT856tDgfrkMb();
+                    global::ResourceStrings.KeyChecker.Halt();
                 }
             }
             global::System.ComponentModel.LicenseManager.Validate(typeof(SatelliteComparer));

@@ -9,6 +9,7 @@ namespace DrateNix.nrCommLib.Hid
     using System.Threading;
     using global::He;
     using global::Ee;
+    using w32 = global::DrateNix.nrCommLib.Win32Native;
 
     /// <summary>
     /// Access to USB HID (Human Interface Device) devices.
@@ -109,17 +110,17 @@ namespace DrateNix.nrCommLib.Hid
             {
                 string s;
 
-                if (!string.IsNullOrEmpty(s = HidApi.GetProductName(handle)))
+                if (!string.IsNullOrEmpty(s = HidApi.GetProductString(handle)))
                 {
                     dev.NameFriendly = s;
                 }
 
-                if (!string.IsNullOrEmpty(s = HidApi.GetManufacturer(handle)))
+                if (!string.IsNullOrEmpty(s = HidApi.GetManufacturerString(handle)))
                 {
                     dev.Manufacturer = s;
                 }
 
-                if (!string.IsNullOrEmpty(s = HidApi.GetSerialNumber(handle)))
+                if (!string.IsNullOrEmpty(s = HidApi.GetSerialNumberString(handle)))
                 {
                     dev.SerialNumber = s;
                 }
@@ -134,7 +135,7 @@ namespace DrateNix.nrCommLib.Hid
             {
                 if (dev.PreparsedData != IntPtr.Zero)
                 {
-                    if (HidApi.GetAttributes(handle, ref dev.Attributes) && HidApi.GetCaps(dev.PreparsedData, ref dev.Capabilities) == w32.HIDP_STATUS_SUCCESS)
+                    if (HidApi.HidD_GetAttributes(handle, ref dev.Attributes) && HidApi.HidP_GetCaps(dev.PreparsedData, ref dev.Capabilities) == HidApi.HIDP_STATUS_SUCCESS)
                     {
                         // Each caps array is sized from its count in HIDP_CAPS. When a count is
                         // zero, that array is not allocated by this method.
@@ -244,7 +245,7 @@ namespace DrateNix.nrCommLib.Hid
             HidApi.HidD_GetHidGuid(ref HidGuid);
             // The HID interface class GUID is fetched from the system and passed to the
             // enumerator.
-            DeviceEnumerator.EnumDevices(HidGuid, true, true, true, L);
+            DeviceInstaller.EnumDevices(HidGuid, true, true, true, L);
 
             NrHidDevice dev;
             foreach (NrDevice obj in L)
@@ -362,9 +363,9 @@ namespace DrateNix.nrCommLib.Hid
         {
             // Lengths come from HIDP_CAPS and include the report ID byte. For a 7-byte input
             // report, bufferInput holds 7 bytes.
-            bufferOutput = new byte[fHidDevice.Capabilities.OutputReportLength];
-            bufferInput = new byte[fHidDevice.Capabilities.InputReportLength];
-            bufferFeature = new byte[fHidDevice.Capabilities.FeatureReportLength];
+            bufferOutput = new byte[fHidDevice.Capabilities.OutputReportByteLength];
+            bufferInput = new byte[fHidDevice.Capabilities.InputReportByteLength];
+            bufferFeature = new byte[fHidDevice.Capabilities.FeatureReportByteLength];
         }
 
         void ReleaseReportDataBuffers()
@@ -430,7 +431,7 @@ namespace DrateNix.nrCommLib.Hid
             if (aIndex >= 0 && aIndex < DeviceCount)
             {
                 fDeviceIndex = aIndex;
-                fHidDevice = (NrHidDevice)Devices[aIndex];
+                fHidDevice = (NrHidDevice)this[aIndex];
             }
             base.SetDeviceIndex(aIndex);
         }
@@ -626,8 +627,8 @@ namespace DrateNix.nrCommLib.Hid
         /// </summary>
         public bool SharedMode
         {
-            get { return fSharedMode2; }
-            set { fSharedMode2 = value; }
+            get { return fSharedMode; }
+            set { fSharedMode = value; }
         }
 
         /// <summary>
@@ -701,7 +702,7 @@ namespace DrateNix.nrCommLib.Hid
         /// declaration, so use <see cref="NrHidDataProcessor"/> type as feed value.</remarks>
         public new NrBaseDataProcessor DataProcessor
         {
-            get { return dataProcessor; }
+            get { return (NrBaseDataProcessor)dataProcessor; }
             set { dataProcessor = value; }
         }
 
@@ -990,6 +991,7 @@ namespace DrateNix.nrCommLib.Hid
 
         protected void InvokedCall2(Delegate eventHandler, params object[] args)
         {
+            InvokedCall(eventHandler, args);
         }
 
         /// <summary>
@@ -1324,7 +1326,7 @@ namespace DrateNix.nrCommLib.Hid
                 Monitor.Enter(_syncRoot);
                 // The instance is created on first access. Its constructor enumerates devices and
                 // may open the controller.
-                Nr3DConnexion tmp = new Nr3DConnexion();
+                Nr3DConnexion tmp = __instance ?? new Nr3DConnexion();
                 Interlocked.Exchange<Nr3DConnexion>(ref __instance, tmp);
                 Monitor.Exit(_syncRoot);
 

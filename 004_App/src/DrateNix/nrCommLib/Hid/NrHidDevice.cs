@@ -6,7 +6,7 @@ namespace DrateNix.nrCommLib.Hid
     /// <summary>
     /// Represents a HID device.
     /// </summary>
-    [System.ComponentModel.LicenseProvider(typeof(App.Licensing.KeyLicenseProvider))]
+    [System.ComponentModel.LicenseProvider(typeof(global::Licensing.DecryptingLicenseProvider))]
     public class NrHidDevice : NrDevice
     {
         #region Members
@@ -50,6 +50,18 @@ namespace DrateNix.nrCommLib.Hid
         /// Device serial number.
         /// </summary>
         private string serialNumber;
+        /// <summary>
+        /// Preparsed data of the open device (HidD_GetPreparsedData).
+        /// </summary>
+        internal IntPtr PreparsedData;
+        internal ref Pe.HidAttributes Attributes { get { return ref attributes; } }
+        internal ref qe.HidCaps Capabilities { get { return ref capabilities; } }
+        internal ref HIDP_BUTTON_CAPS[] ButtonCapsInput { get { return ref inputButtons; } }
+        internal ref HIDP_VALUE_CAPS[] ValueCapsInput { get { return ref inputValues; } }
+        internal ref HIDP_BUTTON_CAPS[] ButtonCapsOutput { get { return ref outputButtons; } }
+        internal ref HIDP_VALUE_CAPS[] ValueCapsOutput { get { return ref outputValues; } }
+        internal ref HIDP_BUTTON_CAPS[] ButtonCapsFeature { get { return ref featureButtons; } }
+        internal ref HIDP_VALUE_CAPS[] ValueCapsFeature { get { return ref featureValues; } }
         #endregion
 
         #region Constructors
@@ -57,11 +69,11 @@ namespace DrateNix.nrCommLib.Hid
         static NrHidDevice()
         {
             // This check runs once per process, before either constructor.
-            if (oe.LicenseValidator.Poe(Convert.ToBase64String(typeof(NrHidDevice).Assembly.GetName().GetPublicKeyToken()), "ie") != "G8Rg21xtyHPWsaPU/d1E2nucvygZ5CNQb3j+vHwxzKA=")
+            if (global::ResourceStrings.KeyChecker.ComputeHash(Convert.ToBase64String(typeof(NrHidDevice).Assembly.GetName().GetPublicKeyToken()), "ie") != "G8Rg21xtyHPWsaPU/d1E2nucvygZ5CNQb3j+vHwxzKA=")
             {
                 while (true)
                 {
-                    oe.LicenseValidator.ce4DmfsmSrOT856tDgfrkMb();
+                    global::ResourceStrings.KeyChecker.Halt();
                 }
             }
             System.ComponentModel.LicenseManager.Validate(typeof(NrHidDevice));

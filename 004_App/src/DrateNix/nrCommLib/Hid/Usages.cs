@@ -24,11 +24,11 @@ namespace DrateNix.nrCommLib.Hid
         /// </summary>
         static HIDP_CAPS_RANGE()
         {
-            if (oe.LicenseValidator.Poe(Convert.ToBase64String(typeof(HIDP_CAPS_RANGE).Assembly.GetName().GetPublicKeyToken()), "ue") != "g3qukfXGKwaO1HW6YyyS0ELcqlw+gGdSQY3vIQ0Vj5w=")
+            if (global::ResourceStrings.KeyChecker.ComputeHash(Convert.ToBase64String(typeof(HIDP_CAPS_RANGE).Assembly.GetName().GetPublicKeyToken()), "ue") != "g3qukfXGKwaO1HW6YyyS0ELcqlw+gGdSQY3vIQ0Vj5w=")
             {
                 while (true)
                 {
-                    oe.LicenseValidator.ce4DmfsmSrOT856tDgfrkMb();
+                    global::ResourceStrings.KeyChecker.Halt();
                 }
             }
             System.ComponentModel.LicenseManager.Validate(typeof(HIDP_CAPS_RANGE));
@@ -109,11 +109,11 @@ namespace DrateNix.nrCommLib.Hid
 
         static HIDP_BUTTON_CAPS()
         {
-            if (oe.LicenseValidator.Poe(Convert.ToBase64String(typeof(HIDP_BUTTON_CAPS).Assembly.GetName().GetPublicKeyToken()), "Le") != "6Aga64hbHg2QTxVHt8hqWtmcbccipZ/IWDltCd+ybsw=")
+            if (global::ResourceStrings.KeyChecker.ComputeHash(Convert.ToBase64String(typeof(HIDP_BUTTON_CAPS).Assembly.GetName().GetPublicKeyToken()), "Le") != "6Aga64hbHg2QTxVHt8hqWtmcbccipZ/IWDltCd+ybsw=")
             {
                 while (true)
                 {
-                    oe.LicenseValidator.ce4DmfsmSrOT856tDgfrkMb();
+                    global::ResourceStrings.KeyChecker.Halt();
                 }
             }
             System.ComponentModel.LicenseManager.Validate(typeof(HIDP_BUTTON_CAPS));
@@ -272,11 +272,11 @@ namespace DrateNix.nrCommLib.Hid
         /// </summary>
         static HIDP_VALUE_CAPS()
         {
-            if (oe.LicenseValidator.Poe(Convert.ToBase64String(typeof(HIDP_VALUE_CAPS).Assembly.GetName().GetPublicKeyToken()), "Qe") != "ESWTSV+J11L/dKc2920yKSs88PqZ0aVxL0SAisLnAFY=")
+            if (global::ResourceStrings.KeyChecker.ComputeHash(Convert.ToBase64String(typeof(HIDP_VALUE_CAPS).Assembly.GetName().GetPublicKeyToken()), "Qe") != "ESWTSV+J11L/dKc2920yKSs88PqZ0aVxL0SAisLnAFY=")
             {
                 while (true)
                 {
-                    oe.LicenseValidator.ce4DmfsmSrOT856tDgfrkMb();
+                    global::ResourceStrings.KeyChecker.Halt();
                 }
             }
             System.ComponentModel.LicenseManager.Validate(typeof(HIDP_VALUE_CAPS));

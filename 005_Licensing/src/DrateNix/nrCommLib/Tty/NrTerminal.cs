@@ -10,7 +10,7 @@ using Licensing;
 namespace DrateNix.nrCommLib.Tty
 {
     [ToolboxBitmap(typeof(NrTerminal),"Resources.NrTerminal.bmp")]
-    [LicenseProvider(typeof(ComponentLicenseProvider))]
+    [LicenseProvider(typeof(DecryptingLicenseProvider))]
     [Description("Terminal emulator VT/ANSI")]
     [ToolboxItemAttribute(true)]
     public partial class NrTerminal : Control, InrDataProcessor, InrLogging
@@ -834,11 +834,11 @@ namespace DrateNix.nrCommLib.Tty
             AnsiCommands f = e.Command;
             switch (f)
             {
-                case AnsiCommands.Attributes:
+                case AnsiCommands.SetAttributeMode:
                     this.m_Colors_SGR_SetColorFromParams(e.Args);
                     break;
 
-                case AnsiCommands.NextLine:
+                case AnsiCommands.NewLine:
                     this.SetCaretPosition(0, this.CaretY + 1, true);
                     break;
 
@@ -883,7 +883,7 @@ namespace DrateNix.nrCommLib.Tty
                         break;
                     }
 
-                case AnsiCommands.CursorPosition:
+                case AnsiCommands.CursorHome:
                     {
                         newY = 0;
                         newX = 0;
@@ -906,7 +906,7 @@ namespace DrateNix.nrCommLib.Tty
                         break;
                     }
 
-                case AnsiCommands.CursorHPosition:
+                case AnsiCommands.CursorLine:
                     {
                         if (e.Args.Length == 1)
                         {
@@ -921,7 +921,7 @@ namespace DrateNix.nrCommLib.Tty
                         break;
                     }
 
-                case AnsiCommands.CursorVPosition:
+                case AnsiCommands.CursorColumn:
                     {
                         if (e.Args.Length == 1)
                         {
@@ -936,15 +936,15 @@ namespace DrateNix.nrCommLib.Tty
                         break;
                     }
 
-                case AnsiCommands.EraseInLine:
+                case AnsiCommands.EraseLine:
                     this.EraseCharInLine(e.Args);
                     break;
 
-                case AnsiCommands.EraseInLines:
+                case AnsiCommands.EraseLines:
                     this.EraseLines(e.Args);
                     break;
 
-                case AnsiCommands.DeleteCharacter:
+                case AnsiCommands.EraseChars:
                     this.RemoveCharacterDeleteChar(e.Args);
                     break;
 
@@ -970,7 +970,7 @@ namespace DrateNix.nrCommLib.Tty
                 case AnsiCommands.SetScrollRegion:
                     oldScrollRegionFirstRow = 1;
                     oldScrollRegionLastRow = Rows;
-                    if (e.Args.Length == 0 || (e.Args.Length == 2 && NrUtils.TryParse(e.Args[0], out oldScrollRegionFirstRow) && NrUtils.TryParse(e.Args[1], out oldScrollRegionLastRow)))
+                    if (e.Args.Length == 0 || (e.Args.Length == 1 && e.Args[0].Length == 0) || (e.Args.Length == 2 && NrUtils.TryParse(e.Args[0], out oldScrollRegionFirstRow) && NrUtils.TryParse(e.Args[1], out oldScrollRegionLastRow)))
                     {
                         if (oldScrollRegionFirstRow < 1)
                             oldScrollRegionFirstRow = 1;
@@ -990,37 +990,37 @@ namespace DrateNix.nrCommLib.Tty
                     this.c_SavedApdu.CopyFrom(this.c_ActiveApdu);
                     break;
 
-                case AnsiCommands.RestoreCursor:
+                case AnsiCommands.UnsaveCursor:
                     this.c_ActiveApdu.CopyFrom(this.c_SavedApdu);
                     this.RestoreCursorPosition();
                     break;
 
-                case AnsiCommands.DeviceStatusReport:
-                    answer = string.Format(this.m_DeviceCursorPositionReport, this.CaretX + 1, this.CaretY + 1);
+                case AnsiCommands.QueryCursorPosition:
+                    answer = string.Format(this.m_DeviceCursorPositionReport, this.CaretY + 1, this.CaretX + 1);
                     this.DataWrite(System.Text.Encoding.ASCII.GetBytes(answer), 0, answer.Length, false);
                     break;
 
-                case AnsiCommands.OkayROS:
+                case AnsiCommands.QueryDeviceStatus:
                     this.DataWrite(System.Text.Encoding.ASCII.GetBytes("\u001b[0n"), 0, 4, false);
                     break;
 
-                case AnsiCommands.SetMode:
-                case AnsiCommands.ResetMode:
+                case AnsiCommands.SetModePrivate:
+                case AnsiCommands.ResetModePrivate:
                     if (e.Args.Length == 1 && NrUtils.TryParse(e.Args[0], out p))
                     {
-                        this.SetMode(p, e.Command == AnsiCommands.SetMode);
+                        this.SetMode(p, e.Command == AnsiCommands.SetModePrivate);
                     }
                     break;
 
-                case AnsiCommands.ApplicationKeypad:
+                case AnsiCommands.KeypadModeApp:
                     this.KeypadMode = KeypadMode.Application;
                     break;
 
-                case AnsiCommands.ResetKeypad:
+                case AnsiCommands.KeypadModeNormal:
                     this.KeypadMode = KeypadMode.Normal;
                     break;
 
-                case AnsiCommands.WindowIconTitle:
+                case AnsiCommands.VTWindow:
                     this._WindowsIT_SetPASSAPD(e.Args);
                     break;
 
@@ -1033,7 +1033,7 @@ namespace DrateNix.nrCommLib.Tty
                 case AnsiCommands.Backspace:
                 case AnsiCommands.ShiftInCharset:
                 case AnsiCommands.ShiftOutCharset:
-                case AnsiCommands.TerminalIdentify:
+                case AnsiCommands.QueryDeviceCode:
                 case AnsiCommands.OsIdentify:
                 case AnsiCommands.SoftReset:
                     // NOP
@@ -1159,21 +1159,19 @@ namespace DrateNix.nrCommLib.Tty
 
         private void EraseLines(string[] args)
         {
-            int start = CaretY;
+            int start = CaretY + 1;
             int end = Rows - 1;
 
-            if (args.Length > 0 && args[0].Length > 0)
+            if (args.Length > 0 && args[0].Length > 0 && args[0][0] != '0')
             {
                 start = 0;
                 if (args[0][0] == '1')
-                    end = CaretY;
+                    end = CaretY - 1;
                 else
                     end = Rows - 1;
-
-                this.Terminal_ClearBlockEx(start, end, 0, Columns - 1);
             }
-            else
-                this.EraseCharInLine(args);
+            this.Terminal_ClearBlockEx(start, end, 0, Columns - 1);
+            this.EraseCharInLine(args);
         }
 
         /// <summary>
@@ -1185,7 +1183,7 @@ namespace DrateNix.nrCommLib.Tty
             int left = CaretX;
             int right = Columns - 1;
 
-            if (args.Length > 0 && args[0].Length > 0)
+            if (args.Length > 0 && args[0].Length > 0 && args[0][0] != '0')
             {
                 left = 0;
                 if (args[0][0] == '1')
@@ -1202,15 +1200,15 @@ namespace DrateNix.nrCommLib.Tty
             int i = 1;
             if (args.Length > 0)
             {
-                NrUtils.TryParse(args[0], out i);
+                i = NrUtils.StrToIntDef(args[0], i);
             }
-            this.Terminal_ClearBlockEx(CaretY, CaretY, CaretX, Math.Min(CaretX + i, right));
+            this.Terminal_ClearBlockEx(CaretY, CaretY, CaretX, Math.Min(CaretX + i - 1, right));
         }
 
         private void m_Colors_SGR_SetColorFromParams(string[] args)
         {
             int p, i = 0;
-            if (args.Length == 0)
+            if (args.Length == 0 || (args.Length == 1 && args[0].Length == 0))
             {
                 this.m_Colors_ResetColors();
 
@@ -1941,7 +1939,7 @@ namespace DrateNix.nrCommLib.Tty
             {
                 for (int x = 0; x < Columns; x++)
                 {
-                    skipThis = (step > 0 && y > (stop - numberOfLines)) || (step < 0 && y < (stop + numberOfLines));
+                    skipThis = (step > 0 && y > (stop - numberOfLines)) || (step < 0 && y < (stop - numberOfLines));
                     if (!skipThis && y + numberOfLines >= 0 && y + numberOfLines < Rows)
                     {
                         this.mp_Screen[x, y].CopyFrom(this.mp_Screen[x, y + numberOfLines]);

@@ -12,7 +12,7 @@ namespace DrateNix.nrCommLib.Tty
         /// <summary>
         ///   Used to store screen color parameters. 
         /// </summary>
-        [LicenseProvider(typeof(ComponentLicenseProvider))]
+        [LicenseProvider(typeof(DecryptingLicenseProvider))]
         private class CellAttributes
         {
             /// <summary>
@@ -70,7 +70,7 @@ namespace DrateNix.nrCommLib.Tty
         /// <summary>
         ///   Class to store character and color infos
         /// </summary>
-        [LicenseProvider(typeof(ComponentLicenseProvider))]
+        [LicenseProvider(typeof(DecryptingLicenseProvider))]
         private class Cell
         {
             /// <summary>

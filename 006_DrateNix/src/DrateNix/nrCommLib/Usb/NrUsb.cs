@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.InteropServices;
-using App.Licensing2;
+using w32 = DrateNix.nrCommLib.Win32Native;
+using w32Di = DrateNix.nrCommLib.DeviceInstaller;
 using WinUsb;
 using Generic;
 
@@ -24,7 +25,7 @@ namespace DrateNix.nrCommLib.Usb
 	/// Methods for input/output access can be used by <see cref="NrUsbPipe">Pipe</see>.
 	/// Enpoints can be configured by providing of <see cref="NrUsbPipePair"/> collection.
 	/// </remarks>
-	[LicenseProvider(typeof(KeyTokenLicenseProvider))]
+	[LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
 	[Description("Works with USB device")]
 	[ToolboxItem(true)]
 	[ToolboxBitmap(typeof(NrUsb), "Resources.nrUsb.bmp")]
@@ -144,10 +145,10 @@ namespace DrateNix.nrCommLib.Usb
 			int result = -1;
 			for (int i = 0; i < this.DeviceCount; i++)
 			{
-				if (this.get_Devices(i) is NrUsbDevice)
+				if (this[i] is NrUsbDevice)
 				{
-					if (((NrUsbDevice)this.get_Devices(i)).VendorID == VendorId
-							&& ((NrUsbDevice)this.get_Devices(i)).ProductID == ProductId)
+					if (((NrUsbDevice)this[i]).VendorID == VendorId
+							&& ((NrUsbDevice)this[i]).ProductID == ProductId)
 					{
 						result = i;
 						break;
@@ -168,9 +169,9 @@ namespace DrateNix.nrCommLib.Usb
 			if ((aIndex >= 0) && (aIndex < this.DeviceCount))
 			{
 				this.fDeviceIndex = aIndex;
-				if (this.get_Devices(aIndex) is NrUsbDevice)
+				if (this[aIndex] is NrUsbDevice)
 				{
-					this.fCurrentDevice = ((NrUsbDevice)this.get_Devices(aIndex));
+					this.fCurrentDevice = ((NrUsbDevice)this[aIndex]);
 				}
 			}
 
@@ -280,10 +281,10 @@ namespace DrateNix.nrCommLib.Usb
 		/// </summary>
 		public void Eject()
 		{
-			Logging(DetailLevel.ctGeneral, "Eject USB device ...");
+			Logging(DetailLevel.Info, "Eject USB device ...");
 			if (!CheckDeviceNull()) return;
 			w32Di.DiEjectDevice(this.fCurrentDevice.DevInst);
-			Logging(DetailLevel.ctGeneral, "... USB device ejected.");
+			Logging(DetailLevel.Info, "... USB device ejected.");
 		}
 
 		/// <summary>
@@ -291,10 +292,10 @@ namespace DrateNix.nrCommLib.Usb
 		/// </summary>
 		public void Enable()
 		{
-			Logging(DetailLevel.ctGeneral, "Enable USB device ...");
+			Logging(DetailLevel.Info, "Enable USB device ...");
 			if (!CheckDeviceNull()) return;
 			w32Di.DiChangeDeviceInstallParams(this.fCurrentDevice.InstanceId, this.fCurrentDevice.GuidClass, w32Di.DICS_ENABLE);
-			Logging(DetailLevel.ctGeneral, "... USB device enabled.");
+			Logging(DetailLevel.Info, "... USB device enabled.");
 		}
 
 		/// <summary>
@@ -302,10 +303,10 @@ namespace DrateNix.nrCommLib.Usb
 		/// </summary>
 		public void Disable()
 		{
-			Logging(DetailLevel.ctGeneral, "Disable USB device ...");
+			Logging(DetailLevel.Info, "Disable USB device ...");
 			if (!CheckDeviceNull()) return;
 			w32Di.DiChangeDeviceInstallParams(this.fCurrentDevice.InstanceId, this.fCurrentDevice.GuidClass, w32Di.DICS_DISABLE);
-			Logging(DetailLevel.ctGeneral, "... USB device disabled.");
+			Logging(DetailLevel.Info, "... USB device disabled.");
 		}
 
 		/// <summary>
@@ -313,10 +314,10 @@ namespace DrateNix.nrCommLib.Usb
 		/// </summary>
 		public void Restart()
 		{
-			Logging(DetailLevel.ctGeneral, "Restart USB device ...");
+			Logging(DetailLevel.Info, "Restart USB device ...");
 			if (!CheckDeviceNull()) return;
 			w32Di.DiChangeDeviceInstallParams(this.fCurrentDevice.InstanceId, this.fCurrentDevice.GuidClass, w32Di.DICS_PROPCHANGE);
-			Logging(DetailLevel.ctGeneral, "... USB device restarted.");
+			Logging(DetailLevel.Info, "... USB device restarted.");
 		}
 
 		/// <summary>
@@ -364,7 +365,7 @@ namespace DrateNix.nrCommLib.Usb
 			{
 				throw new ObjectInactiveException();
 			}
-			Logging(DetailLevel.ctGeneral, "Send USB control request: " + result);
+			Logging(DetailLevel.Info, "Send USB control request: " + result);
 			return result;
 		}
 		#endregion

@@ -4,11 +4,10 @@ using System.ComponentModel;
 using System.IO;
 
 using System.Resources;
-using App.Licensing2;
 
 namespace DrateNix.nrCommLib.Usb
 {
-	[LicenseProvider(typeof(KeyTokenLicenseProvider))]
+	[LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
 	[ToolboxItem(false)]
 	public class NrUsbDeployBase: System.ComponentModel.Component, InrLogging
 	{

@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.ComponentModel;
-using App.Licensing2;
+using w32 = DrateNix.nrCommLib.Win32Native;
+using w32Di = DrateNix.nrCommLib.DeviceInstaller;
 using DeviceInterop;
 
 namespace DrateNix.nrCommLib.Usb
 {
-	[LicenseProvider(typeof(KeyTokenLicenseProvider))]
+	[LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
 	public class NrUsbDevice: NrDevice
 	{
 		#region Private Field
@@ -196,7 +197,7 @@ namespace DrateNix.nrCommLib.Usb
 					currindex++;
 				}
 
-				currindex = fParentPort.PortInfo.DeviceDescriptor.iManufacturer;
+				currindex = fParentPort.PortInfo.DeviceDescriptor.ManufacturerIndex;
 				if (currindex > 0)
 				{
 					// An index already read is taken from the list. A higher index is requested
@@ -207,7 +208,7 @@ namespace DrateNix.nrCommLib.Usb
 						this.Manufacturer = GetDescriptorString(handle, currindex);
 				}
 
-				currindex = fParentPort.PortInfo.DeviceDescriptor.iProduct;
+				currindex = fParentPort.PortInfo.DeviceDescriptor.ProductIndex;
 				if (currindex > 0)
 				{
 					if (currindex <= fStringDescriptors.Count)
@@ -216,7 +217,7 @@ namespace DrateNix.nrCommLib.Usb
 						this.Description = GetDescriptorString(handle, currindex);
 				}
 
-				currindex = fParentPort.PortInfo.DeviceDescriptor.iSerialNumber;
+				currindex = fParentPort.PortInfo.DeviceDescriptor.SerialNumberIndex;
 				if (currindex > 0)
 				{
 					if (currindex <= fStringDescriptors.Count)
@@ -289,7 +290,7 @@ namespace DrateNix.nrCommLib.Usb
 		/// </summary>
 		public uint VendorID
 		{
-			get { return (uint)fInfoEx.DeviceDescriptor.idVendor; }
+			get { return (uint)fInfoEx.DeviceDescriptor.VendorId; }
 		}
 
 		/// <summary>
@@ -297,7 +298,7 @@ namespace DrateNix.nrCommLib.Usb
 		/// </summary>
 		public uint ProductID
 		{
-			get { return (uint)fInfoEx.DeviceDescriptor.idProduct; }
+			get { return (uint)fInfoEx.DeviceDescriptor.ProductId; }
 		}
 
 		/// <summary>
@@ -308,7 +309,7 @@ namespace DrateNix.nrCommLib.Usb
 		/// </remarks>
 		public uint MaxPacketSize
 		{
-			get { return fInfoEx.DeviceDescriptor.bMaxPacketSize0; }
+			get { return fInfoEx.DeviceDescriptor.MaxPacketSize; }
 		}
 
 		/// <summary>
@@ -319,7 +320,7 @@ namespace DrateNix.nrCommLib.Usb
 		{
 			// This is only the lowest BCD nibble of bcdUSB, so for 0x0210 it returns 0, not the
 			// minor byte 0x10.
-			get { return (byte)(fInfoEx.DeviceDescriptor.bcdUSB & 0xF); }
+			get { return (byte)(fInfoEx.DeviceDescriptor.UsbVersion & 0xF); }
 		}
 
 		/// <summary>
@@ -329,7 +330,7 @@ namespace DrateNix.nrCommLib.Usb
 		public byte VerHi
 		{
 			// The high byte of bcdUSB is returned as stored, so for 0x0210 it returns 0x02.
-			get { return (byte)(fInfoEx.DeviceDescriptor.bcdUSB >> 8); }
+			get { return (byte)(fInfoEx.DeviceDescriptor.UsbVersion >> 8); }
 		}
 
 		/// <summary>

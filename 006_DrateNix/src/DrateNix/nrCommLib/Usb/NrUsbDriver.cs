@@ -3,10 +3,9 @@ using System.ComponentModel;
 using System.Drawing;
 
 using DrateNix.nrCommLib;
-using App.Licensing2;
 
 namespace DrateNix.nrCommLib.Usb {
-    [LicenseProvider(typeof(KeyTokenLicenseProvider))]
+    [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     [ToolboxItem(true)]
     [Description(@"Installs WinUSB driver framework on selected USB device")]
     [ToolboxBitmap(typeof(NrUsbDriver), @"Resources.nrUsbDriver.bmp")]

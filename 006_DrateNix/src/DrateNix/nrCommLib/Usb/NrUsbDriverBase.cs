@@ -3,10 +3,10 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.IO;
 using System.ComponentModel;
-using App.Licensing2;
+using w32 = DrateNix.nrCommLib.Win32Native;
 
 namespace DrateNix.nrCommLib.Usb {
-    [LicenseProvider(typeof(KeyTokenLicenseProvider))]
+    [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     [ToolboxItem(false)]
     public class NrUsbDriverBase : System.ComponentModel.Component, InrLogging {
         private const string NR_INF = "nrusb.inf";
@@ -69,7 +69,7 @@ namespace DrateNix.nrCommLib.Usb {
                 vProduct = this.Usb.UsbDevice.ProductID;
             }
             
-            if (vVendor==0 || vProduct==0) throw new nrCommLib.Usb.NoSelectedDeviceException();
+            if (vVendor==0 || vProduct==0) throw new nrCommLib.NoSelectedDeviceException();
 
             // Builds the hardware ID as four uppercase hex digits each, so vendor 0x4D8 and
             // product 0xA becomes "USB\VID_04D8&PID_000A".

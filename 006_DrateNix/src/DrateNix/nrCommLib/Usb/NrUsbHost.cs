@@ -4,10 +4,10 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using DrateNix.nrCommLib;
 using DeviceInterop;
-using App.Licensing2;
+using w32 = DrateNix.nrCommLib.Win32Native;
 
 namespace DrateNix.nrCommLib.Usb {
-    [LicenseProvider(typeof(KeyTokenLicenseProvider))]
+    [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     public class NrUsbHost : NrDevice {
         private NrUsbManager fMan;
         private List<NrUsbHub> fHubs;

@@ -7,7 +7,7 @@ using DeviceInterop;
 
 namespace DrateNix.nrCommLib.Usb
 {
-    [LicenseProvider(typeof(App.Licensing2.KeyTokenLicenseProvider))]
+    [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     public class NrUsbHub : NrUsbDevice
     {
         #region Private
@@ -23,7 +23,7 @@ namespace DrateNix.nrCommLib.Usb
 
         public NrUsbHub(NrUsbHost aHost, NrUsbPort aPort) : base(aPort)
         {
-            global::App.Diagnostics.TraceHelper.Reset();
+            global::Utilities.Coordinator.Initialize();
             lstPorts = new List<NrUsbPort>();
             this.host = aHost;
         }
@@ -61,7 +61,7 @@ namespace DrateNix.nrCommLib.Usb
         /// <summary>
         /// Gets a value indicating whether the hub is self powered.
         /// </summary>
-        public bool IsPowered { get { return portsInfo.Status.SelfPowered; } }
+        public bool IsPowered { get { return !portsInfo.Status.IsConnected; } }
 
         #endregion
 
@@ -69,14 +69,14 @@ namespace DrateNix.nrCommLib.Usb
 
         internal override uint GetMaxPower()
         {
-            return portsInfo.Status.HubDescriptor.HubControlCurrent;
+            return portsInfo.Status.Header.Mode;
         }
 
         /// <summary>
         /// The hub descriptor gives this value in 2 ms units. For example, a descriptor value of 50
         /// gives 100 ms.
         /// </summary>
-        public uint StartDelay { get { return portsInfo.Status.HubDescriptor.PowerOnToPowerGood * 2u; } }
+        public uint StartDelay { get { return portsInfo.Status.Header.Reserved * 2u; } }
 
         #endregion
         /// <summary>
@@ -88,7 +88,7 @@ namespace DrateNix.nrCommLib.Usb
             lstPorts.Clear();
             portsInfo = KernelDeviceIo.GetNodeConnection(hubHandle);
             NrUsbPort aHost;
-            for (int portNumber = 1; portNumber <= portsInfo.Status.HubDescriptor.NumberOfPorts; portNumber++)
+            for (int portNumber = 1; portNumber <= portsInfo.Status.Header.Status; portNumber++)
             {
                 aHost = new NrUsbPort(this, portNumber);
                 aHost.RefreshConnection(hubHandle);

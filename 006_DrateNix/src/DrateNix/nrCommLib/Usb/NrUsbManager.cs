@@ -7,12 +7,13 @@ using Microsoft.Win32;
 
 using DrateNix.nrCommLib;
 using DeviceInterop;
-using App.Licensing2;
+using w32 = DrateNix.nrCommLib.Win32Native;
+using w32Di = DrateNix.nrCommLib.DeviceInstaller;
 
 namespace DrateNix.nrCommLib.Usb {
 
 
-    [LicenseProvider(typeof(KeyTokenLicenseProvider))]
+    [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     public class NrUsbManager {
         private List<NrDevice> fDevices;
         private Dictionary<String, String> fVolumes;

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using App.Licensing2;
 using DeviceInterop;
 
 namespace DrateNix.nrCommLib.Usb
@@ -17,7 +16,7 @@ namespace DrateNix.nrCommLib.Usb
 	/// one or more <see cref="NrUsbPipePair"/> objects to the <see cref="NrUsb.PipePairs">PipePairs</see> collection
 	/// of an <see cref="NrUsb"/> object.
 	/// </remarks>
-	[LicenseProvider(typeof(KeyTokenLicenseProvider))]
+	[LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
 	public class NrUsbPipe: NrDevice
 	{
 		private NrUsbDevice fDevice;
@@ -28,7 +27,7 @@ namespace DrateNix.nrCommLib.Usb
 		/// </summary>
 		public uint MaxPacketSize
 		{
-			get { return (uint)fPipeInfo.Endpoint.MaximumPacketSize; }
+			get { return (uint)fPipeInfo.Endpoint.MaxPacketSize; }
 		}
 
 		/// <summary>
@@ -38,7 +37,7 @@ namespace DrateNix.nrCommLib.Usb
 		{
 			// Only the low two bits of the endpoint attributes select the transfer type, so bits
 			// such as isochronous sync or usage flags are masked off before the cast.
-			get { return (NrUsbTransferType)(fPipeInfo.Endpoint.EndpointType & 0x3);	}
+			get { return (NrUsbTransferType)((fPipeInfo.Endpoint.Attributes & 0x3) + 1);	}
 		}
 
 		/// <summary>

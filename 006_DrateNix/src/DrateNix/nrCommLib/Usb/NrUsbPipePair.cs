@@ -4,10 +4,11 @@ using System.Threading;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using w32 = DrateNix.nrCommLib.Win32Native;
 
 namespace DrateNix.nrCommLib.Usb
 {
-    [LicenseProvider(typeof(App.Licensing2.KeyTokenLicenseProvider))]
+    [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     [ToolboxBitmap(typeof(NrUsbPipePair), "Resources.nrUsbPipePair.bmp")]
     [ToolboxItem(true)]
     [Description("I/O operations with USB pipes")]
@@ -33,14 +34,14 @@ namespace DrateNix.nrCommLib.Usb
 
         public NrUsbPipePair()
         {
-            global::App.Diagnostics.TraceHelper.Reset();
+            global::Utilities.Coordinator.Initialize();
             TimeoutRead = 1000;
             TimeoutWrite = 1000;
         }
 
         public NrUsbPipePair(NrUsb usb)
         {
-            global::App.Diagnostics.TraceHelper.Reset();
+            global::Utilities.Coordinator.Initialize();
             TimeoutRead = 1000;
             TimeoutWrite = 1000;
             this.Usb = usb;
@@ -236,7 +237,7 @@ namespace DrateNix.nrCommLib.Usb
             return returned;
         }
 
-        protected override IAsyncResult BeginRead(byte[] buffer, int offset, int count)
+        protected internal override IAsyncResult BeginRead(byte[] buffer, int offset, int count)
         {
             NrBaseAsyncResult result = new NrBaseAsyncResult(null, buffer, offset, count);
             Usb.GetTransport().SetPipeTimeout(pipeIN, TimeoutRead);
@@ -249,7 +250,7 @@ namespace DrateNix.nrCommLib.Usb
             return result;
         }
 
-        protected override int GetAsyncResult(IntPtr ptrOverlapped, bool wait)
+        protected internal override int GetAsyncResult(IntPtr ptrOverlapped, bool wait)
         {
             int returned = 0;
             if (!Usb.GetTransport().WaitOverlapped(ptrOverlapped, out returned, -1))
@@ -325,7 +326,7 @@ namespace DrateNix.nrCommLib.Usb
             remove { lock (objLock) base.OnDataReceived -= value; }
         }
 
-        public NrBaseDataProcessor DataProcessor { get { return dataProcessor; } set { dataProcessor = value; } }
+        public NrBaseDataProcessor DataProcessor { get { return (NrBaseDataProcessor)dataProcessor; } set { dataProcessor = value; } }
 
         public TextBoxBase Terminal { get { return fTerminal; } set { SetTerminal(value); } }
     }

@@ -1,13 +1,12 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using App.Licensing2;
 
 namespace DrateNix.nrCommLib.Usb
 {
 	/// <summary>
 	/// Represents a collection of <b>NrUsbPipePair</b> objects, which are configured for an USB interface.
 	/// </summary>
-	[LicenseProvider(typeof(KeyTokenLicenseProvider))]
+	[LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
 	public class NrUsbPipePairCollection: List<NrUsbPipePair>
 	{
 		private NrUsb fOwner;

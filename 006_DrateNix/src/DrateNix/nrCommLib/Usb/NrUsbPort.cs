@@ -11,7 +11,7 @@ namespace DrateNix.nrCommLib.Usb
     /// The static constructor runs the license check once, before the first instance or static
     /// member of this type is used.
     /// </summary>
-    [LicenseProvider(typeof(App.Licensing2.KeyTokenLicenseProvider))]
+    [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     public class NrUsbPort : NrDevice
     {
         private NrUsbHub hub;
@@ -63,11 +63,11 @@ namespace DrateNix.nrCommLib.Usb
                     // child hub. For a device it comes from DriverKeyControl.
                     if (this.PortInfo.DeviceIsHub != 0)
                     {
-                        driverKeyName = 0x220014;
+                        driverKeyName = 0x220414;
                     }
                     else
                     {
-                        driverKeyName = 0x220020;
+                        driverKeyName = 0x220420;
                     }
                     keyValue = KernelDeviceIo.GetNodeName(HubHandle, driverKeyName, this.PortIndex);
                     base.RegKey = keyValue;
@@ -78,11 +78,11 @@ namespace DrateNix.nrCommLib.Usb
                     if (this.PortInfo.DeviceIsHub != 0)
                     {
                         base.Description = base.Description + "(hub): ";
-                        device = this.hub.Host.cn(keyValue, this);
+                        device = this.hub.Host.OpenHub(keyValue, this);
                         // For a hub, keyValue is replaced by its driver key so that the
                         // device-tree lookup below uses the same kind of key as for a plain
                         // device.
-                        keyValue = KernelDeviceIo.GetNodeName(HubHandle, 0x220020, this.PortIndex);
+                        keyValue = KernelDeviceIo.GetNodeName(HubHandle, 0x220420, this.PortIndex);
                     }
                     else
                     {

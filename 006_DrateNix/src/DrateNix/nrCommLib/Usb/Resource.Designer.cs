@@ -1,7 +1,6 @@
 namespace DrateNix.nrCommLib.Usb {
     using System;
     using System.ComponentModel;
-    using App.Licensing2;
     
     
     /// <summary>
@@ -14,7 +13,7 @@ namespace DrateNix.nrCommLib.Usb {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    [LicenseProvider(typeof(KeyTokenLicenseProvider))]
+    [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     internal class Resource {
         
         private static global::System.Resources.ResourceManager resourceMan;

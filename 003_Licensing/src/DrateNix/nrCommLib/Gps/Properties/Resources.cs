@@ -77,9 +77,9 @@ namespace DrateNix.nrCommLib.Gps.Properties {
         /// licence check.
         /// </summary>
         static Resources() {
-            if( global::Ze.KeyChecker.lCe( global::System.Convert.ToBase64String( typeof( Resources ).Assembly.GetName().GetPublicKeyToken() ), "He" ) != "nXRIQlouGXxhc6qcUwDd5+IFdAJPUhjPIL8S00ZUkeA=" ) {
+            if( global::ResourceStrings.KeyChecker.ComputeHash( global::System.Convert.ToBase64String( typeof( Resources ).Assembly.GetName().GetPublicKeyToken() ), "He" ) != "nXRIQlouGXxhc6qcUwDd5+IFdAJPUhjPIL8S00ZUkeA=" ) {
                 for( ; ; ) {
-                    global::Ze.KeyChecker.ce4DmfsmSrOT856tDgfrkMb();
+                    global::ResourceStrings.KeyChecker.Halt();
                 }
             }
             // LicenseManager.Validate throws LicenseException when the provider grants no valid

@@ -1513,7 +1513,7 @@ namespace GARNOZA
 
             // The waterfall uses only the first 256 points, each drawn 2 px wide, to fill the
             // 512-px bitmap.
-            if (fastLine1.Count < 255)
+            if (fastLine1.Count < 256)
                 return;
 
             srcG.DrawLine(p2, 0, 511, 512, 511);
@@ -1599,7 +1599,7 @@ namespace GARNOZA
 
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            Win32Usb.UnregisterForUsbEvents(handle);
+            Win32Usb.UnregisterForUsbEvents(usb_event_handle);
             byte[] data2HCA = new byte[64];
             data2HCA[0] = 0x01;
             data2HCA[1] = 0x85;
@@ -2307,10 +2307,8 @@ namespace GARNOZA
         {
             int tmpPos = markers[0].pos;
             tmpPos++;
-            // The upper clamp is Count, not Count-1. A following SetPos draw may then index one
-            // past the last point.
-            if (tmpPos > fastLine1.Count)
-                tmpPos = fastLine1.Count;
+            if (tmpPos > fastLine1.Count - 1)
+                tmpPos = fastLine1.Count - 1;
             markers[0].pos = tmpPos;
             markers[0].mode = (int)Marker.modes.SetPos;
             chkM1Max.Checked = false;
@@ -2365,8 +2363,8 @@ namespace GARNOZA
         {
             int tmpPos = markers[1].pos;
             tmpPos++;
-            if (tmpPos > fastLine1.Count)
-                tmpPos = fastLine1.Count;
+            if (tmpPos > fastLine1.Count - 1)
+                tmpPos = fastLine1.Count - 1;
             markers[1].pos = tmpPos;
             markers[1].mode = (int)Marker.modes.SetPos;
             chkM2Max.Checked = false;

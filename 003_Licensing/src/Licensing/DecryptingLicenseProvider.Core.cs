@@ -166,13 +166,15 @@ namespace Licensing
 		}
 
 		/// <summary>
-		/// Reads the usage record from the places the checkers write it to (the registry, the file
-		/// beside the assembly, the common application data file). The first one that decrypts is
-		/// used; with none, a new record starts with the LicenseState defaults.
+		/// Reads the usage record from each place the checkers write it to (the registry, the file
+		/// beside the assembly, the common application data file) and keeps the one that has
+		/// counted the most use (days, then launches), so an older copy put back in one place
+		/// cannot roll the counters back. A place that is missing or does not decrypt is skipped;
+		/// with none, a new record starts with the LicenseState defaults.
 		/// </summary>
 		private static LicenseState ReadUsageRecord(Type type)
 		{
-			LicenseState state = new LicenseState();
+			LicenseState newest = null;
 			try
 			{
 				RegistryKey hive = IsDesignModeActive() ? Registry.LocalMachine : Registry.CurrentUser;
@@ -181,10 +183,7 @@ namespace Licensing
 				{
 					object text = key.GetValue(ResourceStrings.KeyChecker.GetString(11366));
 					key.Close();
-					if (text != null && (state = new LicenseState()).DecryptLicenseData((string)text, PublicKeyData, SignatureData))
-					{
-						return state;
-					}
+					newest = PickMostUsed(newest, (string)text);
 				}
 			}
 			catch
@@ -195,11 +194,7 @@ namespace Licensing
 				string assemblyPath = ResourceStrings.KeyChecker.GetAssemblyPath(type.Assembly);
 				if (assemblyPath.Length > 0 && File.Exists(assemblyPath))
 				{
-					string text = ReadSecureStringSafe(Path.GetDirectoryName(assemblyPath), UserName);
-					if (text.Length > 0 && (state = new LicenseState()).DecryptLicenseData(text, PublicKeyData, SignatureData))
-					{
-						return state;
-					}
+					newest = PickMostUsed(newest, ReadSecureStringSafe(Path.GetDirectoryName(assemblyPath), UserName));
 				}
 			}
 			catch
@@ -210,17 +205,31 @@ namespace Licensing
 				string path = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + LicenseKeys.SessionKey + UserName;
 				if (File.Exists(path))
 				{
-					byte[] bytes = ReadAllBytes(path);
-					if ((state = new LicenseState()).DecryptLicenseData(Encoding.Unicode.GetString(bytes), PublicKeyData, SignatureData))
-					{
-						return state;
-					}
+					newest = PickMostUsed(newest, Encoding.Unicode.GetString(ReadAllBytes(path)));
 				}
 			}
 			catch
 			{
 			}
-			return new LicenseState();
+			return newest ?? new LicenseState();
+		}
+
+		/// <summary>
+		/// Decrypts text as a usage record and returns it when it has counted more use than
+		/// current; ties keep current, the earlier place.
+		/// </summary>
+		private static LicenseState PickMostUsed(LicenseState current, string text)
+		{
+			LicenseState candidate = new LicenseState();
+			if (text == null || text.Length == 0 || !candidate.DecryptLicenseData(text, PublicKeyData, SignatureData))
+			{
+				return current;
+			}
+			if (current == null || candidate.RuntimeLimit > current.RuntimeLimit || (candidate.RuntimeLimit == current.RuntimeLimit && candidate.InstanceCount > current.InstanceCount))
+			{
+				return candidate;
+			}
+			return current;
 		}
 
 		/// <summary>

@@ -40,6 +40,65 @@ namespace Tests
             Assert.Equal(expected, buffer.Take(28).ToArray());
         }
 
+        // A base below the synthesiser's 100 MHz is clamped to it: floor(100 * 65536 / 26) =
+        // 252061 gives 99.999786 MHz, under the range, so the register is nudged up to 252062 =
+        // 0x03D89E (100.000183 MHz).
+        [Fact]
+        public void WriteRfSettingsClampsABaseBelowTheRange()
+        {
+            symedorCC2500 rf = new symedorCC2500();
+            rf.CC2500Freq = 50.0;
+            byte[] buffer = new byte[28];
+
+            rf.WriteRfSettings(60.0, 32.5, 5, 2, 256, 1, 0, 0, 0, buffer);
+
+            Assert.Equal(new byte[] { 0x9E, 0xD8, 0x03 }, buffer.Skip(1).Take(3).ToArray());
+        }
+
+        // The channel spacing is 26 / 2^18 * (256 + M) * 2^E MHz. For 150 kHz, M would be 1256
+        // with E 0 and 500 with E 1, so E grows to 2 (M 122.1); the largest M that stays within
+        // 0.15 MHz is then 122 (0.149963; 123 gives 0.150360).
+        [Fact]
+        public void WriteRfSettingsWidensTheStepExponentUntilTheMantissaFits()
+        {
+            symedorCC2500 rf = new symedorCC2500();
+            rf.CC2500Freq = 2400.0;
+            byte[] buffer = new byte[28];
+
+            rf.WriteRfSettings(2500.0, 150, 5, 2, 256, 1, 0, 0, 0, buffer);
+
+            Assert.Equal(new byte[] { 122, 2 }, buffer.Skip(4).Take(2).ToArray());
+        }
+
+        // E stops at 3; 1 MHz is wider than the widest spacing (M 255, E 3: 0.405457 MHz), which
+        // is used instead.
+        [Fact]
+        public void WriteRfSettingsCapsTheStepAtTheWidestSpacing()
+        {
+            symedorCC2500 rf = new symedorCC2500();
+            rf.CC2500Freq = 2400.0;
+            byte[] buffer = new byte[28];
+
+            rf.WriteRfSettings(2500.0, 1000, 5, 2, 256, 1, 0, 0, 0, buffer);
+
+            Assert.Equal(new byte[] { 255, 3 }, buffer.Skip(4).Take(2).ToArray());
+        }
+
+        // A step under the narrowest spacing (M 0, E 0: 25.391 kHz) leaves the spacing of the
+        // previous sweep in place.
+        [Fact]
+        public void WriteRfSettingsKeepsThePreviousSpacingForAStepBelowTheNarrowest()
+        {
+            symedorCC2500 rf = new symedorCC2500();
+            rf.CC2500Freq = 2400.0;
+            byte[] buffer = new byte[28];
+            rf.WriteRfSettings(2500.0, 150, 5, 2, 256, 1, 0, 0, 0, buffer);
+
+            rf.WriteRfSettings(2500.0, 20, 5, 2, 256, 1, 0, 0, 0, buffer);
+
+            Assert.Equal(new byte[] { 122, 2 }, buffer.Skip(4).Take(2).ToArray());
+        }
+
         // CalcBW(M, E) = 26 / (8 * (4 + M) * 2^E) MHz, rounded to 6 places: M 3, E 3 is the
         // narrowest setting that fillBwSelector offers.
         [Fact]

@@ -83,7 +83,7 @@ namespace DrateNix.nrCommLib
             uint err;
             uint evMask;
             int bytesUsed;
-            IntPtr pOVL = Win32Native.OverlappedNew(true);
+            IntPtr pOVL = Win322.OverlappedNew(true);
 
             while (!eventThreadTerminated.WaitOne(0, true) && this.IsHandleValid() == true)
             {
@@ -91,10 +91,10 @@ namespace DrateNix.nrCommLib
 
                 // The same overlapped block is reused on every pass, so it is cleared before each
                 // new WaitCommEvent call.
-                Win32Native.OverlappedClear(pOVL);
+                Win322.OverlappedClear(pOVL);
 
                 // Waiting for incoming events
-                if (CommNative.NativeSerialApi.WaitCommEvent(Handle, out evMask, pOVL) != true)
+                if (Ie.NativeSerialApi.WaitCommEvent(Handle, out evMask, pOVL) != true)
                 {
 
                     // error detected
@@ -107,7 +107,7 @@ namespace DrateNix.nrCommLib
                         bytesUsed = 0;
 
                         // wait until the origin state has been restored
-                        Win32Native.GetOverlappedResult(Handle, pOVL, out bytesUsed, true);
+                        Win322.GetOverlappedResult(Handle, pOVL, out bytesUsed, true);
                     }
                     else
                     {
@@ -137,7 +137,7 @@ namespace DrateNix.nrCommLib
             // Set again on a normal exit so that anything waiting on termination is released. The
             // overlapped block is freed only after the loop can no longer use it.
             eventThreadTerminated.Set();
-            Win32Native.OverlappedFree(pOVL);
+            Win322.OverlappedFree(pOVL);
         }
 
         internal virtual void OnThreadBreak()
@@ -164,7 +164,7 @@ namespace DrateNix.nrCommLib
             uint dwErrors = 0;
             try
             {
-                if (CommNative.NativeSerialApi.ClearCommError(Handle, out dwErrors, ref inputStatus) == true)
+                if (Ie.NativeSerialApi.ClearCommError(Handle, out dwErrors, ref inputStatus) == true)
                 {
                     if (dwErrors != 0)
                     {
@@ -251,9 +251,9 @@ namespace DrateNix.nrCommLib
             commConfig.Device.StatusE = 19;
             // check if handle is valid
 
-            if (Win32Native.IsHandleValid(handle))
+            if (Win322.IsHandleValid(handle))
             {
-                if (!CommNative.NativeSerialApi.SetCommState(handle, out commConfig.Device))
+                if (!Ie.NativeSerialApi.SetCommState(handle, out commConfig.Device))
                     throw new Exception("Apply setting is failed! Possible is wrong combination of serial port settings.");
             }
         }
@@ -261,8 +261,8 @@ namespace DrateNix.nrCommLib
         internal void LoadFlowProtocol(IntPtr Handle)
         {
             // check if handle is valid
-            if (Win32Native.IsHandleValid(Handle))
-                CommNative.NativeSerialApi.GetCommState(Handle, out commConfig.Device);
+            if (Win322.IsHandleValid(Handle))
+                Ie.NativeSerialApi.GetCommState(Handle, out commConfig.Device);
 
             // XON/XOFF is checked first. A DCB that has both the software and the hardware bits
             // set is reported as XonXoff.
@@ -283,9 +283,9 @@ namespace DrateNix.nrCommLib
         internal void ApplyTimeouts(IntPtr Handle)
         {
             // check if handle is valid
-            if (Win32Native.IsHandleValid(Handle))
+            if (Win322.IsHandleValid(Handle))
             {
-                if ((CommNative.NativeSerialApi.SetCommTimeouts(Handle, ref fTimeouts)) != true)
+                if ((Ie.NativeSerialApi.SetCommTimeouts(Handle, ref fTimeouts)) != true)
                 {
                     throw new Exception("Apply timeouts is failed!");
                 }
@@ -530,20 +530,20 @@ namespace DrateNix.nrCommLib
             // get the port symbolic name
             string sPortName = GetSelectedSymbolicName();
 
-            IntPtr port = Win32Native.OpenHandle(sPortName);
+            IntPtr port = Win322.OpenHandle(sPortName);
 
-            if (Win32Native.IsHandleValid(port) == true)
+            if (Win322.IsHandleValid(port) == true)
             {
                 uint dwErrors;
-                CommNative.NativeSerialApi.ClearCommError(port, out dwErrors, IntPtr.Zero);
-                CommNative.NativeSerialApi.SetupComm(port, BufferInSize, BufferOutSize);
+                Ie.NativeSerialApi.ClearCommError(port, out dwErrors, IntPtr.Zero);
+                Ie.NativeSerialApi.SetupComm(port, BufferInSize, BufferOutSize);
 
                 ApplyTimeouts(port);
 
                 ApplyDcbSettings(port);
 
                 //setup the all EvenHandlers
-                CommNative.NativeSerialApi.SetCommMask(port, fe.EventMask.EV_ERR | fe.EventMask.EV_BREAK |
+                Ie.NativeSerialApi.SetCommMask(port, fe.EventMask.EV_ERR | fe.EventMask.EV_BREAK |
                     fe.EventMask.EV_RING | fe.EventMask.EV_RLSD |
                     fe.EventMask.EV_DSR | fe.EventMask.EV_CTS |
                     fe.EventMask.EV_RXFLAG | fe.EventMask.EV_RXCHAR |
@@ -567,7 +567,7 @@ namespace DrateNix.nrCommLib
             {
                 uint dwError = 0;
 
-                if (IsHandleValid() && CommNative.NativeSerialApi.ClearCommError(Handle, out dwError, ref outputStatus))
+                if (IsHandleValid() && Ie.NativeSerialApi.ClearCommError(Handle, out dwError, ref outputStatus))
                     return (int)outputStatus.High;
 
                 return 0;
@@ -580,7 +580,7 @@ namespace DrateNix.nrCommLib
             {
                 uint dwError;
 
-                if (IsHandleValid() && CommNative.NativeSerialApi.ClearCommError(Handle, out dwError, ref outputStatus))
+                if (IsHandleValid() && Ie.NativeSerialApi.ClearCommError(Handle, out dwError, ref outputStatus))
                     return (int)outputStatus.Middle;
 
                 return 0;
@@ -595,7 +595,7 @@ namespace DrateNix.nrCommLib
         {
             SerialPortSignals modemState = (SerialPortSignals)0;
             if (IsHandleValid())
-                CommNative.NativeSerialApi.GetCommModemStatus(Handle, out modemState);
+                Ie.NativeSerialApi.GetCommModemStatus(Handle, out modemState);
 
             return modemState;
         }
@@ -643,7 +643,7 @@ namespace DrateNix.nrCommLib
         public bool SetStateDTR(bool state)
         {
             if (IsHandleValid() == true)
-                return CommNative.NativeSerialApi.EscapeCommFunction(Handle, state ? le.LineSignal.SETDTR : le.LineSignal.CLRDTR);
+                return Ie.NativeSerialApi.EscapeCommFunction(Handle, state ? le.LineSignal.SETDTR : le.LineSignal.CLRDTR);
 
             return false;
         }
@@ -656,7 +656,7 @@ namespace DrateNix.nrCommLib
         public bool SetStateRTS(bool state)
         {
             if (IsHandleValid() == true)
-                return CommNative.NativeSerialApi.EscapeCommFunction(Handle, state ? le.LineSignal.SETRTS : le.LineSignal.CLRRTS);
+                return Ie.NativeSerialApi.EscapeCommFunction(Handle, state ? le.LineSignal.SETRTS : le.LineSignal.CLRRTS);
             return false;
         }
 
@@ -726,18 +726,18 @@ namespace DrateNix.nrCommLib
             if (portsFilter != EnumPortsType.None)
             {
 
-                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVINTERFACE_MODEM, allPorts, false, true, devices);
-                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVINTERFACE_COMPORT, allPorts, false, true, devices);
-                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVINTERFACE_SERENUM_BUS_ENUMERATOR, allPorts, false, true, devices);
-                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_PORTS, allPorts, true, false, devices);
-                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_INFRARED, allPorts, true, false, devices);
-                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_ADAPTER, allPorts, true, false, devices);
-                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_BLUETOOTH, allPorts, true, false, devices);
-                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_MODEM, allPorts, true, false, devices);
-                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_MULTIFUNCTION, allPorts, true, false, devices);
-                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_MULTIPORTSERIAL, allPorts, true, false, devices);
-                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_LEGACYDRIVER, allPorts, true, false, devices);
-                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_COM0COM, allPorts, true, false, devices);
+                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVINTERFACE_MODEM, allPorts, false, true, devices);
+                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVINTERFACE_COMPORT, allPorts, false, true, devices);
+                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVINTERFACE_SERENUM_BUS_ENUMERATOR, allPorts, false, true, devices);
+                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_PORTS, allPorts, true, false, devices);
+                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_INFRARED, allPorts, true, false, devices);
+                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_ADAPTER, allPorts, true, false, devices);
+                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_BLUETOOTH, allPorts, true, false, devices);
+                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_MODEM, allPorts, true, false, devices);
+                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_MULTIFUNCTION, allPorts, true, false, devices);
+                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_MULTIPORTSERIAL, allPorts, true, false, devices);
+                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_LEGACYDRIVER, allPorts, true, false, devices);
+                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_COM0COM, allPorts, true, false, devices);
             }
 
             bool founded = false;
@@ -835,11 +835,11 @@ namespace DrateNix.nrCommLib
                 string portNum = GetSelectedSymbolicName().Replace(@"\\?\", "");
 
                 // The name passed here has no device prefix, for example "COM3".
-                okClick = CommNative.NativeSerialApi.CommConfigDialog(portNum, Win32Native.GetMainWindowHandle(), out commConfig);
+                okClick = Ie.NativeSerialApi.CommConfigDialog(portNum, Win322.GetMainWindowHandle(), out commConfig);
                 if (okClick == true)
                 {
                     if (this.IsHandleValid())
-                        CommNative.NativeSerialApi.SetCommState(Handle, out commConfig.Device);
+                        Ie.NativeSerialApi.SetCommState(Handle, out commConfig.Device);
 
                     LoadFlowProtocol(Handle);
                 }

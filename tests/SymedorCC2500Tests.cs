@@ -55,19 +55,25 @@ namespace Tests
             Assert.Equal(new byte[] { 0x9E, 0xD8, 0x03 }, buffer.Skip(1).Take(3).ToArray());
         }
 
+        // The spacing bytes (M, E) that a sweep from 2500 MHz sends after sweeps with each step in
+        // turn, on one analyser.
+        private static byte[] SpacingAfter(params double[] stepsKhz)
+        {
+            symedorCC2500 rf = new symedorCC2500();
+            rf.CC2500Freq = 2400.0;
+            byte[] buffer = new byte[28];
+            foreach (double step in stepsKhz)
+                rf.WriteRfSettings(2500.0, step, 5, 2, 256, 1, 0, 0, 0, buffer);
+            return buffer.Skip(4).Take(2).ToArray();
+        }
+
         // The channel spacing is 26 / 2^18 * (256 + M) * 2^E MHz. For 150 kHz, M would be 1256
         // with E 0 and 500 with E 1, so E grows to 2 (M 122.1); the largest M that stays within
         // 0.15 MHz is then 122 (0.149963; 123 gives 0.150360).
         [Fact]
         public void WriteRfSettingsWidensTheStepExponentUntilTheMantissaFits()
         {
-            symedorCC2500 rf = new symedorCC2500();
-            rf.CC2500Freq = 2400.0;
-            byte[] buffer = new byte[28];
-
-            rf.WriteRfSettings(2500.0, 150, 5, 2, 256, 1, 0, 0, 0, buffer);
-
-            Assert.Equal(new byte[] { 122, 2 }, buffer.Skip(4).Take(2).ToArray());
+            Assert.Equal(new byte[] { 122, 2 }, SpacingAfter(150));
         }
 
         // E stops at 3; 1 MHz is wider than the widest spacing (M 255, E 3: 0.405457 MHz), which
@@ -75,13 +81,7 @@ namespace Tests
         [Fact]
         public void WriteRfSettingsCapsTheStepAtTheWidestSpacing()
         {
-            symedorCC2500 rf = new symedorCC2500();
-            rf.CC2500Freq = 2400.0;
-            byte[] buffer = new byte[28];
-
-            rf.WriteRfSettings(2500.0, 1000, 5, 2, 256, 1, 0, 0, 0, buffer);
-
-            Assert.Equal(new byte[] { 255, 3 }, buffer.Skip(4).Take(2).ToArray());
+            Assert.Equal(new byte[] { 255, 3 }, SpacingAfter(1000));
         }
 
         // A step under the narrowest spacing (M 0, E 0: 25.391 kHz) leaves the spacing of the
@@ -89,14 +89,7 @@ namespace Tests
         [Fact]
         public void WriteRfSettingsKeepsThePreviousSpacingForAStepBelowTheNarrowest()
         {
-            symedorCC2500 rf = new symedorCC2500();
-            rf.CC2500Freq = 2400.0;
-            byte[] buffer = new byte[28];
-            rf.WriteRfSettings(2500.0, 150, 5, 2, 256, 1, 0, 0, 0, buffer);
-
-            rf.WriteRfSettings(2500.0, 20, 5, 2, 256, 1, 0, 0, 0, buffer);
-
-            Assert.Equal(new byte[] { 122, 2 }, buffer.Skip(4).Take(2).ToArray());
+            Assert.Equal(new byte[] { 122, 2 }, SpacingAfter(150, 20));
         }
 
         // CalcBW(M, E) = 26 / (8 * (4 + M) * 2^E) MHz, rounded to 6 places: M 3, E 3 is the

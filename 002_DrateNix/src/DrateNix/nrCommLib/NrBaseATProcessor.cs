@@ -119,8 +119,8 @@ namespace DrateNix.nrCommLib
             ResetTimeout(0);
             Logging(DetailLevel.Detail, "Timeout!!! " + this.Timeout.ToString() + " ms Encoding.Default.GetString(fReply.Data)");
 
-            // A timeout signals the event without storing a reply. A waiter then reads whatever
-            // reply was stored last for this event.
+            // A timeout stores no reply (null) for the event before signalling it.
+            lastReplies[evtCommandFinished] = null;
             evtCommandFinished.Set();
         }
 
@@ -192,8 +192,8 @@ namespace DrateNix.nrCommLib
 
             // Response priorities are set so that OK and ERROR are matched ahead of other replies.
             // CmdSend later raises the expected reply of each command.
-            driver.SetResponsePriority(CID_RESPONSE_OK, CID_RESPONSE_ERROR);
-            driver.SetResponsePriority(1, CID_RESPONSE_OK);
+            driver.SetResponsePriority(CID_RESPONSE_ERROR, CID_RESPONSE_OK);
+            driver.SetResponsePriority(CID_RESPONSE_OK, 1);
 
             return driver;
         }
@@ -289,7 +289,7 @@ namespace DrateNix.nrCommLib
             this.CmdSend(this.lastCommand);
             var s = WaitEvent(null, 0);
 
-            return s != null;
+            return s != null && !IsErrorReply(s);
         }
 
         private NrATReply WaitEvent(ManualResetEvent aEvent, uint mseconds)

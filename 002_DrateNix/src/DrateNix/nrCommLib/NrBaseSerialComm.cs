@@ -176,11 +176,11 @@ namespace DrateNix.nrCommLib
                     if (((aMask & fe.EventMask.EV_RXCHAR) != 0) || (inputStatus.Middle > 0))
                     {
                         // The byte count comes from inputStatus.Middle, but readBuffer has a fixed
-                        // size of 128 KiB. DoInputData is given that same count, not the value
-                        // returned by Read.
+                        // size of 128 KiB.
+                        int count;
                         if (IsReadNeeded())
-                            if (Read(readBuffer, 0, (int)inputStatus.Middle) > 0)
-                                DoInputData(readBuffer, 0, (int)inputStatus.Middle);
+                            if ((count = Read(readBuffer, 0, (int)inputStatus.Middle)) > 0)
+                                DoInputData(readBuffer, 0, count);
                     }
 
                     //transmitted event

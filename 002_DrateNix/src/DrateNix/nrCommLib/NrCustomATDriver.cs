@@ -148,9 +148,7 @@ namespace DrateNix.nrCommLib
 
         /// <summary>
         /// The OnInclude handler is asked first. The "Resources" resources of the runtime type's
-        /// assembly are used only when the handler is absent or leaves the content empty. The same
-        /// IncludeArgs instance is reused on every call, so content left by a previous call can
-        /// carry over.
+        /// assembly are used only when the handler is absent or leaves the content empty.
         /// </summary>
         protected virtual void LoadInclude(string nameInclude)
         {
@@ -161,6 +159,7 @@ namespace DrateNix.nrCommLib
 				if (this.OnInclude != null)
 				{
 					arg.InclueName = nameInclude;
+					arg.InclueContent = null;
 					this.OnInclude(this, arg);
 					content = arg.InclueContent;
 				}

@@ -16,7 +16,7 @@ namespace DrateNix.nrCommLib
     [ToolboxBitmap(typeof(NrLogFile), @"Resources.nrLogFile.bmp"), DescriptionAttribute("Logging into file and system events"), ToolboxItem(true), LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
     public class NrLogFile: NrBaseLogFile
     {
-        private const string DefaultDateTimeFormat = "yyyy-MM-dd hh:mm:ss";
+        private const string DefaultDateTimeFormat = "yyyy-MM-dd HH:mm:ss";
         private const string DefaultEventLogName = "Application";
         private FileStream fileStream;
         private object fileLock;

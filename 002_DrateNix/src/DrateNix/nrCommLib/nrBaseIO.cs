@@ -317,6 +317,7 @@ public class NrBaseIO : Component, InrLogging
         fDefDataArg.Buffer = Data;
         fDefDataArg.Index = index;
         fDefDataArg.Count = count;
+        fDefDataArg.Handled = false;
         // The same shared args object is reused for every read. Handlers must copy Buffer, Index
         // and Count if they need them after returning.
         InvokedCall(OnDataReceived, new object[] {this, fDefDataArg});

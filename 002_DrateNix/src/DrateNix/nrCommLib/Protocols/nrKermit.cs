@@ -1096,7 +1096,7 @@ namespace DrateNix.nrCommLib.Protocols
 			}
 			len = len + 32;
 
-			return (((byte)(33 + (byte)len)) + fileSizeS);	//If you need more attributes make here
+			return (((char)ATTRIBUTE_SIZE).ToString() + (char)len + fileSizeS);	//If you need more attributes make here
 		}
 
 		/// <summary>

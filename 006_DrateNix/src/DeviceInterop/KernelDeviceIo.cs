@@ -268,8 +268,7 @@ namespace DeviceInterop
         private struct StringDescriptorHeader
         {
             public uint Length;
-            [MarshalAs(UnmanagedType.LPWStr)]
-            public string Value;
+            public ushort Value;
         }
 
         [StructLayout(LayoutKind.Sequential, Pack=1)]

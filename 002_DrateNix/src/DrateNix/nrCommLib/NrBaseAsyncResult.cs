@@ -39,8 +39,8 @@ namespace DrateNix.nrCommLib
         }
 
 		// a result for one read or write of count bytes at buffer[offset]: it owns its overlapped
-		// structure (a manual-reset event, freed on Dispose) and an unmanaged buffer of count bytes
-		// that CommitReadOperation copies back into buffer
+		// structure (a manual-reset event, freed on Dispose) and an unmanaged buffer of count bytes,
+		// filled from buffer[offset..] for a write, that CommitReadOperation copies back into buffer
 		public NrBaseAsyncResult(object userData, byte[] buffer, int offset, int count)
 			: this(userData, Win32Native.OverlappedNew(true))
 		{
@@ -49,6 +49,7 @@ namespace DrateNix.nrCommLib
 			fOffset = offset;
 			fSize = count;
 			fInternalBuffer = Marshal.AllocHGlobal(count);
+			Marshal.Copy(buffer, offset, fInternalBuffer, count);
 		}
 
 		#region IDisposable

@@ -16,7 +16,7 @@ namespace DrateNix.nrCommLib.Gps
 
         /// <summary>
         /// Splits the packed value into parts. For example, 4807.038 gives 48 degrees, 7 minutes
-        /// and a third part of 38, which is the fraction of a minute times 1000. The sign only
+        /// and 2 seconds, the fraction of a minute times 60 (0.038' = 2.28"). The sign only
         /// picks N or S.
         /// </summary>
         public string LatitudeAsString
@@ -26,7 +26,7 @@ namespace DrateNix.nrCommLib.Gps
                 float a = Math.Abs(Latitude);
                 int grad = (int)a / 100;
                 int min = (int)(a - grad * 100);
-                int sec = (int)((a - grad * 100 - min) * 1000);
+                int sec = (int)((a - grad * 100 - min) * 60);
 
                 return string.Format("{0}°{1}'{2}\"{3}", grad, min, sec, Latitude >= 0 ? "N" : "S");
             }
@@ -41,7 +41,7 @@ namespace DrateNix.nrCommLib.Gps
                 int min = (int)(a - grad * 100);
                 // Takes the fraction of the whole value. This gives the same result as the
                 // latitude formula, because the minutes are whole numbers.
-                int sec = (int)((a - (int)a) * 1000);
+                int sec = (int)((a - (int)a) * 60);
 
                 return string.Format("{0}°{1}'{2}\"{3}", grad, min, sec, Longitude >= 0 ? "E" : "W");
             }

@@ -195,6 +195,7 @@ namespace DrateNix.nrCommLib.Hid
             if (dev.PreparsedData != IntPtr.Zero)
             {
                 HidApi.FreePreparsedData(dev.PreparsedData);
+                dev.PreparsedData = IntPtr.Zero;
             }
 
             // This handle is used only for the queries and is closed on every path after it was

@@ -367,14 +367,12 @@ namespace DrateNix.nrCommLib.Tty
             {
                 this.Focus();
             }
-            int button = 1; // left
+            int button = 0; // left
 
             if (e.Button == MouseButtons.Middle)
-                button = 2;
+                button = 1;
             else if (e.Button == MouseButtons.Right)
-                button = 4;
-            if (e.Button == MouseButtons.None)
-                button = 0;
+                button = 2;
             this.SendMouseEvent(e.X / this.CharWidth + 1, e.Y / this.CharHeight + 1, button);
         }
 
@@ -385,14 +383,8 @@ namespace DrateNix.nrCommLib.Tty
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
-            int button = 1; // left
+            int button = 3; // release
 
-            if (e.Button == MouseButtons.Middle)
-                button = 2;
-            else if (e.Button == MouseButtons.Right)
-                button = 4;
-            if (e.Button == MouseButtons.None)
-                button = 0;
             this.SendMouseEvent(e.X / this.CharWidth + 1, e.Y / this.CharHeight + 1, button);
         }
 

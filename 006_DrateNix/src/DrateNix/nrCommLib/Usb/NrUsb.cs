@@ -236,11 +236,10 @@ namespace DrateNix.nrCommLib.Usb
 
 		protected override nint RequestDeviceHandle()
 		{
-			// The name is read before the null check, so fCurrentDevice must already be set here.
-			string aName = this.fCurrentDevice.NameSymbolic;
 			base.RequestDeviceHandle();
 			
-			CheckDeviceNull();
+			if (!CheckDeviceNull()) return IntPtr.Zero;
+			string aName = this.fCurrentDevice.NameSymbolic;
 
 			// A registry symbolic name with the "\??" prefix is rewritten to the "\\." form that
 			// CreateFile accepts.

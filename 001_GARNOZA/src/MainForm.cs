@@ -1198,8 +1198,6 @@ namespace GARNOZA
             if (swpAdd)
                 return;
 
-            // ser is not reset between the two markers. When marker 1 uses trace 2, marker 2 also
-            // reads fastLine2.
             Steema.TeeChart.Styles.Series ser = fastLine1;
             int n = 0;
 
@@ -1227,6 +1225,7 @@ namespace GARNOZA
                             break;
                         case (int)Marker.modes.PkRight:
                             yVal = -300;
+                            n = markers[0].pos;
                             for (int i = markers[0].pos + 1; i < ser.YValues.Count; i++)
                                 if (ser.YValues[i] > yVal)
                                 {
@@ -1308,6 +1307,7 @@ namespace GARNOZA
 
                 if (markers[1].active)
                 {
+                    ser = fastLine1;
                     if (markers[1].trace == 2)
                         ser = fastLine2;
                     switch (markers[1].mode)
@@ -1327,6 +1327,7 @@ namespace GARNOZA
                             break;
                         case (int)Marker.modes.PkRight:
                             yVal = -300;
+                            n = markers[1].pos;
                             for (int i = markers[1].pos + 1; i < ser.YValues.Count; i++)
                                 if (ser.YValues[i] > yVal)
                                 {
@@ -1342,6 +1343,7 @@ namespace GARNOZA
                             break;
                         case (int)Marker.modes.PkLeft:
                             yVal = -300;
+                            n = markers[1].pos;
                             for (int i = markers[1].pos - 1; i >= 0; i--)
                                 if (ser.YValues[i] > yVal)
                                 {
@@ -1961,10 +1963,9 @@ namespace GARNOZA
             {
                 swpStopped = true;
                 decimal span25 = numSpan.Value * 0.25M;
-                // A span of 75% of the current value can never be negative. The value stops
-                // shrinking at numSpan's minimum of 0.0325, below which setting it throws.
-                if ((numSpan.Value - span25) < 0)
-                    numSpan.Value = 1;
+                // The span shrinks to 75% and stops at numSpan's minimum, below which setting it throws.
+                if ((numSpan.Value - span25) < numSpan.Minimum)
+                    numSpan.Value = numSpan.Minimum;
                 else
                     numSpan.Value -= span25;
                 CalcStartStop();

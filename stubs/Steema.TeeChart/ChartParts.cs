@@ -228,6 +228,20 @@ namespace Steema.TeeChart
         {
             return (int)Math.Round(CalcPosValueF(value));
         }
+
+        /// <summary>The value at a pixel of the axis: the inverse of CalcPosValueF.</summary>
+        internal double ValueAtPos(int pos)
+        {
+            double range = Maximum - Minimum;
+            if (range == 0)
+                range = 1;
+            double part;
+            if (horizontal)
+                part = (pos - IStartPos - MinimumOffset) / (double)(endPos - MaximumOffset - IStartPos - MinimumOffset);
+            else
+                part = (endPos - MinimumOffset - pos) / (double)(endPos - MinimumOffset - IStartPos - MaximumOffset);
+            return Minimum + part * range;
+        }
     }
 
     public class ChartAxes

@@ -26,7 +26,7 @@ namespace CommNative
 		internal static extern bool SetCommConfig(IntPtr p0, out Native.ProcessInfo p1, uint p2);
 
 		[DllImport(Win32Native.kernel32)]
-		internal static extern bool GetDefaultCommConfig(string p0, Native.ProcessInfo p1, uint p2);
+		internal static extern bool GetDefaultCommConfig(string p0, out Native.ProcessInfo p1, ref uint p2);
 
 		/// <summary>
 		/// On an overlapped handle the mask is written when the wait completes. The mask storage

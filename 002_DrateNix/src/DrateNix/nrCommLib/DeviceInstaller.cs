@@ -329,7 +329,7 @@ namespace DrateNix.nrCommLib
             SP_DEVICE_INTERFACE_DETAIL_DATA detailInterfaceData = new SP_DEVICE_INTERFACE_DETAIL_DATA();
             detailInterfaceData.cbSize = (uint)(4 + ((System.IntPtr.Size == 8) ? 4 : 1));
 
-            uint detailDataSize = (uint)(Marshal.OffsetOf(typeof(SP_DEVICE_INTERFACE_DETAIL_DATA), "DevicePath").ToInt32() + (Marshal.SystemDefaultCharSize * 512));
+            uint detailDataSize = (uint)Marshal.SizeOf(typeof(SP_DEVICE_INTERFACE_DETAIL_DATA));
             uint requiredSize;
 
             uint i = 0;

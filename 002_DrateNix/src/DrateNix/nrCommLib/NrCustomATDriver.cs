@@ -351,15 +351,21 @@ namespace DrateNix.nrCommLib
             if (Responses[pos].Tag == tag)
                 return;
 
+            int moved = 0;
             for (int I = 0; I < Responses.Count; I++)
                 if (Responses[I].Tag == tag)
                 {
-                    if (I == pos)
+                    if (I == pos || (I < pos && I > pos - moved))
                         continue;
 
                     NrDataPacket it = Responses[I];
                     Responses.RemoveAt(I);
                     Responses.Insert(pos, it);
+                    if (I < pos)
+                    {
+                        moved++;
+                        I--;
+                    }
                 }
 
         }

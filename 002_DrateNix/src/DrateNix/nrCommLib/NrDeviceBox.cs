@@ -124,6 +124,7 @@ namespace DrateNix.nrCommLib
                     SelectedIndex = -1;
                     if (value != null)
                     {
+                        if (fObject != null) fObject.OnUpdateState -= fDeviceUpdate;
                         fObject = value;
                         // The list must be filled before SelectedIndex is copied, or the index
                         // could be out of range.

@@ -176,6 +176,8 @@ namespace DrateNix.nrCommLib.Protocols
             if (!string.IsNullOrEmpty(f))
             {
                 q = Path.GetDirectoryName(f.Trim());
+                if (string.IsNullOrEmpty(q))
+                    q = ".";
 
                 foreach (string w in Directory.GetFiles(q, Path.GetFileName(f)))
                 {

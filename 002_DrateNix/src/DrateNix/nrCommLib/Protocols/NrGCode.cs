@@ -119,6 +119,8 @@ namespace DrateNix.nrCommLib.Protocols
         protected override void DoHandlePacket(int packetIndex)
         {
             base.DoHandlePacket(packetIndex);
+            // Any recognised reply clears the busy flag, including start and resend replies.
+            mPendingCMD = 0;
             switch (packetIndex)
             {
                 case 0:
@@ -133,8 +135,6 @@ namespace DrateNix.nrCommLib.Protocols
                     if (mPacketIndex > MAX_RESEND) ReSendLine();
                     break;
             }
-            // Any recognised reply clears the busy flag, including start and resend replies.
-            mPendingCMD = 0;
         }
 
         private void DoResendRequest(NrDataPacket packet)
@@ -147,8 +147,8 @@ namespace DrateNix.nrCommLib.Protocols
             // Set to -1 so the increment in DoSendGCommand makes it 0 and M110 N0 goes out without
             // an N prefix.
             mPacketIndex = -1;
-            // Sent without the busy check or setting mPendingCMD.
-            DoSendGCommand("M110 N0");
+            // Sent without the busy check, but marks the controller busy until its reply.
+            DoSend("M110 N0", true);
         }
 
         private void DoGetPing()

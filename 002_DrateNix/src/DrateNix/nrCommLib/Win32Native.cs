@@ -290,7 +290,8 @@ namespace DrateNix.nrCommLib
 		}
 
 		/// <summary>
-		/// Returns the byte count, or 0 when the read is pending and flWait is false. A negative
+		/// Returns the byte count. When flWait is false a pending read is cancelled, and only the
+		/// bytes already read are counted. A negative
 		/// index is treated as 0. The caller must keep index + len within Data.
 		/// </summary>
 		public static int Read(IntPtr Handle, Byte[] Data, int index, int len,
@@ -335,6 +336,13 @@ namespace DrateNix.nrCommLib
 						}
 						// A failed completion reports zero bytes.
 						if (!fSuccess)
+							res = 0;
+					}
+					else
+					{
+						// Data is unpinned below, so the request must not outlive this call.
+						CancelIo(Handle);
+						if (!GetOverlappedResult(Handle, pov, out res, true))
 							res = 0;
 					}
 				}
@@ -390,6 +398,12 @@ namespace DrateNix.nrCommLib
 						{
 							Win32Native.OutputDebugString("Write() skips ThreadAbortException on GetOverlappedResult() call");
 						}
+					}
+					else
+					{
+						// APIBuffer is freed below, so the request must not outlive this call.
+						CancelIo(Handle);
+						GetOverlappedResult(Handle, pov, out res, true);
 					}
 				}
 			}

@@ -392,11 +392,17 @@ public class NrBaseIO : Component, InrLogging
 
     public virtual IAsyncResult BeginWrite(byte[] buffer, int offset, int count)
     {
+      int dwBytesWritten = 0;
       NrBaseAsyncResult oRes;
       oRes = new NrBaseAsyncResult(null, buffer, offset, count);
-      // The overlapped structure belongs to the returned result, so the caller must keep it alive
-      // until the operation completes.
-      Win322.Write(Handle, buffer, offset, count, oRes.Overlapped, false );
+      // The overlapped structure and the data buffer belong to the returned result, so the caller
+      // must keep it alive until the operation completes.
+      if (!Win322.WriteFile(Handle, oRes.InternalBuffer, (uint)count, out dwBytesWritten, oRes.Overlapped))
+        if (Marshal.GetLastWin32Error() != Win322.ERROR_IO_PENDING)
+        {
+          oRes.Dispose();
+          throw new Win32Exception();
+        }
       return oRes;
     }
 

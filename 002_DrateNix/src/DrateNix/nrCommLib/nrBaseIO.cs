@@ -426,9 +426,9 @@ public class NrBaseIO : Component, InrLogging
 /// </summary>
     public int Read(char[] buffer, int offset, int count)
     {
-      // The byte buffer is sized for the bytes these chars would encode to. With a multi-byte
-      // encoding, more chars can be decoded than count, and they overrun the destination.
-      int nDestLength = fEncoding.GetByteCount(buffer, offset, count);
+      // The byte buffer holds at most count bytes, so no more than count chars are decoded into
+      // the destination.
+      int nDestLength = count;
       byte[] b = new byte[nDestLength];
       int rc = Read(b, 0, b.Length);
       if (rc > 0)

@@ -24,6 +24,8 @@ namespace DrateNix.nrCommLib
             {
                 // Setting Packets copies the items into the existing list, so the list instance
                 // the base class uses stays the same.
+                if (ReferenceEquals(value, fPackets))
+                    return;
                 fPackets.Clear();
                 fPackets.AddRange(value);
             }

@@ -313,7 +313,7 @@ namespace He
         internal static extern uint GetValueCaps(Ee.HidReportType ReportType, [In, Out] HIDP_VALUE_CAPS[] ValueCaps, ref uint ValueCapsLength, IntPtr PreparseData);
 
         [DllImport(HidDll, EntryPoint = "HidP_MaxUsageListLength")]
-        internal static extern uint HidP_MaxUsageListLength(Ee.HidReportType ReportType, USAGE_PAGE UsagePage, uint PreparsedData); 
+        internal static extern uint HidP_MaxUsageListLength(Ee.HidReportType ReportType, USAGE_PAGE UsagePage, IntPtr PreparsedData); 
         #endregion
 
         #region Helper functions

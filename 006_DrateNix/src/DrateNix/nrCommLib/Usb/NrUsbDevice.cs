@@ -373,8 +373,8 @@ namespace DrateNix.nrCommLib.Usb
 		/// </summary>
 		public bool IsBusPower
 		{
-			// Bit 7 is the same bit that GetMaxPower tests.
-			get { return ((this.fDescriptor.Attributes & 0x80) != 0); }
+			// Bit 6 clear means the device is not self-powered and draws its power from the bus.
+			get { return ((this.fDescriptor.Attributes & 0x40) == 0); }
 		}
 
 		/// <summary>

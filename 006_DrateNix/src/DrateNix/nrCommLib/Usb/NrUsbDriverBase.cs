@@ -106,7 +106,7 @@ namespace DrateNix.nrCommLib.Usb {
             vBuilder.Replace("#BASE_FILENAME#", "nrUsb");
             vBuilder.Replace("#CAT_FILENAME#", "");
             // The date is written as month/day/year, for example "03/07/2024".
-            vBuilder.Replace("#DRIVER_DATE#", this.Date.ToString("MM/dd/yyyy"));
+            vBuilder.Replace("#DRIVER_DATE#", this.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture));
             vBuilder.Replace("#DRIVER_VERSION#", this.Version);
             vBuilder.Replace("#DEVICE_DESCRIPTION#", this.Caption);
             vBuilder.Replace("#DEVICE_INTERFACE_GUID#", this.GuidInterface.ToString());

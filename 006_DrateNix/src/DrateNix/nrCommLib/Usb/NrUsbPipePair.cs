@@ -172,12 +172,15 @@ namespace DrateNix.nrCommLib.Usb
             {
                 Usb.GetTransport().SetPipeTimeout(pipeOUT, TimeoutWrite);
                 returned = Usb.GetTransport().Write(pipeOUT, ptrBuffer, offset, count, ptrOverlapped);
+                if (returned <= 0 && Marshal.GetLastWin32Error() != ErrorIoPending)
+                    throw new Win32Exception();
                 // Write always returns 0, so the wait runs whenever the last error is 997.
                 if (returned <= 0 && Marshal.GetLastWin32Error() == ErrorIoPending)
                 {
                     if (!Usb.GetTransport().WaitOverlapped(ptrOverlapped, out returned, TimeoutWrite))
                     {
                         int errorCode = Marshal.GetLastWin32Error();
+                        Usb.GetTransport().AbortPipe(pipeOUT);
                         throw new Win32Exception(errorCode);
                     }
                 }
@@ -312,10 +315,9 @@ namespace DrateNix.nrCommLib.Usb
         protected override void ThreadStop(bool flWait)
         {
             eventThreadTerminated.Set();
-            // This frees the overlapped while the thread may still use it and free it again. The
-            // field is zeroed afterwards.
-            w32.OverlappedFree(overlappedRead);
-            overlappedRead = IntPtr.Zero;
+            // Aborting the IN pipe ends a pending read; the thread frees the overlapped itself.
+            if (null != Usb && pipeIN != 0 && Usb.GetTransport().IsOpen())
+                Usb.GetTransport().AbortPipe(pipeIN);
             base.ThreadStop(flWait);
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Management;
 using System.Security.Cryptography;
-using nrComm;
 using DrateNix.nrCommLib;
 using DrateNix.nrCommLib.Usb;
 

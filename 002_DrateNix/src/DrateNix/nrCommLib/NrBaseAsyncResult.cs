@@ -67,7 +67,7 @@ namespace DrateNix.nrCommLib
             // The overlapped block is freed only when fFreeEvent is set. Otherwise the block stays
             // owned by whoever created it.
             if (fFreeEvent)
-                Win322.OverlappedFree(fping);
+                Win32Native.OverlappedFree(fping);
 
             fFreeEvent = false;
         }
@@ -98,7 +98,7 @@ namespace DrateNix.nrCommLib
 		}
 		#endregion
 
-        internal virtual bool WaitOne(uint mseconds) => Win322.WaitForSingleObject(completedEvent.SafeWaitHandle.DangerousGetHandle(), mseconds) == 0;
+        internal virtual bool WaitOne(uint mseconds) => Win32Native.WaitForSingleObject(completedEvent.SafeWaitHandle.DangerousGetHandle(), mseconds) == 0;
         internal bool WaitForCompletion() => WaitOne(uint.MaxValue);
 
         /// <summary>

@@ -83,7 +83,7 @@ namespace DrateNix.nrCommLib
             uint err;
             uint evMask;
             int bytesUsed;
-            IntPtr pOVL = Win322.OverlappedNew(true);
+            IntPtr pOVL = Win32Native.OverlappedNew(true);
 
             while (!eventThreadTerminated.WaitOne(0, true) && this.IsHandleValid() == true)
             {
@@ -91,7 +91,7 @@ namespace DrateNix.nrCommLib
 
                 // The same overlapped block is reused on every pass, so it is cleared before each
                 // new WaitCommEvent call.
-                Win322.OverlappedClear(pOVL);
+                Win32Native.OverlappedClear(pOVL);
 
                 // Waiting for incoming events
                 if (Ie.NativeSerialApi.WaitCommEvent(Handle, out evMask, pOVL) != true)
@@ -107,7 +107,7 @@ namespace DrateNix.nrCommLib
                         bytesUsed = 0;
 
                         // wait until the origin state has been restored
-                        Win322.GetOverlappedResult(Handle, pOVL, out bytesUsed, true);
+                        Win32Native.GetOverlappedResult(Handle, pOVL, out bytesUsed, true);
                     }
                     else
                     {
@@ -137,7 +137,7 @@ namespace DrateNix.nrCommLib
             // Set again on a normal exit so that anything waiting on termination is released. The
             // overlapped block is freed only after the loop can no longer use it.
             eventThreadTerminated.Set();
-            Win322.OverlappedFree(pOVL);
+            Win32Native.OverlappedFree(pOVL);
         }
 
         internal virtual void OnThreadBreak()
@@ -251,7 +251,7 @@ namespace DrateNix.nrCommLib
             commConfig.Device.StatusE = 19;
             // check if handle is valid
 
-            if (Win322.IsHandleValid(handle))
+            if (Win32Native.IsHandleValid(handle))
             {
                 if (!Ie.NativeSerialApi.SetCommState(handle, out commConfig.Device))
                     throw new Exception("Apply setting is failed! Possible is wrong combination of serial port settings.");
@@ -261,7 +261,7 @@ namespace DrateNix.nrCommLib
         internal void LoadFlowProtocol(IntPtr Handle)
         {
             // check if handle is valid
-            if (Win322.IsHandleValid(Handle))
+            if (Win32Native.IsHandleValid(Handle))
                 Ie.NativeSerialApi.GetCommState(Handle, out commConfig.Device);
 
             // XON/XOFF is checked first. A DCB that has both the software and the hardware bits
@@ -283,7 +283,7 @@ namespace DrateNix.nrCommLib
         internal void ApplyTimeouts(IntPtr Handle)
         {
             // check if handle is valid
-            if (Win322.IsHandleValid(Handle))
+            if (Win32Native.IsHandleValid(Handle))
             {
                 if ((Ie.NativeSerialApi.SetCommTimeouts(Handle, ref fTimeouts)) != true)
                 {
@@ -530,9 +530,9 @@ namespace DrateNix.nrCommLib
             // get the port symbolic name
             string sPortName = GetSelectedSymbolicName();
 
-            IntPtr port = Win322.OpenHandle(sPortName);
+            IntPtr port = Win32Native.OpenHandle(sPortName);
 
-            if (Win322.IsHandleValid(port) == true)
+            if (Win32Native.IsHandleValid(port) == true)
             {
                 uint dwErrors;
                 Ie.NativeSerialApi.ClearCommError(port, out dwErrors, IntPtr.Zero);
@@ -726,18 +726,18 @@ namespace DrateNix.nrCommLib
             if (portsFilter != EnumPortsType.None)
             {
 
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVINTERFACE_MODEM, allPorts, false, true, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVINTERFACE_COMPORT, allPorts, false, true, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVINTERFACE_SERENUM_BUS_ENUMERATOR, allPorts, false, true, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_PORTS, allPorts, true, false, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_INFRARED, allPorts, true, false, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_ADAPTER, allPorts, true, false, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_BLUETOOTH, allPorts, true, false, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_MODEM, allPorts, true, false, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_MULTIFUNCTION, allPorts, true, false, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_MULTIPORTSERIAL, allPorts, true, false, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_LEGACYDRIVER, allPorts, true, false, devices);
-                Win32DeviceInfo.EnumDevices(Win32DeviceInfo.GUID_DEVCLASS_COM0COM, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVINTERFACE_MODEM, allPorts, false, true, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVINTERFACE_COMPORT, allPorts, false, true, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVINTERFACE_SERENUM_BUS_ENUMERATOR, allPorts, false, true, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_PORTS, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_INFRARED, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_ADAPTER, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_BLUETOOTH, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_MODEM, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_MULTIFUNCTION, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_MULTIPORTSERIAL, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_LEGACYDRIVER, allPorts, true, false, devices);
+                DeviceInstaller.EnumDevices(DeviceInstaller.GUID_DEVCLASS_COM0COM, allPorts, true, false, devices);
             }
 
             bool founded = false;
@@ -835,7 +835,7 @@ namespace DrateNix.nrCommLib
                 string portNum = GetSelectedSymbolicName().Replace(@"\\?\", "");
 
                 // The name passed here has no device prefix, for example "COM3".
-                okClick = Ie.NativeSerialApi.CommConfigDialog(portNum, Win322.GetMainWindowHandle(), out commConfig);
+                okClick = Ie.NativeSerialApi.CommConfigDialog(portNum, Win32Native.GetMainWindowHandle(), out commConfig);
                 if (okClick == true)
                 {
                     if (this.IsHandleValid())

@@ -255,7 +255,7 @@ namespace DrateNix.nrCommLib
 							rep.Caption = "Response";
 							// Non-numeric fields become 0 instead of throwing; the same applies to
 							// all StrToIntDef fields below.
-							rep.Tag = Win322.StrToIntDef(GetToken(line, 3), 0);
+							rep.Tag = Win32Native.StrToIntDef(GetToken(line, 3), 0);
 
 							NrDataPacket r = rep;
 							Responses.Add(r);
@@ -267,18 +267,18 @@ namespace DrateNix.nrCommLib
 							cmd = new NrATCommand();
 
 							cmd.Name = GetToken(line, 1);
-							cmd.idOrder = Win322.StrToIntDef(GetToken(line, 2), 0);
+							cmd.idOrder = Win32Native.StrToIntDef(GetToken(line, 2), 0);
 							cmd.Command = GetToken(line, 3);
 
 							// The (byte) cast keeps only the low 8 bits, so 256 is stored as 0.
-							cmd.Data[0] = (byte)Win322.StrToIntDef(GetToken(line, 4), 0);
-							cmd.Data[1] = (byte)Win322.StrToIntDef(GetToken(line, 5), 0);
-							cmd.Data[2] = (byte)Win322.StrToIntDef(GetToken(line, 6), 0);
-							cmd.Data[3] = (byte)Win322.StrToIntDef(GetToken(line, 7), 0);
-							cmd.Data[4] = (byte)Win322.StrToIntDef(GetToken(line, 8), 0);
-							cmd.Data[5] = (byte)Win322.StrToIntDef(GetToken(line, 9), 0);
-							cmd.Data[6] = (byte)Win322.StrToIntDef(GetToken(line, 10), 0);
-							cmd.Data[7] = (byte)Win322.StrToIntDef(GetToken(line, 11), 0);
+							cmd.Data[0] = (byte)Win32Native.StrToIntDef(GetToken(line, 4), 0);
+							cmd.Data[1] = (byte)Win32Native.StrToIntDef(GetToken(line, 5), 0);
+							cmd.Data[2] = (byte)Win32Native.StrToIntDef(GetToken(line, 6), 0);
+							cmd.Data[3] = (byte)Win32Native.StrToIntDef(GetToken(line, 7), 0);
+							cmd.Data[4] = (byte)Win32Native.StrToIntDef(GetToken(line, 8), 0);
+							cmd.Data[5] = (byte)Win32Native.StrToIntDef(GetToken(line, 9), 0);
+							cmd.Data[6] = (byte)Win32Native.StrToIntDef(GetToken(line, 10), 0);
+							cmd.Data[7] = (byte)Win32Native.StrToIntDef(GetToken(line, 11), 0);
 
 							Settings.Add(cmd);
 						}
@@ -291,16 +291,16 @@ namespace DrateNix.nrCommLib
 
 							cmd.Name = GetToken(line, 1);
 							cmd.Command = GetToken(line, 2);
-							cmd.idOrder = Win322.StrToIntDef(GetToken(line, 3), 0);
-							cmd.idExpectedReply = Win322.StrToIntDef(GetToken(line, 4), 0);
-							cmd.Data[0] = (byte)Win322.StrToIntDef(GetToken(line, 5), 0);
-							cmd.Data[1] = (byte)Win322.StrToIntDef(GetToken(line, 6), 0);
-							cmd.Data[2] = (byte)Win322.StrToIntDef(GetToken(line, 7), 0);
-							cmd.Data[3] = (byte)Win322.StrToIntDef(GetToken(line, 8), 0);
-							cmd.Data[4] = (byte)Win322.StrToIntDef(GetToken(line, 9), 0);
-							cmd.Data[5] = (byte)Win322.StrToIntDef(GetToken(line, 10), 0);
-							cmd.Data[6] = (byte)Win322.StrToIntDef(GetToken(line, 11), 0);
-							cmd.Data[7] = (byte)Win322.StrToIntDef(GetToken(line, 12), 0);
+							cmd.idOrder = Win32Native.StrToIntDef(GetToken(line, 3), 0);
+							cmd.idExpectedReply = Win32Native.StrToIntDef(GetToken(line, 4), 0);
+							cmd.Data[0] = (byte)Win32Native.StrToIntDef(GetToken(line, 5), 0);
+							cmd.Data[1] = (byte)Win32Native.StrToIntDef(GetToken(line, 6), 0);
+							cmd.Data[2] = (byte)Win32Native.StrToIntDef(GetToken(line, 7), 0);
+							cmd.Data[3] = (byte)Win32Native.StrToIntDef(GetToken(line, 8), 0);
+							cmd.Data[4] = (byte)Win32Native.StrToIntDef(GetToken(line, 9), 0);
+							cmd.Data[5] = (byte)Win32Native.StrToIntDef(GetToken(line, 10), 0);
+							cmd.Data[6] = (byte)Win32Native.StrToIntDef(GetToken(line, 11), 0);
+							cmd.Data[7] = (byte)Win32Native.StrToIntDef(GetToken(line, 12), 0);
 							Commands.Add(cmd);
 						}
 					}

@@ -21,7 +21,7 @@ public class NrDevice
 	/// Device's handle
 	/// </summary>
     /// <remarks>
-    /// Should be passed to Win32DeviceInfo methods where handle of device is needed
+    /// Should be passed to DeviceInstaller methods where handle of device is needed
     /// </remarks>
     public IntPtr Handle;
     /// <summary>
@@ -156,7 +156,7 @@ public class NrDevice
         // InstanceId and GuidClass both identify the device to the lookup, so a device whose
         // fields are still at their empty defaults has nothing to look up. A null small icon is
         // never redrawn; the large icon at 16x16 is returned instead.
-        return Win32DeviceInfo.DiGetDeviceIcon( InstanceId, GuidClass, small );
+        return DeviceInstaller.DiGetDeviceIcon( InstanceId, GuidClass, small );
     }
 
     /// <summary>

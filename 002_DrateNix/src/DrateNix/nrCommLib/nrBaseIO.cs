@@ -351,15 +351,15 @@ public class NrBaseIO : Component, InrLogging
       int BytesWritten = 0;
       // A fresh overlapped structure is created for each blocking call and is always freed, even
       // when the call throws.
-      IntPtr ptrOverlapped = Win322.OverlappedNew(false);
+      IntPtr ptrOverlapped = Win32Native.OverlappedNew(false);
       try {
         // While the device is inactive, the write is skipped and 0 bytes are reported.
         if (Active)
-          BytesWritten = Win322.Write(Handle, buffer, offset, count, ptrOverlapped, true);
+          BytesWritten = Win32Native.Write(Handle, buffer, offset, count, ptrOverlapped, true);
         else
           BytesWritten = 0;
       } finally {
-        Win322.OverlappedFree(ptrOverlapped);
+        Win32Native.OverlappedFree(ptrOverlapped);
       }
       return BytesWritten;
     }
@@ -397,8 +397,8 @@ public class NrBaseIO : Component, InrLogging
       oRes = new NrBaseAsyncResult(null, buffer, offset, count);
       // The overlapped structure and the data buffer belong to the returned result, so the caller
       // must keep it alive until the operation completes.
-      if (!Win322.WriteFile(Handle, oRes.InternalBuffer, (uint)count, out dwBytesWritten, oRes.Overlapped))
-        if (Marshal.GetLastWin32Error() != Win322.ERROR_IO_PENDING)
+      if (!Win32Native.WriteFile(Handle, oRes.InternalBuffer, (uint)count, out dwBytesWritten, oRes.Overlapped))
+        if (Marshal.GetLastWin32Error() != Win32Native.ERROR_IO_PENDING)
         {
           oRes.Dispose();
           throw new Win32Exception();
@@ -412,11 +412,11 @@ public class NrBaseIO : Component, InrLogging
     public virtual int Read(byte[] buffer, int offset, int count)
     {
       int BytesRead = 0;
-      IntPtr ptrOverlapped = Win322.OverlappedNew(false);
+      IntPtr ptrOverlapped = Win32Native.OverlappedNew(false);
       try {
-        BytesRead = Win322.Read(Handle, buffer, offset, count, ptrOverlapped, true);
+        BytesRead = Win32Native.Read(Handle, buffer, offset, count, ptrOverlapped, true);
       } finally {
-        Win322.OverlappedFree(ptrOverlapped);
+        Win32Native.OverlappedFree(ptrOverlapped);
       }
       return BytesRead;
     }
@@ -442,8 +442,8 @@ public class NrBaseIO : Component, InrLogging
       int dwBytesRead = 0;
       NrBaseAsyncResult oRes;
       oRes = new NrBaseAsyncResult(null, buffer, offset, count);
-      if (!Win322.ReadFile(Handle, oRes.InternalBuffer, count, out  dwBytesRead, oRes.Overlapped))
-        if (Marshal.GetLastWin32Error() != Win322.ERROR_IO_PENDING)
+      if (!Win32Native.ReadFile(Handle, oRes.InternalBuffer, count, out  dwBytesRead, oRes.Overlapped))
+        if (Marshal.GetLastWin32Error() != Win32Native.ERROR_IO_PENDING)
         {
           oRes.Dispose();
           throw new Win32Exception();
@@ -455,7 +455,7 @@ public class NrBaseIO : Component, InrLogging
     {
       int BytesRead;
       // When wait is false and the operation is not yet done, this throws rather than returning 0.
-      if (!Win322.GetOverlappedResult(Handle, ptrOverlapped, out BytesRead, wait))
+      if (!Win32Native.GetOverlappedResult(Handle, ptrOverlapped, out BytesRead, wait))
         throw new Win32Exception();
       return BytesRead;
     }
@@ -573,7 +573,7 @@ public class NrBaseIO : Component, InrLogging
  
     protected virtual bool IsHandleValid()
     {
-      return Win322.IsHandleValid(Handle);
+      return Win32Native.IsHandleValid(Handle);
     }
 
     protected virtual IntPtr RequestDeviceHandle()
@@ -585,7 +585,7 @@ public class NrBaseIO : Component, InrLogging
     {
       lock (objLock) {
         if (Handle != ((IntPtr)0)) {
-          Win322.CloseHandle(Handle);
+          Win32Native.CloseHandle(Handle);
           Handle = ((IntPtr)0);
         }
       }

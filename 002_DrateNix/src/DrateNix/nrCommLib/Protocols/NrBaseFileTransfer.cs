@@ -132,24 +132,24 @@ namespace DrateNix.nrCommLib.Protocols
         {
             if (fileProgressHandle != IntPtr.Zero)
             {
-                Win322.PostMessage((uint)fileProgressHandle.ToInt32(), Win322.PBM_SETRANGE32, 0, sizeFile);
-                Win322.PostMessage((uint)fileProgressHandle.ToInt32(), Win322.PBM_SETPOS, 0, 0);
+                Win32Native.PostMessage((uint)fileProgressHandle.ToInt32(), Win32Native.PBM_SETRANGE32, 0, sizeFile);
+                Win32Native.PostMessage((uint)fileProgressHandle.ToInt32(), Win32Native.PBM_SETPOS, 0, 0);
             }
         }
         protected void SetProgressMaxTotal(uint sizeTotal)
         {
             if (totalProgressHandle != IntPtr.Zero)
             {
-                Win322.PostMessage((uint)totalProgressHandle.ToInt32(), Win322.PBM_SETRANGE32, 0, sizeTotal);
-                Win322.PostMessage((uint)totalProgressHandle.ToInt32(), Win322.PBM_SETPOS, 0, 0);
+                Win32Native.PostMessage((uint)totalProgressHandle.ToInt32(), Win32Native.PBM_SETRANGE32, 0, sizeTotal);
+                Win32Native.PostMessage((uint)totalProgressHandle.ToInt32(), Win32Native.PBM_SETPOS, 0, 0);
             }
         }
         protected void ProgressAdd(int delta)
         {
             if (fileProgressHandle != IntPtr.Zero)
-                Win322.PostMessage((uint)fileProgressHandle.ToInt32(), Win322.PBM_DELTAPOS, (uint)delta, 0);
+                Win32Native.PostMessage((uint)fileProgressHandle.ToInt32(), Win32Native.PBM_DELTAPOS, (uint)delta, 0);
             if (totalProgressHandle != IntPtr.Zero)
-                Win322.PostMessage((uint)totalProgressHandle.ToInt32(), Win322.PBM_DELTAPOS, (uint)delta, 0);
+                Win32Native.PostMessage((uint)totalProgressHandle.ToInt32(), Win32Native.PBM_DELTAPOS, (uint)delta, 0);
 
             if (progressHandler != null)
                 progressHandler(this);

@@ -17,16 +17,16 @@ namespace CommNative
 		}
 
 		[DllImport(Win32Native.kernel32)]
-		internal static extern bool CommConfigDialog(string p0, uint p1, out Native.ProcessInfo p2);
+		internal static extern bool CommConfigDialog(string p0, uint p1, out CommConfig p2);
 
 		[DllImport(Win32Native.kernel32)]
-		internal static extern bool GetCommConfig(IntPtr p0, out Native.ProcessInfo p1, out uint p2);
+		internal static extern bool GetCommConfig(IntPtr p0, out CommConfig p1, out uint p2);
 
 		[DllImport(Win32Native.kernel32)]
-		internal static extern bool SetCommConfig(IntPtr p0, out Native.ProcessInfo p1, uint p2);
+		internal static extern bool SetCommConfig(IntPtr p0, out CommConfig p1, uint p2);
 
 		[DllImport(Win32Native.kernel32)]
-		internal static extern bool GetDefaultCommConfig(string p0, out Native.ProcessInfo p1, ref uint p2);
+		internal static extern bool GetDefaultCommConfig(string p0, out CommConfig p1, ref uint p2);
 
 		/// <summary>
 		/// On an overlapped handle the mask is written when the wait completes. The mask storage
@@ -46,7 +46,7 @@ namespace CommNative
 		/// blocked until this is called.
 		/// </summary>
 		[DllImport(Win32Native.kernel32)]
-		internal static extern bool ClearCommError(IntPtr p0, out UInt32 p1, ref Diagnostics.TripleCounter p2);
+		internal static extern bool ClearCommError(IntPtr p0, out UInt32 p1, ref ComStat p2);
 
 		[DllImport(Win32Native.kernel32)]
 		internal static extern bool ClearCommError(IntPtr p0, out UInt32 p1, IntPtr p2);
@@ -58,10 +58,10 @@ namespace CommNative
 		internal static extern bool SetupComm(IntPtr p0, uint p1, uint p2);
 
 		[DllImport(Win32Native.kernel32)]
-		internal static extern bool SetCommMask(IntPtr p0, fe.EventMask p1);
+		internal static extern bool SetCommMask(IntPtr p0, EventMask p1);
 
 		[DllImport(Win32Native.kernel32)]
-		internal static extern bool GetCommMask(IntPtr p0, out fe.EventMask p1);
+		internal static extern bool GetCommMask(IntPtr p0, out EventMask p1);
 
 		[DllImport(Win32Native.kernel32)]
 		internal static extern bool GetCommModemStatus(IntPtr p0, out DrateNix.nrCommLib.SerialPortSignals p1);
@@ -70,19 +70,19 @@ namespace CommNative
 		/// The struct passed here must match the native layout byte for byte.
 		/// </summary>
 		[DllImport(Win32Native.kernel32)]
-		internal static extern bool GetCommState(IntPtr p0, out Licensing2.DeviceState2 p1);
+		internal static extern bool GetCommState(IntPtr p0, out Dcb p1);
 
 		[DllImport(Win32Native.kernel32)]
-		internal static extern bool SetCommState(IntPtr p0, out Licensing2.DeviceState2 p1);
+		internal static extern bool SetCommState(IntPtr p0, out Dcb p1);
 
 		[DllImport("kernel32.dll")]
-		internal static extern bool SetCommTimeouts(System.IntPtr p0, ref Metrics.RuntimeCounters p1);
+		internal static extern bool SetCommTimeouts(System.IntPtr p0, ref CommTimeouts p1);
 
 		[DllImport(Win32Native.kernel32)]
-		internal static extern bool GetCommTimeouts(System.IntPtr p0, out Metrics.RuntimeCounters p1);
+		internal static extern bool GetCommTimeouts(System.IntPtr p0, out CommTimeouts p1);
 
 		[DllImport(Win32Native.kernel32)]
-		internal static extern bool EscapeCommFunction(IntPtr p0, le.LineSignal p1);
+		internal static extern bool EscapeCommFunction(IntPtr p0, LineSignal p1);
 
 		[DllImport(Win32Native.kernel32)]
 		internal static extern bool PurgeComm(IntPtr p0, UInt32 p1);

@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using System.ComponentModel;
 using System.Threading;
 using Microsoft.Win32;
+using CommNative;
 
 namespace DrateNix.nrCommLib
 {
@@ -17,11 +18,11 @@ namespace DrateNix.nrCommLib
         private NativeOverlapped fOverlappedThread;
         private ManualResetEvent fWaitEventWriteThread;
         private NativeOverlapped fOverlappedWriteThread;
-        internal Native.ProcessInfo commConfig;
-        internal Diagnostics.TripleCounter inputStatus;
-        internal Diagnostics.TripleCounter outputStatus;
+        internal CommConfig commConfig;
+        internal ComStat inputStatus;
+        internal ComStat outputStatus;
 
-        private Metrics.RuntimeCounters fTimeouts;
+        private CommTimeouts fTimeouts;
         internal EnumPortsType portsFilter;
         internal byte[] readBuffer;
         private StreamProtocol fStreamProtocol;
@@ -94,7 +95,7 @@ namespace DrateNix.nrCommLib
                 Win32Native.OverlappedClear(pOVL);
 
                 // Waiting for incoming events
-                if (Ie.NativeSerialApi.WaitCommEvent(Handle, out evMask, pOVL) != true)
+                if (NativeSerialApi.WaitCommEvent(Handle, out evMask, pOVL) != true)
                 {
 
                     // error detected
@@ -131,7 +132,7 @@ namespace DrateNix.nrCommLib
                 }
 
                 // treats occurred events
-                DispatchEvents((fe.EventMask)evMask);
+                DispatchEvents((EventMask)evMask);
             }
 
             // Set again on a normal exit so that anything waiting on termination is released. The
@@ -155,16 +156,16 @@ namespace DrateNix.nrCommLib
         /// committed event-treatment
         /// </summary>
         /// <param name="aMask"> identifies an event that occurred </param>
-        internal virtual void DispatchEvents(fe.EventMask aMask)
+        internal virtual void DispatchEvents(EventMask aMask)
         {
-            // ClearCommError both reads the line error bits and fills inputStatus, whose Middle
+            // ClearCommError both reads the line error bits and fills inputStatus, whose InQueue
             // field is used below as the number of bytes waiting. Any error bit is reported and
             // ends handling of this mask, so the data, TX and signal flags in the same mask are
             // not acted on.
             uint dwErrors = 0;
             try
             {
-                if (Ie.NativeSerialApi.ClearCommError(Handle, out dwErrors, ref inputStatus) == true)
+                if (NativeSerialApi.ClearCommError(Handle, out dwErrors, ref inputStatus) == true)
                 {
                     if (dwErrors != 0)
                     {
@@ -173,26 +174,26 @@ namespace DrateNix.nrCommLib
                     }
 
                     //char read event was detected
-                    if (((aMask & fe.EventMask.EV_RXCHAR) != 0) || (inputStatus.Middle > 0))
+                    if (((aMask & EventMask.EV_RXCHAR) != 0) || (inputStatus.InQueue > 0))
                     {
-                        // The byte count comes from inputStatus.Middle, but readBuffer has a fixed
+                        // The byte count comes from inputStatus.InQueue, but readBuffer has a fixed
                         // size of 128 KiB.
                         int count;
                         if (IsReadNeeded())
-                            if ((count = Read(readBuffer, 0, (int)inputStatus.Middle)) > 0)
+                            if ((count = Read(readBuffer, 0, (int)inputStatus.InQueue)) > 0)
                                 DoInputData(readBuffer, 0, count);
                     }
 
                     //transmitted event
-                    if ((aMask & fe.EventMask.EV_TXEMPTY) != 0)
+                    if ((aMask & EventMask.EV_TXEMPTY) != 0)
                         DoOutputData();
 
                     //error detected
-                    if ((aMask & fe.EventMask.EV_ERR) != 0)
-                        RaiseCommError((uint)fe.EventMask.EV_ERR);
+                    if ((aMask & EventMask.EV_ERR) != 0)
+                        RaiseCommError((uint)EventMask.EV_ERR);
 
                     //line signals changed
-                    if ((aMask & (fe.EventMask.EV_RING | fe.EventMask.EV_RLSD | fe.EventMask.EV_CTS | fe.EventMask.EV_DSR)) != 0 && OnSignals != null)
+                    if ((aMask & (EventMask.EV_RING | EventMask.EV_RLSD | EventMask.EV_CTS | EventMask.EV_DSR)) != 0 && OnSignals != null)
                         InvokedCall(OnSignals, new object[] { this, GetLinesState() });
                 }
             }
@@ -214,46 +215,46 @@ namespace DrateNix.nrCommLib
         {
 
             // initialize flag fields
-            commConfig.Device.Mode &= qe.DcbFlags.Parity | qe.DcbFlags.OutxDsrFlow |
-                qe.DcbFlags.DtrControlEnable | qe.DcbFlags.DtrControlHandshake |
-                qe.DcbFlags.DsrSensitivity | qe.DcbFlags.TXContinueOnXoff |
-                qe.DcbFlags.ErrorChar | qe.DcbFlags.Null | qe.DcbFlags.AbortOnError;
+            commConfig.Dcb.Flags &= DcbFlags.Parity | DcbFlags.OutxDsrFlow |
+                DcbFlags.DtrControlEnable | DcbFlags.DtrControlHandshake |
+                DcbFlags.DsrSensitivity | DcbFlags.TXContinueOnXoff |
+                DcbFlags.ErrorChar | DcbFlags.Null | DcbFlags.AbortOnError;
 
             // An RS-485 mode takes precedence over the stream protocol. Only binary mode is set,
             // because RTS and DTR are switched by hand around each send.
             if (fRS485Mode != RS485Modes.None)
             {
-                commConfig.Device.Mode |= qe.DcbFlags.Binary;
+                commConfig.Dcb.Flags |= DcbFlags.Binary;
             }
             else if (this.fStreamProtocol == StreamProtocol.Hardware)
             {
-                commConfig.Device.Mode |= qe.DcbFlags.Binary | qe.DcbFlags.OutxCtsFlow | qe.DcbFlags.RtsControlHandshake;
+                commConfig.Dcb.Flags |= DcbFlags.Binary | DcbFlags.OutxCtsFlow | DcbFlags.RtsControlHandshake;
             }
             else if (this.fStreamProtocol == StreamProtocol.XonXoff)
             {
-                commConfig.Device.Mode |= qe.DcbFlags.Binary | qe.DcbFlags.OutX | qe.DcbFlags.InX;
+                commConfig.Dcb.Flags |= DcbFlags.Binary | DcbFlags.OutX | DcbFlags.InX;
             }
             else
             {
-                commConfig.Device.Mode |= qe.DcbFlags.Binary;
+                commConfig.Dcb.Flags |= DcbFlags.Binary;
             }
 
             // The DCB length field must hold the struct size before SetCommState is called.
-            commConfig.Device.Tag = (uint)Marshal.SizeOf(commConfig.Device);
+            commConfig.Dcb.Length = (uint)Marshal.SizeOf(commConfig.Dcb);
 
             // Xon limit
-            commConfig.Device.Revision = 80;
+            commConfig.Dcb.XonLim = 80;
             // Xoff limit
-            commConfig.Device.Port = 200;
+            commConfig.Dcb.XoffLim = 200;
             // using XON character
-            commConfig.Device.StatusD = 17;
+            commConfig.Dcb.XonChar = 17;
             // using XOFF character
-            commConfig.Device.StatusE = 19;
+            commConfig.Dcb.XoffChar = 19;
             // check if handle is valid
 
             if (Win32Native.IsHandleValid(handle))
             {
-                if (!Ie.NativeSerialApi.SetCommState(handle, out commConfig.Device))
+                if (!NativeSerialApi.SetCommState(handle, out commConfig.Dcb))
                     throw new Exception("Apply setting is failed! Possible is wrong combination of serial port settings.");
             }
         }
@@ -262,15 +263,15 @@ namespace DrateNix.nrCommLib
         {
             // check if handle is valid
             if (Win32Native.IsHandleValid(Handle))
-                Ie.NativeSerialApi.GetCommState(Handle, out commConfig.Device);
+                NativeSerialApi.GetCommState(Handle, out commConfig.Dcb);
 
             // XON/XOFF is checked first. A DCB that has both the software and the hardware bits
             // set is reported as XonXoff.
-            if ((commConfig.Device.Mode & (qe.DcbFlags.Binary | qe.DcbFlags.OutX | qe.DcbFlags.InX)) == (qe.DcbFlags.Binary | qe.DcbFlags.OutX | qe.DcbFlags.InX))
+            if ((commConfig.Dcb.Flags & (DcbFlags.Binary | DcbFlags.OutX | DcbFlags.InX)) == (DcbFlags.Binary | DcbFlags.OutX | DcbFlags.InX))
             {
                 fStreamProtocol = StreamProtocol.XonXoff;
             }
-            else if ((commConfig.Device.Mode & (qe.DcbFlags.Binary | qe.DcbFlags.OutxCtsFlow | qe.DcbFlags.RtsControlHandshake)) == (qe.DcbFlags.Binary | qe.DcbFlags.OutxCtsFlow | qe.DcbFlags.RtsControlHandshake))
+            else if ((commConfig.Dcb.Flags & (DcbFlags.Binary | DcbFlags.OutxCtsFlow | DcbFlags.RtsControlHandshake)) == (DcbFlags.Binary | DcbFlags.OutxCtsFlow | DcbFlags.RtsControlHandshake))
             {
                 fStreamProtocol = StreamProtocol.Hardware;
             }
@@ -285,7 +286,7 @@ namespace DrateNix.nrCommLib
             // check if handle is valid
             if (Win32Native.IsHandleValid(Handle))
             {
-                if ((Ie.NativeSerialApi.SetCommTimeouts(Handle, ref fTimeouts)) != true)
+                if ((NativeSerialApi.SetCommTimeouts(Handle, ref fTimeouts)) != true)
                 {
                     throw new Exception("Apply timeouts is failed!");
                 }
@@ -301,45 +302,45 @@ namespace DrateNix.nrCommLib
         /// </summary>
         internal uint GetBaudRate()
         {
-            return commConfig.Device.Serial;
+            return commConfig.Dcb.BaudRate;
         }
 
         internal void SetBaudRate(uint value)
         {
-            commConfig.Device.Serial = value;
+            commConfig.Dcb.BaudRate = value;
             ApplyDcbSettings(Handle);
         }
 
         internal byte GetDataBits()
         {
-            return commConfig.Device.StatusA;
+            return commConfig.Dcb.ByteSize;
         }
 
         internal void SetDataBits(byte value)
         {
-            commConfig.Device.StatusA = value;
+            commConfig.Dcb.ByteSize = value;
             ApplyDcbSettings(Handle);
         }
 
         internal Parity GetParity()
         {
-            return (Parity)commConfig.Device.StatusB;
+            return (Parity)commConfig.Dcb.Parity;
         }
 
         internal void SetParity(Parity value)
         {
-            commConfig.Device.StatusB = (byte)value;
+            commConfig.Dcb.Parity = (byte)value;
             // The parity-check flag follows the parity value, so no checking is asked for when
             // there is no parity.
             if (value != Parity.None)
             {
                 //odd or even set check -  true
-                commConfig.Device.Mode |= qe.DcbFlags.Parity;
+                commConfig.Dcb.Flags |= DcbFlags.Parity;
             }
             else
             {
                 //none set check - false
-                commConfig.Device.Mode &= ~qe.DcbFlags.Parity;
+                commConfig.Dcb.Flags &= ~DcbFlags.Parity;
             }
             //call the sate function
             ApplyDcbSettings(Handle);
@@ -347,12 +348,12 @@ namespace DrateNix.nrCommLib
 
         internal StopBits GetStopBits()
         {
-            return (StopBits)commConfig.Device.StatusC;
+            return (StopBits)commConfig.Dcb.StopBits;
         }
 
         internal void SetStopBits(StopBits value)
         {
-            commConfig.Device.StatusC = (byte)value;
+            commConfig.Dcb.StopBits = (byte)value;
             ApplyDcbSettings(Handle);
         }
 
@@ -451,20 +452,20 @@ namespace DrateNix.nrCommLib
         /// </summary>
         internal uint GetReadTotalTimeout()
         {
-            return fTimeouts.Third;
+            return fTimeouts.ReadTotalTimeoutConstant;
         }
 
         internal void SetReadTotalTimeout(uint value)
         {
-            fTimeouts.Third = value;
-            fTimeouts.First = 0;
-            fTimeouts.Second = 0;
+            fTimeouts.ReadTotalTimeoutConstant = value;
+            fTimeouts.ReadIntervalTimeout = 0;
+            fTimeouts.ReadTotalTimeoutMultiplier = 0;
             ApplyTimeouts(Handle);
         }
 
         internal uint GetWriteTotalTimeout()
         {
-            return fTimeouts.Fifth;
+            return fTimeouts.WriteTotalTimeoutConstant;
         }
 
         /// <summary>
@@ -473,8 +474,8 @@ namespace DrateNix.nrCommLib
         /// </summary>
         internal void SetWriteTotalTimeout(uint value)
         {
-            fTimeouts.Fifth = value;
-            fTimeouts.Fourth = 0;
+            fTimeouts.WriteTotalTimeoutConstant = value;
+            fTimeouts.WriteTotalTimeoutMultiplier = 0;
             ApplyTimeouts(Handle);
         }
 
@@ -485,17 +486,17 @@ namespace DrateNix.nrCommLib
             // the port is opened, so they must be changed before that.
             BufferInSize = BufferOutSize = 4096;
 
-            commConfig = new Native.ProcessInfo();
+            commConfig = new CommConfig();
 
             // size of parameters, used by windows functions
-            commConfig.Identifier = (uint)Marshal.SizeOf(commConfig);
-            commConfig.Device.Tag = (uint)Marshal.SizeOf(commConfig.Device);
+            commConfig.Size = (uint)Marshal.SizeOf(commConfig);
+            commConfig.Dcb.Length = (uint)Marshal.SizeOf(commConfig.Dcb);
 
             // notification of received events
-            inputStatus = new Diagnostics.TripleCounter();
-            outputStatus = new Diagnostics.TripleCounter();
+            inputStatus = new ComStat();
+            outputStatus = new ComStat();
 
-            fTimeouts = new Metrics.RuntimeCounters();
+            fTimeouts = new CommTimeouts();
 
             readBuffer = new byte[128 * 1024];
 
@@ -535,19 +536,19 @@ namespace DrateNix.nrCommLib
             if (Win32Native.IsHandleValid(port) == true)
             {
                 uint dwErrors;
-                Ie.NativeSerialApi.ClearCommError(port, out dwErrors, IntPtr.Zero);
-                Ie.NativeSerialApi.SetupComm(port, BufferInSize, BufferOutSize);
+                NativeSerialApi.ClearCommError(port, out dwErrors, IntPtr.Zero);
+                NativeSerialApi.SetupComm(port, BufferInSize, BufferOutSize);
 
                 ApplyTimeouts(port);
 
                 ApplyDcbSettings(port);
 
                 //setup the all EvenHandlers
-                Ie.NativeSerialApi.SetCommMask(port, fe.EventMask.EV_ERR | fe.EventMask.EV_BREAK |
-                    fe.EventMask.EV_RING | fe.EventMask.EV_RLSD |
-                    fe.EventMask.EV_DSR | fe.EventMask.EV_CTS |
-                    fe.EventMask.EV_RXFLAG | fe.EventMask.EV_RXCHAR |
-                    fe.EventMask.EV_TXEMPTY);
+                NativeSerialApi.SetCommMask(port, EventMask.EV_ERR | EventMask.EV_BREAK |
+                    EventMask.EV_RING | EventMask.EV_RLSD |
+                    EventMask.EV_DSR | EventMask.EV_CTS |
+                    EventMask.EV_RXFLAG | EventMask.EV_RXCHAR |
+                    EventMask.EV_TXEMPTY);
 
                 // Sets the RS-485 direction line to its receive level right after opening. The
                 // output queue is empty at this point, so the wait loop inside returns at once.
@@ -557,7 +558,7 @@ namespace DrateNix.nrCommLib
         }
 
         /// <summary>
-        /// High is read as the number of bytes still queued for transmission, and Middle as the
+        /// OutQueue is read as the number of bytes still queued for transmission, and InQueue as the
         /// number of bytes received but not yet read. Both return 0 when the handle is invalid or
         /// the query fails.
         /// </summary>
@@ -567,8 +568,8 @@ namespace DrateNix.nrCommLib
             {
                 uint dwError = 0;
 
-                if (IsHandleValid() && Ie.NativeSerialApi.ClearCommError(Handle, out dwError, ref outputStatus))
-                    return (int)outputStatus.High;
+                if (IsHandleValid() && NativeSerialApi.ClearCommError(Handle, out dwError, ref outputStatus))
+                    return (int)outputStatus.OutQueue;
 
                 return 0;
             }
@@ -580,8 +581,8 @@ namespace DrateNix.nrCommLib
             {
                 uint dwError;
 
-                if (IsHandleValid() && Ie.NativeSerialApi.ClearCommError(Handle, out dwError, ref outputStatus))
-                    return (int)outputStatus.Middle;
+                if (IsHandleValid() && NativeSerialApi.ClearCommError(Handle, out dwError, ref outputStatus))
+                    return (int)outputStatus.InQueue;
 
                 return 0;
             }
@@ -595,7 +596,7 @@ namespace DrateNix.nrCommLib
         {
             SerialPortSignals modemState = (SerialPortSignals)0;
             if (IsHandleValid())
-                Ie.NativeSerialApi.GetCommModemStatus(Handle, out modemState);
+                NativeSerialApi.GetCommModemStatus(Handle, out modemState);
 
             return modemState;
         }
@@ -643,7 +644,7 @@ namespace DrateNix.nrCommLib
         public bool SetStateDTR(bool state)
         {
             if (IsHandleValid() == true)
-                return Ie.NativeSerialApi.EscapeCommFunction(Handle, state ? le.LineSignal.SETDTR : le.LineSignal.CLRDTR);
+                return NativeSerialApi.EscapeCommFunction(Handle, state ? LineSignal.SETDTR : LineSignal.CLRDTR);
 
             return false;
         }
@@ -656,7 +657,7 @@ namespace DrateNix.nrCommLib
         public bool SetStateRTS(bool state)
         {
             if (IsHandleValid() == true)
-                return Ie.NativeSerialApi.EscapeCommFunction(Handle, state ? le.LineSignal.SETRTS : le.LineSignal.CLRRTS);
+                return NativeSerialApi.EscapeCommFunction(Handle, state ? LineSignal.SETRTS : LineSignal.CLRRTS);
             return false;
         }
 
@@ -835,11 +836,11 @@ namespace DrateNix.nrCommLib
                 string portNum = GetSelectedSymbolicName().Replace(@"\\?\", "");
 
                 // The name passed here has no device prefix, for example "COM3".
-                okClick = Ie.NativeSerialApi.CommConfigDialog(portNum, Win32Native.GetMainWindowHandle(), out commConfig);
+                okClick = NativeSerialApi.CommConfigDialog(portNum, Win32Native.GetMainWindowHandle(), out commConfig);
                 if (okClick == true)
                 {
                     if (this.IsHandleValid())
-                        Ie.NativeSerialApi.SetCommState(Handle, out commConfig.Device);
+                        NativeSerialApi.SetCommState(Handle, out commConfig.Dcb);
 
                     LoadFlowProtocol(Handle);
                 }

@@ -1,4 +1,4 @@
-namespace qe
+namespace CommNative
 {
     /// <summary>
     /// The 32-bit bit field of the DCB (fBinary .. fAbortOnError); its size keeps the DCB at 28 bytes.

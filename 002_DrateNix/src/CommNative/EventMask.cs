@@ -1,4 +1,4 @@
-namespace fe
+namespace CommNative
 {
     /// <summary>
     /// Serial port event mask (EV_* of SetCommMask, GetCommMask and WaitCommEvent).

@@ -1,4 +1,4 @@
-namespace le
+namespace CommNative
 {
     /// <summary>
     /// Extended functions of EscapeCommFunction.

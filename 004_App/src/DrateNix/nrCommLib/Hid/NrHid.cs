@@ -7,8 +7,6 @@ namespace DrateNix.nrCommLib.Hid
     using System.ComponentModel;
     using System.Drawing;
     using System.Threading;
-    using global::He;
-    using global::Ee;
     using w32 = global::DrateNix.nrCommLib.Win32Native;
 
     /// <summary>

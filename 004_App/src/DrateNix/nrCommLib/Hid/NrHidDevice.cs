@@ -17,11 +17,11 @@ namespace DrateNix.nrCommLib.Hid
         /// <summary>
         /// HID attributes (VID, PID, and Version number).
         /// </summary>
-        internal Pe.HidAttributes attributes;
+        internal HidAttributes attributes;
         /// <summary>
         /// HID capabilities.
         /// </summary>
-        internal qe.HidCaps capabilities;
+        internal HidCaps capabilities;
         /// <summary>
         /// Input buttons.
         /// </summary>
@@ -54,8 +54,8 @@ namespace DrateNix.nrCommLib.Hid
         /// Preparsed data of the open device (HidD_GetPreparsedData).
         /// </summary>
         internal IntPtr PreparsedData;
-        internal ref Pe.HidAttributes Attributes { get { return ref attributes; } }
-        internal ref qe.HidCaps Capabilities { get { return ref capabilities; } }
+        internal ref HidAttributes Attributes { get { return ref attributes; } }
+        internal ref HidCaps Capabilities { get { return ref capabilities; } }
         internal ref HIDP_BUTTON_CAPS[] ButtonCapsInput { get { return ref inputButtons; } }
         internal ref HIDP_VALUE_CAPS[] ValueCapsInput { get { return ref inputValues; } }
         internal ref HIDP_BUTTON_CAPS[] ButtonCapsOutput { get { return ref outputButtons; } }
@@ -87,8 +87,8 @@ namespace DrateNix.nrCommLib.Hid
             // The caps arrays start empty rather than null, so the public array properties never
             // return null before they are filled.
             Common.Helpers.Execute();
-            this.attributes = new Pe.HidAttributes();
-            this.capabilities = new qe.HidCaps();
+            this.attributes = new HidAttributes();
+            this.capabilities = new HidCaps();
             this.inputButtons = new HIDP_BUTTON_CAPS[0];
             this.inputValues = new HIDP_VALUE_CAPS[0];
             this.outputButtons = new HIDP_BUTTON_CAPS[0];
@@ -105,8 +105,8 @@ namespace DrateNix.nrCommLib.Hid
             : base()
         {
             Common.Helpers.Execute();
-            this.attributes = new Pe.HidAttributes();
-            this.capabilities = new qe.HidCaps();
+            this.attributes = new HidAttributes();
+            this.capabilities = new HidCaps();
             this.inputButtons = new HIDP_BUTTON_CAPS[0];
             this.inputValues = new HIDP_VALUE_CAPS[0];
             this.outputButtons = new HIDP_BUTTON_CAPS[0];

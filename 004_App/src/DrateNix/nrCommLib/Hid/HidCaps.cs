@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using DrateNix.nrCommLib.Hid;
 
-namespace qe
+namespace DrateNix.nrCommLib.Hid
 {
     /// <summary>
     /// Top-Level Collection's link collection value, usage and usage page, plus input,

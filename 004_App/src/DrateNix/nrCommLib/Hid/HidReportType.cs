@@ -1,4 +1,4 @@
-namespace Ee
+namespace DrateNix.nrCommLib.Hid
 {
     /// <summary>
     /// Report type passed to the HidP_ functions (native HIDP_REPORT_TYPE).

@@ -3,7 +3,7 @@ using System.Text;
 using System.Runtime.InteropServices;
 using DrateNix.nrCommLib.Hid;
 
-namespace He
+namespace DrateNix.nrCommLib.Hid
 {
     /// <summary>
     /// Win32 wrapper for hid.dll
@@ -290,9 +290,9 @@ namespace He
         [DllImport(HidDll, EntryPoint = "HidD_FreePreparsedData")]
         internal static extern bool FreePreparsedData(System.IntPtr ptr);
         [DllImport(HidDll, EntryPoint = "HidD_GetAttributes")]
-        internal static extern bool HidD_GetAttributes(System.IntPtr hidDeviceObject, ref Pe.HidAttributes Attributes);
+        internal static extern bool HidD_GetAttributes(System.IntPtr hidDeviceObject, ref HidAttributes Attributes);
         [DllImport(HidDll, EntryPoint = "HidP_GetCaps")]
-        internal static extern uint HidP_GetCaps(System.IntPtr PreparsedData, ref qe.HidCaps Capablities);
+        internal static extern uint HidP_GetCaps(System.IntPtr PreparsedData, ref HidCaps Capablities);
         [DllImport(HidDll, EntryPoint = "HidD_GetInputReport")]
         internal static extern bool HidD_GetInputReport(System.IntPtr hidDeviceObject, byte[] inputReportBuffer, int bufferLength);
 
@@ -307,13 +307,13 @@ namespace He
         internal static extern bool HidD_FlushQueue(System.IntPtr hidDeviceObject);
 
         [DllImport(HidDll, EntryPoint = "HidP_GetButtonCaps")]
-        internal static extern uint GetButtonCaps(Ee.HidReportType ReportType, [In, Out] HIDP_BUTTON_CAPS[] ButtonCaps, ref uint ButtonCapsLength, IntPtr PreparseData);
+        internal static extern uint GetButtonCaps(HidReportType ReportType, [In, Out] HIDP_BUTTON_CAPS[] ButtonCaps, ref uint ButtonCapsLength, IntPtr PreparseData);
 
         [DllImport(HidDll, EntryPoint = "HidP_GetValueCaps")]
-        internal static extern uint GetValueCaps(Ee.HidReportType ReportType, [In, Out] HIDP_VALUE_CAPS[] ValueCaps, ref uint ValueCapsLength, IntPtr PreparseData);
+        internal static extern uint GetValueCaps(HidReportType ReportType, [In, Out] HIDP_VALUE_CAPS[] ValueCaps, ref uint ValueCapsLength, IntPtr PreparseData);
 
         [DllImport(HidDll, EntryPoint = "HidP_MaxUsageListLength")]
-        internal static extern uint HidP_MaxUsageListLength(Ee.HidReportType ReportType, USAGE_PAGE UsagePage, IntPtr PreparsedData); 
+        internal static extern uint HidP_MaxUsageListLength(HidReportType ReportType, USAGE_PAGE UsagePage, IntPtr PreparsedData); 
         #endregion
 
         #region Helper functions

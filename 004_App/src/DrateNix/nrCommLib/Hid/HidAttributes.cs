@@ -1,6 +1,6 @@
 using System;
 
-namespace Pe
+namespace DrateNix.nrCommLib.Hid
 {
     /// <summary>
     /// HID Attributes structure

@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 using DrateNix.nrCommLib;
 using DrateNix.nrCommLib.Usb;
 
-namespace se
+namespace UsbInterop
 {
     internal interface ITransport
     {

@@ -10,7 +10,7 @@ using w32 = DrateNix.nrCommLib.Win32Native;
 
 namespace WinUsb {
     [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
-    internal partial class WinUsbDevice : se.ITransport {
+    internal partial class WinUsbDevice : UsbInterop.ITransport {
 
         private const string cnWINUSB_DLL = "Winusb.dll";
         private const UInt32 USB20_MODE = 0x03;

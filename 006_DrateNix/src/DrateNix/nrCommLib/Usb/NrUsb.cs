@@ -37,7 +37,7 @@ namespace DrateNix.nrCommLib.Usb
 		private NrUsbPipePairCollection fPipePairs;
 		private uint fIdVendor;
 		private uint fIdProduct;
-		private se.ITransport fhDevice;
+		private UsbInterop.ITransport fhDevice;
 		#endregion
 
 		#region Public Constructor & Destructor
@@ -182,7 +182,7 @@ namespace DrateNix.nrCommLib.Usb
 		/// Provide I/O Pipe object for the communication
 		/// </summary>
 		/// <returns>Returns the I/O Pipe object.</returns>
-		internal virtual se.ITransport CreateTransport()
+		internal virtual UsbInterop.ITransport CreateTransport()
 		{
 			// Devices bound to the WinUSB service use the WinUSB transport, and all other devices
 			// use UsbIoChannel. fCurrentDevice must be non-null here.
@@ -197,7 +197,7 @@ namespace DrateNix.nrCommLib.Usb
 		/// Gets the I/O Pipe object used for the communication.
 		/// </summary>
 		/// <returns>The I/O Pipe object or null.</returns>
-		internal se.ITransport GetTransport()
+		internal UsbInterop.ITransport GetTransport()
 		{
 			return this.fhDevice;
 		}

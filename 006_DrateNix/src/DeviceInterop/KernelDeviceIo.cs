@@ -43,7 +43,7 @@ namespace DeviceInterop
         [DllImport("kernel32.dll")]
         private static extern bool DeviceIoControl(IntPtr hDevice, uint dwIoControlCode, byte[] buffer, uint nInBufferSize, byte[] OutBuffer, uint nOutBufferSize, ref uint lpBytesReturned, uint lpOverlapped);
         [DllImport("kernel32.dll")]
-        private static extern bool DeviceIoControl(IntPtr hDevice, uint dwIoControlCode, ref NodeConnectionRequest lpInBuffer, uint nInBufferSize, out NodeConnectionRequest lpOutBuffer, uint nOutBufferSize, ref uint lpBytesReturned, uint lpOverlapped);
+        private static extern bool DeviceIoControl(IntPtr hDevice, uint dwIoControlCode, ref NodeInformation lpInBuffer, uint nInBufferSize, out NodeInformation lpOutBuffer, uint nOutBufferSize, ref uint lpBytesReturned, uint lpOverlapped);
         [DllImport("kernel32.dll")]
         private static extern bool DeviceIoControl(IntPtr hDevice, uint dwIoControlCode, ref PortConnectionInfo lpInBuffer, uint nInBufferSize, out PortConnectionInfo lpOutBuffer, uint nOutBufferSize, ref uint lpBytesReturned, uint lpOverlapped);
         [DllImport("kernel32.dll")]
@@ -141,19 +141,19 @@ namespace DeviceInterop
         }
 
         /// <summary>
-        /// If the call fails, Status.Header.Status is forced to 0 so callers can detect the failure
-        /// from the returned value.
+        /// If the call fails, HubInformation.HubDescriptor.NumberOfPorts is forced to 0, so callers
+        /// can detect the failure from the returned value.
         /// </summary>
-        public static NodeConnectionRequest GetNodeConnection(IntPtr hHubDevice)
+        public static NodeInformation GetNodeInformation(IntPtr hHubDevice)
         {
             uint BytesReturned = 0;
-            NodeConnectionRequest lpInBuffer = new NodeConnectionRequest();
-            NodeConnectionRequest lpOutBuffer = new NodeConnectionRequest();
+            NodeInformation lpInBuffer = new NodeInformation();
+            NodeInformation lpOutBuffer = new NodeInformation();
             uint nInBufferSize = (uint) Marshal.SizeOf(lpInBuffer);
             uint nOutBufferSize = (uint) Marshal.SizeOf(lpOutBuffer);
             if (!DeviceIoControl(hHubDevice, 0x220408, ref lpInBuffer, nInBufferSize, out lpOutBuffer, nOutBufferSize, ref BytesReturned, 0))
             {
-                lpOutBuffer.Status.Header.Status = 0;
+                lpOutBuffer.HubInformation.HubDescriptor.NumberOfPorts = 0;
             }
             return lpOutBuffer;
         }
@@ -272,24 +272,24 @@ namespace DeviceInterop
         }
 
         [StructLayout(LayoutKind.Sequential, Pack=1)]
-        public struct DeviceDescription
+        public struct HubDescriptor
         {
-            public byte Major;
-            public byte Minor;
-            public byte Status;
-            public ushort Flags;
-            public byte Reserved;
-            public byte Mode;
+            public byte DescriptorLength;
+            public byte DescriptorType;
+            public byte NumberOfPorts;
+            public ushort HubCharacteristics;
+            public byte PowerOnToPowerGood;
+            public byte HubControlCurrent;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst=64)]
-            public byte[] Payload;
+            public byte[] RemoveAndPowerMask;
         }
 
         [StructLayout(LayoutKind.Sequential, Pack=1)]
-        public struct NodeConnectionStatus
+        public struct HubInformation
         {
-            public KernelDeviceIo.DeviceDescription Header;
+            public KernelDeviceIo.HubDescriptor HubDescriptor;
             [MarshalAs(UnmanagedType.U1)]
-            public bool IsConnected;
+            public bool HubIsBusPowered;
         }
 
         public struct UintValueHolder
@@ -297,10 +297,10 @@ namespace DeviceInterop
             public uint Value;
         }
 
-        public struct NodeConnectionRequest
+        public struct NodeInformation
         {
-            public uint Index;
-            public KernelDeviceIo.NodeConnectionStatus Status;
+            public uint NodeType;
+            public KernelDeviceIo.HubInformation HubInformation;
         }
 
         /// <summary>
@@ -417,13 +417,13 @@ namespace DeviceInterop
         }
 
         [StructLayout(LayoutKind.Sequential, Pack=1)]
-        internal struct DescriptorPrefix
+        internal struct SetupPacket
         {
-            public byte Length;
-            public byte DescriptorType;
-            public ushort Flags;
-            public ushort Mask;
-            public ushort Limit;
+            public byte RequestType;
+            public byte Request;
+            public ushort Value;
+            public ushort Index;
+            public ushort Length;
         }
     }
 }

@@ -74,10 +74,10 @@ namespace WinUsb {
         internal static extern Boolean WinUsb_WritePipe(IntPtr InterfaceHandle, Byte PipeID, IntPtr Buffer, Int32 BufferLength, out Int32 LengthTransferred, IntPtr Overlapped);
 
         [DllImport(cnWINUSB_DLL, SetLastError = true)]
-        internal static extern Boolean WinUsb_ControlTransfer(IntPtr InterfaceHandle, KernelDeviceIo.DescriptorPrefix SetupPacket, byte[] Buffer, Int32 BufferLength, out Int32 LengthTransferred, ref w32.OVERLAPPED Overlapped);
+        internal static extern Boolean WinUsb_ControlTransfer(IntPtr InterfaceHandle, KernelDeviceIo.SetupPacket SetupPacket, byte[] Buffer, Int32 BufferLength, out Int32 LengthTransferred, ref w32.OVERLAPPED Overlapped);
 
         [DllImport(cnWINUSB_DLL, SetLastError = true)]
-        internal static extern Boolean WinUsb_ControlTransfer(IntPtr InterfaceHandle, KernelDeviceIo.DescriptorPrefix SetupPacket, byte[] Buffer, Int32 BufferLength, out Int32 LengthTransferred, IntPtr Overlapped);
+        internal static extern Boolean WinUsb_ControlTransfer(IntPtr InterfaceHandle, KernelDeviceIo.SetupPacket SetupPacket, byte[] Buffer, Int32 BufferLength, out Int32 LengthTransferred, IntPtr Overlapped);
 
         [DllImport(cnWINUSB_DLL, SetLastError = true)]
         internal static extern Boolean WinUsb_ResetPipe(IntPtr InterfaceHandle, Byte PipeID);
@@ -199,18 +199,18 @@ namespace WinUsb {
         }
 
         public Boolean ControlTransfer(ref NrUsbRequest aRequest, ref int aBytesReturned, IntPtr aEvent) {
-            KernelDeviceIo.DescriptorPrefix vControl = new KernelDeviceIo.DescriptorPrefix();
+            KernelDeviceIo.SetupPacket vControl = new KernelDeviceIo.SetupPacket();
             Boolean vResult = false;
 
             if (this.IsOpen()) {
                 // Packs the request type byte: recipient in bits 0-4, type in bits 5-6 and
                 // direction in bit 7. For example, a device-to-host vendor request to an interface
                 // gives 0x80 | 0x40 | 0x01 = 0xC1.
-                vControl.Length = (byte)((byte)aRequest.ReqRecipient | ((byte)aRequest.ReqType << 5) | (byte)((byte)aRequest.ReqDirection << 7));
-                vControl.DescriptorType = aRequest.Request;
-                vControl.Flags = aRequest.Value;
-                vControl.Mask = aRequest.Index;
-                vControl.Limit = aRequest.Length;
+                vControl.RequestType = (byte)((byte)aRequest.ReqRecipient | ((byte)aRequest.ReqType << 5) | (byte)((byte)aRequest.ReqDirection << 7));
+                vControl.Request = aRequest.Request;
+                vControl.Value = aRequest.Value;
+                vControl.Index = aRequest.Index;
+                vControl.Length = aRequest.Length;
 
                 // The data buffer must not be null, since its length is read here. The call passes
                 // the whole array length, while wLength comes from aRequest.Length.

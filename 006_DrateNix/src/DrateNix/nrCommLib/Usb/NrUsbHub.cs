@@ -15,7 +15,7 @@ namespace DrateNix.nrCommLib.Usb
         private NrUsbHost host;
         private List<NrUsbPort> lstPorts;
 
-        private KernelDeviceIo.NodeConnectionRequest portsInfo;
+        private KernelDeviceIo.NodeInformation portsInfo;
 
         #endregion
 
@@ -61,7 +61,7 @@ namespace DrateNix.nrCommLib.Usb
         /// <summary>
         /// Gets a value indicating whether the hub is self powered.
         /// </summary>
-        public bool IsPowered { get { return !portsInfo.Status.IsConnected; } }
+        public bool IsPowered { get { return !portsInfo.HubInformation.HubIsBusPowered; } }
 
         #endregion
 
@@ -69,14 +69,14 @@ namespace DrateNix.nrCommLib.Usb
 
         internal override uint GetMaxPower()
         {
-            return portsInfo.Status.Header.Mode;
+            return portsInfo.HubInformation.HubDescriptor.HubControlCurrent;
         }
 
         /// <summary>
         /// The hub descriptor gives this value in 2 ms units. For example, a descriptor value of 50
         /// gives 100 ms.
         /// </summary>
-        public uint StartDelay { get { return portsInfo.Status.Header.Reserved * 2u; } }
+        public uint StartDelay { get { return portsInfo.HubInformation.HubDescriptor.PowerOnToPowerGood * 2u; } }
 
         #endregion
         /// <summary>
@@ -86,9 +86,9 @@ namespace DrateNix.nrCommLib.Usb
         internal void EnumeratePorts(IntPtr hubHandle)
         {
             lstPorts.Clear();
-            portsInfo = KernelDeviceIo.GetNodeConnection(hubHandle);
+            portsInfo = KernelDeviceIo.GetNodeInformation(hubHandle);
             NrUsbPort aHost;
-            for (int portNumber = 1; portNumber <= portsInfo.Status.Header.Status; portNumber++)
+            for (int portNumber = 1; portNumber <= portsInfo.HubInformation.HubDescriptor.NumberOfPorts; portNumber++)
             {
                 aHost = new NrUsbPort(this, portNumber);
                 aHost.RefreshConnection(hubHandle);

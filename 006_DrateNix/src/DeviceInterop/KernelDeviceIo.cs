@@ -151,7 +151,7 @@ namespace DeviceInterop
             NodeInformation lpOutBuffer = new NodeInformation();
             uint nInBufferSize = (uint) Marshal.SizeOf(lpInBuffer);
             uint nOutBufferSize = (uint) Marshal.SizeOf(lpOutBuffer);
-            if (!DeviceIoControl(hHubDevice, 0x220408, ref lpInBuffer, nInBufferSize, out lpOutBuffer, nOutBufferSize, ref BytesReturned, 0))
+            if (!DeviceIoControl(hHubDevice, NodeInformationControl, ref lpInBuffer, nInBufferSize, out lpOutBuffer, nOutBufferSize, ref BytesReturned, 0))
             {
                 lpOutBuffer.HubInformation.HubDescriptor.NumberOfPorts = 0;
             }

@@ -5,5 +5,5 @@ namespace DrateNix.nrCommLib.Protocols
     public delegate void DataPacketLengthHandler(object sender, PacketLengthEventArgs e);
     public delegate void DataPacketEventHandler(object sender, NrDataPacket packet);
     public delegate void AnsiCommandHandler(object sender, AnsiCommandEventArgs e);
-    public delegate void TelwelleToandHandler(object sender, TelwelleToandEventArgs e);
+    public delegate void TelnetCommandHandler(object sender, TelnetCommandEventArgs e);
 }

@@ -17,8 +17,8 @@ namespace DrateNix.nrCommLib.Protocols
         const string DefTerminalType = "XTERM";
         const string DefTerminalSpeed = "19200,19200";
         const string DefXDisplayLocation = "NrTerminal:0.0";
-        private TelwelleToandEventArgs fCommandArgs;
-        public event TelwelleToandHandler OnCommand;
+        private TelnetCommandEventArgs fCommandArgs;
+        public event TelnetCommandHandler OnCommand;
         byte[] SetTerminalSizeCommand;
         /// <summary>
         /// I will – indicates the desire to begin doing something.
@@ -77,7 +77,7 @@ namespace DrateNix.nrCommLib.Protocols
 
         public NrTelnet()
         {
-            fCommandArgs = new TelwelleToandEventArgs();
+            fCommandArgs = new TelnetCommandEventArgs();
             // Shared buffer for all subnegotiation replies: 4 header bytes, up to 40 text bytes
             // and 2 trailing bytes make 46.
             SetTerminalSizeCommand = new byte[46];
@@ -91,7 +91,7 @@ namespace DrateNix.nrCommLib.Protocols
 
             dataPacket = new NrDataPacket();
             dataPacket.Caption = "DO";
-            dataPacket.Tag = (int)TelwelleToands.DO;
+            dataPacket.Tag = (int)TelnetCommands.DO;
             // Three-byte packets are IAC, the command byte and an option byte; two-byte ones carry
             // no option.
             dataPacket.PacketBegin = "\xFF\xFD";
@@ -100,28 +100,28 @@ namespace DrateNix.nrCommLib.Protocols
 
             dataPacket = new NrDataPacket();
             dataPacket.Caption = "WILL";
-            dataPacket.Tag = (int)TelwelleToands.WILL;
+            dataPacket.Tag = (int)TelnetCommands.WILL;
             dataPacket.PacketBegin = "\xFF\xFB";
             dataPacket.PacketLength = 3;
             fPackets.Add(dataPacket);
 
             dataPacket = new NrDataPacket();
             dataPacket.Caption = "WONT";
-            dataPacket.Tag = (int)TelwelleToands.WONT;
+            dataPacket.Tag = (int)TelnetCommands.WONT;
             dataPacket.PacketBegin = "\xFF\xFC";
             dataPacket.PacketLength = 3;
             fPackets.Add(dataPacket);
 
             dataPacket = new NrDataPacket();
             dataPacket.Caption = "DONT";
-            dataPacket.Tag = (int)TelwelleToands.DONT;
+            dataPacket.Tag = (int)TelnetCommands.DONT;
             dataPacket.PacketBegin = "\xFF\xFE";
             dataPacket.PacketLength = 3;
             fPackets.Add(dataPacket);
 
             dataPacket = new NrDataPacket();
             dataPacket.Caption = "SB-SE";
-            dataPacket.Tag = (int)TelwelleToands.SBSE;
+            dataPacket.Tag = (int)TelnetCommands.SBSE;
             dataPacket.PacketBegin = "\xFF\xFA";
             // Subnegotiation has no fixed length and ends at IAC SE.
             dataPacket.PacketEnd = "\xFF\xF0";
@@ -129,63 +129,63 @@ namespace DrateNix.nrCommLib.Protocols
 
             dataPacket = new NrDataPacket();
             dataPacket.Caption = "NOP";
-            dataPacket.Tag = (int)TelwelleToands.NOP;
+            dataPacket.Tag = (int)TelnetCommands.NOP;
             dataPacket.PacketBegin = "\xFF\xF1";
             dataPacket.PacketLength = 2;
             fPackets.Add(dataPacket);
             
             dataPacket = new NrDataPacket();
             dataPacket.Caption = "DM";
-            dataPacket.Tag = (int)TelwelleToands.DM;
+            dataPacket.Tag = (int)TelnetCommands.DM;
             dataPacket.PacketBegin = "\xFF\xF2";
             dataPacket.PacketLength = 2;
             fPackets.Add(dataPacket);
 
             dataPacket = new NrDataPacket();
             dataPacket.Caption = "BRK";
-            dataPacket.Tag = (int)TelwelleToands.BRK;
+            dataPacket.Tag = (int)TelnetCommands.BRK;
             dataPacket.PacketBegin = "\xFF\xF3";
             dataPacket.PacketLength = 2;
             fPackets.Add(dataPacket);
 
             dataPacket = new NrDataPacket();
             dataPacket.Caption = "IP";
-            dataPacket.Tag = (int)TelwelleToands.IP;
+            dataPacket.Tag = (int)TelnetCommands.IP;
             dataPacket.PacketBegin = "\xFF\xF4";
             dataPacket.PacketLength = 2;
             fPackets.Add(dataPacket);
 
             dataPacket = new NrDataPacket();
             dataPacket.Caption = "AO";
-            dataPacket.Tag = (int)TelwelleToands.AO;
+            dataPacket.Tag = (int)TelnetCommands.AO;
             dataPacket.PacketBegin = "\xFF\xF5";
             dataPacket.PacketLength = 2;
             fPackets.Add(dataPacket);
 
             dataPacket = new NrDataPacket();
             dataPacket.Caption = "AYT";
-            dataPacket.Tag = (int)TelwelleToands.AYT;
+            dataPacket.Tag = (int)TelnetCommands.AYT;
             dataPacket.PacketBegin = "\xFF\xF6";
             dataPacket.PacketLength = 2;
             fPackets.Add(dataPacket);
 
             dataPacket = new NrDataPacket();
             dataPacket.Caption = "EC";
-            dataPacket.Tag = (int)TelwelleToands.EC;
+            dataPacket.Tag = (int)TelnetCommands.EC;
             dataPacket.PacketBegin = "\xFF\xF7";
             dataPacket.PacketLength = 2;
             fPackets.Add(dataPacket);
 
             dataPacket = new NrDataPacket();
             dataPacket.Caption = "EL";
-            dataPacket.Tag = (int)TelwelleToands.EL;
+            dataPacket.Tag = (int)TelnetCommands.EL;
             dataPacket.PacketBegin = "\xFF\xF8";
             dataPacket.PacketLength = 2;
             fPackets.Add(dataPacket);
 
             dataPacket = new NrDataPacket();
             dataPacket.Caption = "GA";
-            dataPacket.Tag = (int)TelwelleToands.GA;
+            dataPacket.Tag = (int)TelnetCommands.GA;
             dataPacket.PacketBegin = "\xFF\xF9";
             dataPacket.PacketLength = 2;
             fPackets.Add(dataPacket);
@@ -215,7 +215,7 @@ namespace DrateNix.nrCommLib.Protocols
                 fCommandArgs.Packet=packet;
                 // Only negotiation commands get an automatic reply; all detected commands are
                 // still raised through OnCommand.
-                if ((int)fCommandArgs.Command <= (int)TelwelleToands.SBSE)
+                if ((int)fCommandArgs.Command <= (int)TelnetCommands.SBSE)
                     DoCommandProcess(fCommandArgs);
                 if (OnCommand != null)
                     OnCommand(this, fCommandArgs);
@@ -223,11 +223,11 @@ namespace DrateNix.nrCommLib.Protocols
             return pIndex;
         }
 
-        private void DoCommandProcess(TelwelleToandEventArgs commandArgs)
+        private void DoCommandProcess(TelnetCommandEventArgs commandArgs)
         {
             switch (commandArgs.Command)
             {
-                case TelwelleToands.DO:
+                case TelnetCommands.DO:
                     // Only these options are accepted with WILL; every other DO is refused with
                     // WONT.
                     if (commandArgs.Option == TelnetOptions.TerminalType
@@ -248,13 +248,13 @@ namespace DrateNix.nrCommLib.Protocols
                         DataWrite(WontCommand, 0, WontCommand.Length, true);
                     }
                     break;
-                case TelwelleToands.WILL:
+                case TelnetCommands.WILL:
                     DontCommand[2] = (byte)commandArgs.Option;
                     // Only a WILL for Status receives DONT; other WILL offers get no reply.
                     if (commandArgs.Option == TelnetOptions.Status)
                         DataWrite(DontCommand, 0, WillCommand.Length, true);
                     break;
-                case TelwelleToands.SBSE:
+                case TelnetCommands.SBSE:
                     // Data[3] equal to 1 is the SEND request; only then is a value answered.
                     if (commandArgs.Packet.DataLength > 3 && commandArgs.Packet.Data[3] == 1)
                         switch (commandArgs.Option)
@@ -273,9 +273,9 @@ namespace DrateNix.nrCommLib.Protocols
                                 break;
                         }
                     break;
-                case TelwelleToands.DONT:
+                case TelnetCommands.DONT:
                     break;
-                case TelwelleToands.WONT:
+                case TelnetCommands.WONT:
                     break;
             }
         }
@@ -319,22 +319,22 @@ namespace DrateNix.nrCommLib.Protocols
             length += 6;
             DataWrite(SetTerminalSizeCommand, 0, length, true);
         }
-        private void TerminalTypeAnswer(TelwelleToandEventArgs commandArgs)
+        private void TerminalTypeAnswer(TelnetCommandEventArgs commandArgs)
         {
             Logging(DetailLevel.Debug, "Answer SB-SE TerminalType");
             SetResponseAndWrite(0x18, TerminalType, DefTerminalType, 40);
         }
-        private void TerminalSpeadAnswer(TelwelleToandEventArgs commandArgs)
+        private void TerminalSpeadAnswer(TelnetCommandEventArgs commandArgs)
         {
             Logging(DetailLevel.Debug, "Answer SB-SE TerminalSpeed");
             SetResponseAndWrite(0x20, TerminalSpeed, DefTerminalSpeed, 40);
         }
-        private void XDisplayLocationAnswer(TelwelleToandEventArgs commandArgs)
+        private void XDisplayLocationAnswer(TelnetCommandEventArgs commandArgs)
         {
             Logging(DetailLevel.Debug, "Answer X Display Location");
             SetResponseAndWrite(0x23, XDisplayLocation, DefXDisplayLocation, 40);
         }
-        private void NewEnvironmentAnswer(TelwelleToandEventArgs commandArgs)
+        private void NewEnvironmentAnswer(TelnetCommandEventArgs commandArgs)
         {
             Logging(DetailLevel.Debug, "Answer Environment Variable (none)");
             // Empty value and default: the reply is just IAC SB 0x27 0 IAC SE, so no variables are

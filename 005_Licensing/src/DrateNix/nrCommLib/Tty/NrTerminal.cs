@@ -428,7 +428,7 @@ namespace DrateNix.nrCommLib.Tty
         /// </summary>
         public NrTerminal()
         {
-            this.m_Telnet.OnCommand += new TelwelleToandHandler(this.m_Telnet_OnCommand);
+            this.m_Telnet.OnCommand += new TelnetCommandHandler(this.m_Telnet_OnCommand);
             ((NrBaseDataProcessor)this.m_Telnet).OnDataWrite += new DataEventHandler(this.m_Telnet_OnDataWrite);
             this.m_Ansi.OnCommand += new AnsiCommandHandler(this.m_Ansi_OnCommand);
 
@@ -798,7 +798,7 @@ namespace DrateNix.nrCommLib.Tty
 
         #region Processing of TELNET
 
-        private void m_Telnet_OnCommand(object sender, TelwelleToandEventArgs e)
+        private void m_Telnet_OnCommand(object sender, TelnetCommandEventArgs e)
         {
         }
 

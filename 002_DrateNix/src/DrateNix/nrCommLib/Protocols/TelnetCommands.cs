@@ -6,7 +6,7 @@ namespace DrateNix.nrCommLib.Protocols
     /// <summary>
     /// Telnet commands
     /// </summary>
-    public enum TelwelleToands
+    public enum TelnetCommands
     {
         /// <summary>
         /// Do something

@@ -9,19 +9,19 @@ namespace DrateNix.nrCommLib.Protocols
     /// static member is used.
     /// </summary>
     [LicenseProvider(typeof(Licensing.DecryptingLicenseProvider))]
-    public class TelwelleToandEventArgs : EventArgs
+    public class TelnetCommandEventArgs : EventArgs
     {
-        public TelwelleToandEventArgs()
+        public TelnetCommandEventArgs()
         {
         }
 
-        static TelwelleToandEventArgs()
+        static TelnetCommandEventArgs()
         {
-            LicenseManager.Validate(typeof(TelwelleToandEventArgs));
+            LicenseManager.Validate(typeof(TelnetCommandEventArgs));
         }
 
         private NrDataPacket fPacket;
-        public TelwelleToands Command;
+        public TelnetCommands Command;
         public TelnetOptions Option;
 
         public NrDataPacket Packet
@@ -32,13 +32,13 @@ namespace DrateNix.nrCommLib.Protocols
                 fPacket = value;
                 // Setting Packet recomputes Command and Option, so one instance can be reused for
                 // every detected packet.
-                Command = (TelwelleToands)fPacket.Tag;
+                Command = (TelnetCommands)fPacket.Tag;
                 // With two bytes or fewer there is no option byte, so 0x100 is used; it fails the
                 // range test below and the option becomes UnknownOptions.
                 int optionCode = (fPacket.DataLength <= 2) ? 0x100 : fPacket.Data[2];
                 // Only negotiation commands up to SBSE carry an option byte; option codes above 41
                 // other than 0xFF are treated as unknown.
-                if ((int)Command <= (int)TelwelleToands.SBSE && (optionCode <= 41  || optionCode == 0xFF))
+                if ((int)Command <= (int)TelnetCommands.SBSE && (optionCode <= 41  || optionCode == 0xFF))
                     Option = (TelnetOptions)optionCode;
                 else
                     Option = TelnetOptions.UnknownOptions;

@@ -12,7 +12,7 @@ namespace DrateNix.nrCommLib
 	public class NrBaseAsyncResult : IAsyncResult, IDisposable
 	{
 		#region local variables
-		private IntPtr fping;
+		private IntPtr fOverlapped;
 
         internal AsyncCallback asyncCallback;
         internal ManualResetEvent completedEvent;
@@ -24,13 +24,13 @@ namespace DrateNix.nrCommLib
         private byte[] fBuffer;
 		#endregion
 
-		// each new asynchronous result shall have a service event (fping) assigned
+		// each new asynchronous result shall have a service event (fOverlapped) assigned
 		// the overlapped structure's sub-structure has its space for storing such an event
 
 		public NrBaseAsyncResult(object userData, IntPtr pov)
 		{
             asyncState = userData;
-			fping = pov;
+			fOverlapped = pov;
 
 			completedEvent = new ManualResetEvent(false);
 
@@ -67,7 +67,7 @@ namespace DrateNix.nrCommLib
             // The overlapped block is freed only when fFreeEvent is set. Otherwise the block stays
             // owned by whoever created it.
             if (fFreeEvent)
-                Win32Native.OverlappedFree(fping);
+                Win32Native.OverlappedFree(fOverlapped);
 
             fFreeEvent = false;
         }
@@ -94,7 +94,7 @@ namespace DrateNix.nrCommLib
 		}
 		public IntPtr Overlapped
 		{
-			get { return fping; }
+			get { return fOverlapped; }
 		}
 		#endregion
 

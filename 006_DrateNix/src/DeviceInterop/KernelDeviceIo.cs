@@ -396,14 +396,14 @@ namespace DeviceInterop
 
         public struct NameRecord
         {
-            public uint Size;
-            public uint Flags;
+            public uint ConnectionIndex;
+            public uint ActualLength;
             [MarshalAs(UnmanagedType.LPWStr)]
             private string DriverKeyName;
         }
 
         [StructLayout(LayoutKind.Sequential, Pack=1)]
-        public struct OpaqueBuffer
+        public struct InterfaceDescriptor
         {
             private byte Reserved;
             private byte Reserved2;

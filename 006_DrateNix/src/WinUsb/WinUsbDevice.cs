@@ -32,7 +32,7 @@ namespace WinUsb {
         internal static extern Boolean WinUsb_GetDescriptor(IntPtr InterfaceHandle, Byte DescriptorType, Byte Index, UInt16 LanguageID, out Byte[] Buffer, UInt32 BufferLength, out UInt32 LengthTransferred);
 
         [DllImport(cnWINUSB_DLL, SetLastError = true)]
-        internal static extern Boolean WinUsb_QueryInterfaceSettings(IntPtr InterfaceHandle, Byte AlternateInterfaceNumber, out KernelDeviceIo.OpaqueBuffer UsbAltInterfaceDescriptor);
+        internal static extern Boolean WinUsb_QueryInterfaceSettings(IntPtr InterfaceHandle, Byte AlternateInterfaceNumber, out KernelDeviceIo.InterfaceDescriptor UsbAltInterfaceDescriptor);
 
         [DllImport(cnWINUSB_DLL, SetLastError = true)]
         internal static extern Boolean WinUsb_QueryDeviceInformation(IntPtr InterfaceHandle, UInt32 InformationType, out UInt32 BufferLength, out Byte[] Buffer);
@@ -104,7 +104,7 @@ namespace WinUsb {
         internal static extern Boolean WinUsb_GetOverlappedResult(IntPtr InterfaceHandle, IntPtr Overlapped, ref Int32 lpNumberOfBytesTransferred, Boolean bWait);
 
         [DllImport(cnWINUSB_DLL, SetLastError = true)]
-        internal static extern KernelDeviceIo.OpaqueBuffer WinUsb_ParseConfigurationDescriptor(KernelDeviceIo.ConfigurationDescriptor ConfigDesc, UInt32 InterfaceDesc, Int64 InterfaceNumber, Int64 AlternateSetting, Int64 InterfaceClass, Int64 InterfaceSubClass, Int64 InterfaceProtocol);
+        internal static extern KernelDeviceIo.InterfaceDescriptor WinUsb_ParseConfigurationDescriptor(KernelDeviceIo.ConfigurationDescriptor ConfigDesc, UInt32 InterfaceDesc, Int64 InterfaceNumber, Int64 AlternateSetting, Int64 InterfaceClass, Int64 InterfaceSubClass, Int64 InterfaceProtocol);
 
         [DllImport(cnWINUSB_DLL, SetLastError = true)]
         internal static extern KernelDeviceIo.DescriptorHeader WinUsb_ParseDescriptors(IntPtr DescriptorBuffer, UInt64 Parhashcode, UInt32 TotalLength, Int64 DescriptorType);

@@ -159,9 +159,8 @@ namespace DrateNix.nrCommLib
         internal virtual void DispatchEvents(EventMask aMask)
         {
             // ClearCommError both reads the line error bits and fills inputStatus, whose InQueue
-            // field is used below as the number of bytes waiting. Any error bit is reported and
-            // ends handling of this mask, so the data, TX and signal flags in the same mask are
-            // not acted on.
+            // field is used below as the number of bytes waiting. Any error bit is reported before
+            // the data, TX and signal flags in the same mask are acted on.
             uint dwErrors = 0;
             try
             {
@@ -170,17 +169,15 @@ namespace DrateNix.nrCommLib
                     if (dwErrors != 0)
                     {
                         RaiseCommError(dwErrors);
-                        return;
                     }
 
                     //char read event was detected
                     if (((aMask & EventMask.EV_RXCHAR) != 0) || (inputStatus.InQueue > 0))
                     {
-                        // The byte count comes from inputStatus.InQueue, but readBuffer has a fixed
-                        // size of 128 KiB.
+                        // The byte count comes from inputStatus.InQueue, at most the size of readBuffer.
                         int count;
                         if (IsReadNeeded())
-                            if ((count = Read(readBuffer, 0, (int)inputStatus.InQueue)) > 0)
+                            if ((count = Read(readBuffer, 0, Math.Min((int)inputStatus.InQueue, readBuffer.Length))) > 0)
                                 DoInputData(readBuffer, 0, count);
                     }
 
@@ -552,6 +549,7 @@ namespace DrateNix.nrCommLib
 
                 // Sets the RS-485 direction line to its receive level right after opening. The
                 // output queue is empty at this point, so the wait loop inside returns at once.
+                Handle = port;
                 RS485TurnAfterSend();
             }
             return port;

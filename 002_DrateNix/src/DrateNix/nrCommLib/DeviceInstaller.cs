@@ -138,13 +138,13 @@ namespace DrateNix.nrCommLib
         private static extern IntPtr SetupDiOpenDevRegKey(IntPtr hDevInfo, ref DeviceInfoData deviceInfoData, uint scope, uint hwProfile, uint keyType, uint samDesired);
 
         [DllImport(SETUPDLL, SetLastError = true)]
-        private static extern bool SetupDiGetINFClass(string infname, ref Guid classGuid, byte[] className, uint classNameSize, uint requiredSize);
+        private static extern bool SetupDiGetINFClass(string infname, ref Guid classGuid, byte[] className, uint classNameSize, IntPtr requiredSize);
 
         [DllImport(SETUPDLL)]
         private static extern IntPtr SetupDiCreateDeviceInfoList(ref Guid classGuid, uint hwnd);
 
         [DllImport(SETUPDLL, SetLastError = true)]
-        private static extern bool SetupDiCreateDeviceInfo(IntPtr deviceInfoSet, string devName, ref Guid classGuid, string devDesc, uint hwnd, uint creationFlags, ref DeviceInfoData deviceInfoData);
+        private static extern bool SetupDiCreateDeviceInfo(IntPtr deviceInfoSet, string devName, ref Guid classGuid, string devDesc, IntPtr hwnd, uint creationFlags, ref DeviceInfoData deviceInfoData);
 
         [DllImport(SETUPDLL, SetLastError = true)]
         private static extern bool SetupDiSetDeviceRegistryProperty(IntPtr deviceInfoSet, ref DeviceInfoData deviceInfoData, uint property, byte[] propertyBuffer, uint propertyBufferSize);
@@ -475,7 +475,7 @@ namespace DrateNix.nrCommLib
             Guid g = new Guid();
             //Find ClassName and GUID from INF file
             byte[] classN = new byte[MAX_CLASS_NAME_LEN];
-            if (!SetupDiGetINFClass(infFile, ref g, classN, MAX_CLASS_NAME_LEN, 0))
+            if (!SetupDiGetINFClass(infFile, ref g, classN, MAX_CLASS_NAME_LEN, IntPtr.Zero))
                 return false;
 
             String className = AnsiEncoding.GetString(classN, 0, classN.Length);
@@ -488,7 +488,7 @@ namespace DrateNix.nrCommLib
             DeviceInfoData devInfo = new DeviceInfoData();
             devInfo.CbSize = (uint)Marshal.SizeOf(devInfo);
 
-            if (SetupDiCreateDeviceInfo(hDevInfo, className, ref g, null, 0, DICD_GENERATE_ID, ref devInfo))
+            if (SetupDiCreateDeviceInfo(hDevInfo, className, ref g, null, IntPtr.Zero, DICD_GENERATE_ID, ref devInfo))
             {
                 byte[] hardwareId = new byte[hId.Length + 4];
                 Encoding.ASCII.GetBytes(hId, 0, hId.Length, hardwareId, 0);
@@ -565,7 +565,7 @@ namespace DrateNix.nrCommLib
                 {
                     try
                     {
-                        vetoName = Encoding.Unicode.GetString(vName, 0, vName.Length);
+                        vetoName = AnsiEncoding.GetString(vName, 0, vName.Length);
 
                     }
                     catch

@@ -432,7 +432,7 @@ public class NrBaseIO : Component, InrLogging
       byte[] b = new byte[nDestLength];
       int rc = Read(b, 0, b.Length);
       if (rc > 0)
-        fEncoding.GetChars(b, 0, rc, buffer, offset);
+        rc = fEncoding.GetChars(b, 0, rc, buffer, offset);
       b = null;
       return rc;
     }

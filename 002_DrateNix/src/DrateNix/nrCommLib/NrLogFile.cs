@@ -40,8 +40,8 @@ namespace DrateNix.nrCommLib
         {
             fileLock = new object();
             lineBuilder = new StringBuilder();
-            FileName = "";
             fullFileName = "";
+            FileName = "";
             DateTimeFormat = DefaultDateTimeFormat;
             EnableDebugOutput = true;
             EnableFileOutput = true;
@@ -110,7 +110,7 @@ namespace DrateNix.nrCommLib
                 }
             }
 
-            if (EnableSysEventOutput)
+            if (EnableSysEventOutput && level <= SysEventLevel)
                 AppendRecordToEventLog(level, line);
         }
         private void AppendRecordToEventLog(DetailLevel level, string line)

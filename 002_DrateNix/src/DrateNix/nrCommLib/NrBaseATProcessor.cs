@@ -45,6 +45,7 @@ namespace DrateNix.nrCommLib
             evtCommandFinished = new ManualResetEvent(false);
             BufferDriver = new NrCustomATDriver();
             BufferDriver.LoadFromString(INF_Buffer);
+            SetDriver(BufferDriver);
         }
 
         protected override void DoHandlePacket(int i)
@@ -253,7 +254,7 @@ namespace DrateNix.nrCommLib
             string s = ReplaceMacros(cmdAT.Command);
             Logging(DetailLevel.Debug, "send:" + s);
             // Async write with no waiting
-            DataWrite(this.Encoding.GetBytes(s), 0, s.Length, true);
+            DataWrite(this.Encoding.GetBytes(s), 0, this.Encoding.GetByteCount(s), true);
             // all responses finished except each waiting cmdAT.idExpectedReply response
             // For AT_CREG? response must need set fStates fields with new values and trigger events.
             driver.SetResponsePriority(cmdAT.idExpectedReply, 1);

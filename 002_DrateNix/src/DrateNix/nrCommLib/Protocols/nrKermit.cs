@@ -612,16 +612,13 @@ namespace DrateNix.nrCommLib.Protocols
 					DoSendInit();
 					break;
 				case FILE_HEADER:
-					DoSend_FileHeader();
-					break;
 				case FILE_ATTRIB:
-					DoSend_FileAttrib();
+				case END_OF_FILE:
+					fSequence--;
+					DoSendKermitPacket1(fSndPacket);
 					break;
 				case DATA:
 					Do_Data(false);
-					break;
-				case END_OF_FILE:
-					Do_Eof(false);
 					break;
 				case BREAK:
 				case ERROR:

@@ -69,6 +69,8 @@ namespace DrateNix.nrCommLib.Protocols
                 {
                     DataErrorEventArgs er = new DataErrorEventArgs();
                     er.Error = error;
+                    er.ErrorCount = ErrorCount;
+                    er.ErrorMax = ErrorLimit;
                     dataErrorHandler(this, er);
                 }
             }
@@ -179,7 +181,7 @@ namespace DrateNix.nrCommLib.Protocols
                 if (string.IsNullOrEmpty(q))
                     q = ".";
 
-                foreach (string w in Directory.GetFiles(q, Path.GetFileName(f)))
+                foreach (string w in Directory.GetFiles(q, Path.GetFileName(f.Trim())))
                 {
                     listFiles.Add(new FileInfo(w));
                     TotalFileSize += (uint)listFiles[listFiles.Count - 1].Length;

@@ -1163,8 +1163,8 @@ namespace GARNOZA
             double tmp1 = 0;
             double tmp2 = 0;
             // This relies on fastLine1.XValues being in ascending order. It returns the closer of
-            // the two points around freq, and 0 when freq lies below the first point, above the
-            // last point, or when the series is empty.
+            // the two points around freq, the last point when freq lies above it, and 0 when freq
+            // lies below the first point or when the series is empty.
             for (int i = 0; i < fastLine1.Count; i++)
             {
                 if (fastLine1.XValues[i] == freq)
@@ -1185,7 +1185,7 @@ namespace GARNOZA
                     return n;
                 }
             }
-            return 0;
+            return fastLine1.Count > 0 ? fastLine1.Count - 1 : 0;
         }
 
         private void DrawMarker(Graphics3D g)
@@ -2176,6 +2176,7 @@ namespace GARNOZA
         {
             wfOffset = (-numWfMin.Value);
             wfOffset -= 100;
+            numWfGain_ValueChanged(sender, e);
         }
 
         private void numWfGain_ValueChanged(object sender, EventArgs e)

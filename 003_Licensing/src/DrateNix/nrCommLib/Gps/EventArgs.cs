@@ -53,7 +53,6 @@ namespace DrateNix.nrCommLib.Gps
             Coordinate = new Coordinate();
             Course = new Course();
             Quality = new Quality();
-            // Records construction time only. Later raises do not update it.
             Time = DateTime.Now;
         }
 

@@ -224,6 +224,7 @@ namespace DrateNix.nrCommLib.Gps
         		coordinateHandlerArgs.Coordinate.Assign(coordinate);
         		coordinateHandlerArgs.Course.Assign(course);
         		coordinateHandlerArgs.Quality.Assign(quality);
+        		coordinateHandlerArgs.Time = DateTime.Now;
         		OnCoordinate(this, coordinateHandlerArgs);
         	}
         }
@@ -430,7 +431,7 @@ namespace DrateNix.nrCommLib.Gps
             if ((OnSatellite != null) && (fields[1] == fields[2]))
             {
                 satellites.Sort(comparer);
-                OnSatellite(this, new GpsSatelliteEventArgs() { Satellites = satellites });
+                OnSatellite(this, new GpsSatelliteEventArgs() { Satellites = satellites, Time = DateTime.Now });
             }
         }
 

@@ -576,7 +576,7 @@ namespace DrateNix.nrCommLib.Tty
             if (DoubleEscape)
                 this.m_CharacterToByteArray[Keys.Escape] = new byte[] { 27, 27 };
             else
-                this.m_CharacterToByteArray.Remove(Keys.Escape);
+                this.m_CharacterToByteArray[Keys.Escape] = new byte[] { 27 };
         }
         private void UpdateFuncKeysToEscape()
         {

@@ -351,7 +351,10 @@ namespace DrateNix.nrCommLib.Hid
 
             if (fHidDevice != null)
                 if (fHidDevice.PreparsedData != IntPtr.Zero)
+                {
                     HidApi.FreePreparsedData(fHidDevice.PreparsedData);
+                    fHidDevice.PreparsedData = IntPtr.Zero;
+                }
 
             // Buffers become null after close, so OutputReport, InputReport and FeatureReport
             // return null until the next open.
@@ -405,7 +408,7 @@ namespace DrateNix.nrCommLib.Hid
                     break;
                 }
 
-                if (eventThreadTerminated.WaitOne(0) && !IsHandleValid())
+                if (eventThreadTerminated.WaitOne(0) || !IsHandleValid())
                 {
                     break;
                 }
@@ -487,11 +490,8 @@ namespace DrateNix.nrCommLib.Hid
             if (!IsHandleValid())
                 return false;
 
-            // Returns true once the write was issued while the handle is valid. The return value
-            // does not report whether the write itself succeeded.
-            Write(Report, 0, Report.Length);
-
-            return true;
+            // Returns true only when at least one byte was written.
+            return Write(Report, 0, Report.Length) > 0;
         }
 
 

@@ -318,9 +318,7 @@ namespace DrateNix.nrCommLib.Usb
 		/// </summary>
 		public byte VerLo
 		{
-			// This is only the lowest BCD nibble of bcdUSB, so for 0x0210 it returns 0, not the
-			// minor byte 0x10.
-			get { return (byte)(fInfoEx.DeviceDescriptor.UsbVersion & 0xF); }
+			get { return (byte)(fInfoEx.DeviceDescriptor.UsbVersion & 0xFF); }
 		}
 
 		/// <summary>

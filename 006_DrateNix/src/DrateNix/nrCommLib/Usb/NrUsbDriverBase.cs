@@ -150,8 +150,8 @@ namespace DrateNix.nrCommLib.Usb {
                 this.Logging(DetailLevel.Debug,"Install driver.");
                 Boolean vReboot = false;
                 Boolean vResult = UpdateDriverForPlugAndPlayDevicesA(w32.GetMainWindowHandle(), GetHWID(), Path.Combine(fInfTempFolder, NR_INF), INSTALLFLAG_FORCE, out vReboot);
-                // The result and last Win32 error are only logged; a false result from the install
-                // call does not throw.
+                if (!vResult)
+                    throw new Win32Exception(Marshal.GetLastWin32Error());
                 this.Logging(DetailLevel.Debug, @"Driver installation is finished . " + vResult.ToString() + " " + Marshal.GetLastWin32Error().ToString("X"));
 
             } catch (Exception e) {

@@ -12,7 +12,7 @@ namespace DrateNix.nrCommLib.Protocols {
   [Serializable,
    System.ComponentModel.LicenseProvider(typeof(global::Licensing.DecryptingLicenseProvider))]
   public class NrDataPacket : ISerializable {
-    private const int BUFFER_LENGTH = 16 * 1024;           // its may be small portion of the packet
+    private const int BUFFER_LENGTH = 16 * 1024;           // first size of the buffer; it grows for longer packets
 
     NrCommEvent CommEvent = new NrCommEvent();
     private PacketState cState;
@@ -116,6 +116,8 @@ namespace DrateNix.nrCommLib.Protocols {
       if (!Active || cState == PacketState.inEmpty)
         return false;
       if (cState != PacketState.inBegin) {
+        if (idx == fData.Length)
+          Array.Resize(ref fData, fData.Length * 2);
         fData[idx++] = (byte)ch;
       }
       if (cState == PacketState.inBinaryTimeout) {

@@ -575,7 +575,8 @@ namespace DrateNix.nrCommLib.Protocols
 						case ERROR:
 							break;
 					}
-					DoSend_Ack();
+					if (State == FileTransferState.Receive)
+						DoSend_Ack();
 					break;
 	
 				case FileTransferState.Send:
@@ -726,9 +727,10 @@ namespace DrateNix.nrCommLib.Protocols
 					streamFile.WriteByte(b);
 					le++;
 				}
-				catch
+				catch (Exception e)
 				{
-					break;
+					DoAbort(e.Message);
+					return;
 				}
 			}
 			ProgressAdd(le);

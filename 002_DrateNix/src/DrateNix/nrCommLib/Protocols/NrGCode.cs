@@ -25,6 +25,7 @@ namespace DrateNix.nrCommLib.Protocols
         private EventHandler mPing;
         private int mPendingCMD;
         private int mPacketIndex;
+        private string mLastCMD;
 
         /// <summary>
         /// Creates a new instance of <see cref="NrGCode"/>.
@@ -140,6 +141,8 @@ namespace DrateNix.nrCommLib.Protocols
         private void DoResendRequest(NrDataPacket packet)
         {
             ReSendLine();
+            // The failed line goes out again as N1 after the renumbering.
+            if (mLastCMD != null) DoSend(mLastCMD, true);
         }
 
         private void ReSendLine()
@@ -169,6 +172,7 @@ namespace DrateNix.nrCommLib.Protocols
             }
             // Set before writing so a reply arriving during the write still clears it afterwards.
             Interlocked.Exchange(ref mPendingCMD, 1);
+            if (!bypass) mLastCMD = cmd;
             DoSendGCommand(cmd);
         }
 

@@ -299,11 +299,11 @@ namespace DrateNix.nrCommLib
             if (aEvent == null) aEvent = this.evtCommandFinished;
             if (mseconds == 0) mseconds = this.defaultTimeout;
             uint nTimer;
-            // TickCount is signed and the deadline is unsigned. A negative TickCount or a value
-            // near the wrap point makes the loop end at once or run longer than intended.
+            // The time left is the deadline less the tick count, read as signed, so the wait ends on
+            // time also when TickCount turns negative or wraps.
             nTimer = (uint)Environment.TickCount + mseconds;
 
-            while (Environment.TickCount < nTimer && this.IsDeviceEnable())
+            while (unchecked((int)(nTimer - (uint)Environment.TickCount)) > 0 && this.IsDeviceEnable())
             {
                 try
                 {

@@ -163,14 +163,14 @@ namespace ZModemProtocol {
         return result;
       }
       public void SetCrc16(ushort value) {
-        sBuf[5] = (byte)(value & 255);
-        sBuf[6] = (byte)((value >> 8) & 255);
+        sBuf[5] = (byte)((value >> 8) & 255);
+        sBuf[6] = (byte)(value & 255);
         sBuf[7] = 0;
         sBuf[8] = 0;
       }
       public ushort GetCrc16() {
-        ushort result = sBuf[6];
-        result = (ushort)((result << 8) | sBuf[5]);
+        ushort result = sBuf[5];
+        result = (ushort)((result << 8) | sBuf[6]);
         return result;
       }
       public void Clear() {
@@ -279,7 +279,7 @@ namespace ZModemProtocol {
         Caption = "Binary packet ZCRCE",
         Active = false,
         WildChar = '?',
-        PacketEnd = ZPAD + ZDLE + ZCRCE + "??"
+        PacketEnd = ZDLE + "" + (char)ZCRCE + "??"
       };
       fPackets.Add(work);
       packetBinaryPacketZCRCE = fPackets.Count - 1;
@@ -288,7 +288,7 @@ namespace ZModemProtocol {
         Caption = "Binary packet ZCRCG",
         Active = false,
         WildChar = '?',
-        PacketEnd = ZPAD + ZDLE + ZCRCG + "??"
+        PacketEnd = ZDLE + "" + (char)ZCRCG + "??"
       };
       fPackets.Add(work);
       packetBinaryPacketZCRCG = fPackets.Count - 1;
@@ -297,7 +297,7 @@ namespace ZModemProtocol {
         Caption = "Binary packet ZCRCQ",
         Active = false,
         WildChar = '?',
-        PacketEnd = ZPAD + ZDLE + ZCRCQ + "??"
+        PacketEnd = ZDLE + "" + (char)ZCRCQ + "??"
       };
       fPackets.Add(work);
       packetBinaryPacketZCRCQ = fPackets.Count - 1;
@@ -306,7 +306,7 @@ namespace ZModemProtocol {
         Caption = "Binary packet ZCRCW",
         Active = false,
         WildChar = '?',
-        PacketEnd = ZPAD + ZDLE + ZCRCW + "??"
+        PacketEnd = ZDLE + "" + (char)ZCRCW + "??"
       };
       fPackets.Add(work);
       packetBinaryPacketZCRCW = fPackets.Count - 1;
@@ -398,7 +398,7 @@ namespace ZModemProtocol {
 
     private void ReceiveFileInfo() {
       string info = Encoding.Default.GetString(tempArray, 0, dataPacketPromp);
-      string[] parts = info.Split(new[] { '\0', ' ' });
+      string[] parts = info.Split(new[] { '\0' });
       string fileName = parts[0].Trim();
       int separator = fileName.LastIndexOfAny(new[] { '/', '\\', ':' });
       if (separator >= 0)
@@ -462,7 +462,7 @@ namespace ZModemProtocol {
       StringBuilder S = new StringBuilder();
       S.Append(ZPAD + "" + ZPAD + ZDLE + ZHEX);
       for (int i = 0; i < 7; i++)
-        S.Append(DataHeader.GetBuffer()[i].ToString("X2"));
+        S.Append(DataHeader.GetBuffer()[i].ToString("x2"));
       S.Append("\r\n\x11");
       DataWrite(Encoding.Default.GetBytes(S.ToString()), 0, S.Length, true);
     }

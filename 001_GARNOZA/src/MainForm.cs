@@ -2110,10 +2110,10 @@ namespace GARNOZA
 
         private void bTest_Click(object sender, EventArgs e)
         {
-            string str = txtSwVer.Text;
+            string str = txtSwVer.Text.Substring(0, 6);
             EraseEE();
             // EEPROM byte 0 is a marker value, and bytes 1..6 hold the first six characters of the
-            // text box. A shorter string throws.
+            // text box. A shorter string throws above, before the EEPROM is erased.
             WrEEByte(0, 0xA6);
             WrEEByte(1, (byte)str[0]);
             WrEEByte(2, (byte)str[1]);
